@@ -1,0 +1,185 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using WP7.Cydemex.CommonTypes;
+using WP7.Cydemex.PropertyModel;
+
+namespace WP7.Cydemex.Imaging.Effects
+{
+    /// <summary>
+    /// Lowers saturation with Hsl, then soft-light blends the result with a diagonal gradient
+    /// between Color1 and Color2.
+    /// </summary>
+    [EffectCategory(EffectCategory.Enhancement, true)]
+    public class GradientBlend : BaseEffect
+    {
+        #region private fields
+
+        private byte[,] _blendMode;
+
+        #endregion
+
+        #region properties configurations
+
+        public static ColorPropertyConfiguration Color1Configuration
+        {
+            get { return new ColorPropertyConfiguration(Color.FromArgb(0xFF, 0xF1, 0x08, 0xEE)); }
+        }
+
+        public static ColorPropertyConfiguration Color2Configuration
+        {
+            get { return new ColorPropertyConfiguration(Color.FromArgb(0xFF, 0xDD, 0xF0, 0x0A)); }
+        }
+
+        public static DoublePropertyConfiguration SaturationConfiguration
+        {
+            get { return new DoublePropertyConfiguration(50,0,100); }
+        }
+
+        #endregion
+
+        #region properties storage
+
+        private Color _color1Property = Color1Configuration.DefaultValue;
+
+        private Color _color2Property = Color2Configuration.DefaultValue;
+
+        private double _saturationProperty = SaturationConfiguration.DefaultValue;
+        
+        #endregion
+
+        #region properties access
+
+        public Color Color1
+        {
+            get { return _color1Property; }
+            set { _color1Property = Color1Configuration.FixValue(value); }
+        }
+
+        public Color Color2
+        {
+            get { return _color2Property; }
+            set { _color2Property = Color2Configuration.FixValue(value); }
+        }
+
+        public double Saturation
+        {
+            get { return _saturationProperty; }
+            set { _saturationProperty = SaturationConfiguration.FixValue(value); }
+        }
+        
+        #endregion
+
+        #region constructors
+
+        public GradientBlend()
+        {
+        }
+
+        public GradientBlend(WriteableBitmap bitmap)
+            : base(bitmap)
+        {
+        }
+
+        internal GradientBlend(BaseEffect master, WriteableBitmap bitmap, int progressBegin, int progressEnd)
+            : base(master, bitmap, progressBegin, progressEnd)
+        {
+        }
+
+        #endregion
+
+        #region effect impl
+
+        protected override void Initialize()
+        {
+            _blendMode = BlendHelper.CreateSoftLightBlendMode(1.0);
+        }
+
+        protected override void Execute()
+        {
+            WriteableBitmap a = Source;
+            int[] _pixels = a.Pixels;
+            int _width = a.PixelWidth;
+            int _height = a.PixelHeight;
+            int _progress = 0;
+            int[] gradient = null;
+
+            // Canvas rendering has to happen on the UI thread. The blend loop below reads
+            // gradient, so the gradient has to be filled here before that loop runs.
+            base.CrossThreadContext(() =>
+            {
+                //create new render
+                Canvas canvas = new Canvas();
+                canvas.Width = _width;
+                canvas.Height = _height;
+                canvas.Background = GetGradient();
+
+                //fill temporary bitmap with the rendered canvas 
+                WriteableBitmap temp = new WriteableBitmap(canvas,null);
+                gradient = (int[])temp.Pixels.Clone();
+                GCHelper.Collect(temp, canvas);
+            });
+
+            //apply saturation
+            var sat = new Hsl(this, a, 0, 70);
+            sat.Saturation = Saturation - 100;
+            sat.Apply();
+            GCHelper.Collect(sat.Source,sat);
+
+            //apply the gradient
+            int x = 0;
+            for (int y = 0; y < _height && !Cancelled; y++)
+            {
+                for (int i = 0; i < _width; i++)
+                {
+                    //get pixel componentes
+                    int _p = _pixels[x];
+                    byte r1 = (byte)(_p >> 16);
+                    byte g1 = (byte)(_p >> 8);
+                    byte b1 = (byte)_p;
+
+                    //get gradient pixel
+                    int g = gradient[x];
+                    byte r2 = (byte)(g >> 16);
+                    byte g2 = (byte)(g >> 8);
+                    byte b2 = (byte)g;
+
+                    //apply blend
+                    r1 = _blendMode[r1,r2];
+                    g1 = _blendMode[g1, g2];
+                    b1 = _blendMode[b1, b2];
+
+                    //write result back
+                    _pixels[x] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
+                    x++;
+                }
+
+                // Rows map onto progress 70..100, after the Hsl stage.
+                _progress = (int)((y + 1) * 30.0 / _height + 70);
+                if (_progress % 5 == 0) UpdateProgress(_progress);
+            }
+
+            GCHelper.Collect(gradient);
+        }
+
+        #endregion
+
+        #region private blender helper
+
+        private LinearGradientBrush GetGradient()
+        {
+            LinearGradientBrush lgb = new LinearGradientBrush();
+            // Relative coordinates: Color1 sits at the bottom-right corner and Color2 at the
+            // top-left.
+            lgb.StartPoint = new Point(1, 1);
+            lgb.EndPoint = new Point(0, 0);
+            lgb.GradientStops.Add(new GradientStop() { Color = Color1, Offset = 0 });
+            lgb.GradientStops.Add(new GradientStop() { Color = Color2, Offset = 1 });
+            return lgb;
+        }
+
+        #endregion
+
+    }
+}
