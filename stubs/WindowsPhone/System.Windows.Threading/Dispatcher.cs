@@ -1,0 +1,130 @@
+// Stand-in of Silverlight for Windows Phone: the UI thread's Dispatcher is one queue that the host pumps.
+using System.Collections.Generic;
+using System.Threading;
+
+namespace System.Windows.Threading
+{
+    public class DispatcherOperation
+    {
+    }
+
+    public partial class Dispatcher
+    {
+        private static Dispatcher _main;
+        private readonly Queue<Action> _queue = new Queue<Action>();
+        private readonly Thread _thread;
+
+        private Dispatcher(Thread thread)
+        {
+            _thread = thread;
+        }
+
+        /// <summary>
+        /// The UI thread's dispatcher: made on the thread that creates the Application (or, with no
+        /// application, on the first thread that asks).
+        /// </summary>
+        public static Dispatcher Main
+        {
+            get
+            {
+                if (_main == null)
+                {
+                    _main = new Dispatcher(Thread.CurrentThread);
+                }
+
+                return _main;
+            }
+        }
+
+        /// <summary>
+        /// Makes the calling thread the UI thread, with an empty queue.
+        /// </summary>
+        public static void Reset()
+        {
+            _main = new Dispatcher(Thread.CurrentThread);
+        }
+
+        public bool CheckAccess()
+        {
+            return Thread.CurrentThread == _thread;
+        }
+
+        public DispatcherOperation BeginInvoke(Action a)
+        {
+            lock (_queue)
+            {
+                _queue.Enqueue(a);
+                Monitor.PulseAll(_queue);
+            }
+
+            return new DispatcherOperation();
+        }
+
+        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
+        {
+            return BeginInvoke(() => d.DynamicInvoke(args));
+        }
+
+        /// <summary>
+        /// Runs what is queued now and what those actions queue in turn; returns how many ran.
+        /// </summary>
+        public int Pump()
+        {
+            int count = 0;
+            Action next;
+
+            while ((next = Dequeue(0)) != null)
+            {
+                next();
+                ++count;
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// Pumps the queue, waiting for work from other threads, until the condition holds or the
+        /// timeout passes; returns the condition.
+        /// </summary>
+        public bool PumpUntil(Func<bool> condition, TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+
+            while (!condition())
+            {
+                TimeSpan left = end - DateTime.UtcNow;
+
+                if (left <= TimeSpan.Zero)
+                {
+                    return false;
+                }
+
+                Action next = Dequeue(Math.Min(50, (int)left.TotalMilliseconds));
+
+                if (next != null)
+                {
+                    next();
+                }
+
+                TimerTick();
+            }
+
+            return true;
+        }
+
+        private Action Dequeue(int waitMilliseconds)
+        {
+            lock (_queue)
+            {
+                if (_queue.Count == 0 && waitMilliseconds > 0)
+                {
+                    Monitor.Wait(_queue, waitMilliseconds);
+                }
+
+                return _queue.Count > 0 ? _queue.Dequeue() : null;
+            }
+        }
+
+        partial void TimerTick();
+    }
+}
