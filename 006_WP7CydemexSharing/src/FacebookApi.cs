@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using WP7.Cydemex.Sharing.Objects;
 using System.Security;
+using System.Web;
 
 namespace WP7.Cydemex.Sharing
 {
@@ -160,24 +161,25 @@ namespace WP7.Cydemex.Sharing
 
                 // Facebook returns the token to this page after login.
                 const string redirect = "http://www.facebook.com/connect/login_success.html";
-                const string facebookUrl = "https://www.facebook.com/dialog/oauth";
 
                 // The values are inserted without URL encoding. The commas in the scope and the
                 // redirect's slashes and colon go into the query as they are.
                 return new Uri(
                     string.Format("{0}?scope={1}&response_type=token&display=touch&client_id={2}&redirect_uri={3}",
-                    facebookUrl, permissions, AppId, redirect));
+                    LoginDialogUrl, permissions, AppId, redirect));
             }
         }
 
         /// <summary>
+        /// Address of Facebook's login dialog; settable so a stand-in can answer it
+        /// </summary>
+        public static string LoginDialogUrl { get; set; } = "https://www.facebook.com/dialog/oauth";
+
+        /// <summary>
         /// Uri used by Facebook to post a photo
         /// </summary>
-        public static Uri PostPhotoUri
-        {
-            // This posts the photo to the album of whoever owns the access token.
-            get { return new Uri("https://graph.facebook.com/me/photos", UriKind.Absolute); }
-        }
+        // This posts the photo to the album of whoever owns the access token.
+        public static Uri PostPhotoUri { get; set; } = new Uri("https://graph.facebook.com/me/photos", UriKind.Absolute);
 
         /// <summary>
         /// Global event handler for the _client class - resets the flag that is used
@@ -488,10 +490,11 @@ namespace WP7.Cydemex.Sharing
                 {
                     using (Stream s = response.GetResponseStream())
                     {
-                        // Get the contents in bytes
-                        byte[] bytes = new byte[s.Length];
-                        // The body is read in a single call sized by s.Length.
-                        s.Read(bytes, 0, (int)s.Length);
+                        // Get the contents in bytes; a response stream has no Length, so it is
+                        // copied to its end.
+                        var copy = new MemoryStream();
+                        s.CopyTo(copy);
+                        byte[] bytes = copy.ToArray();
 
                         // convert the bytes to a string, since this uses UTF8 encoding this can not
                         // always be assumed to be the encoding used by server

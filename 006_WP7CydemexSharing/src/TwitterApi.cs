@@ -145,11 +145,7 @@ namespace WP7.Cydemex.Sharing
         /// <summary>
         /// Uri used to post a photo
         /// </summary>
-        public static Uri PostPhotoUri
-        {
-            // A new Uri is built on each read, so callers never share or change one instance.
-            get { return new Uri("https://twitpic.com/api/uploadAndPost", UriKind.Absolute); }
-        }
+        public static Uri PostPhotoUri { get; set; } = new Uri("https://twitpic.com/api/uploadAndPost", UriKind.Absolute);
 
         /// <summary>
         /// Global event handler for the _client class - resets the flag that is used
@@ -401,11 +397,11 @@ namespace WP7.Cydemex.Sharing
                 {
                     using (Stream s = response.GetResponseStream())
                     {
-                        // Get the contents in bytes
-                        byte[] bytes = new byte[s.Length];
-                        // The reply is read as one block the size of s.Length, so this relies on
-                        // the response stream reporting its length.
-                        s.Read(bytes, 0, (int)s.Length);
+                        // Get the contents in bytes; a response stream has no Length, so it is
+                        // copied to its end.
+                        var copy = new MemoryStream();
+                        s.CopyTo(copy);
+                        byte[] bytes = copy.ToArray();
 
                         // convert the bytes to a string, since this uses UTF8 encoding this can not
                         // always be assumed to be the encoding used by server
