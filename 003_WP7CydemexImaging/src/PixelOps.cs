@@ -75,6 +75,14 @@ namespace WP7.Cydemex.Imaging
             return pixel;
         }
         
+        /// <summary>
+        /// Packs an opaque pixel (alpha 255).
+        /// </summary>
+        public static int GetPixelInt(byte r, byte g, byte b)
+        {
+            return Pixel.ArgbToInt32(255, r, g, b);
+        }
+
         public static bool IsPixelInside(int width, int height, int x, int y)
         {
             bool xInside = (x >= 0 && x < width),
