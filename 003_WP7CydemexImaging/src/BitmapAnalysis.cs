@@ -3,7 +3,7 @@ namespace WP7.Cydemex.Imaging
     /// <summary>
     /// Judges exposure, contrast and colour balance from a histogram. Levels are 0..255:
     /// <list type="bullet">
-    /// <item>too dark / too bright: the channel's median is below 64 / above 191;</item>
+    /// <item>too dark / too bright: the channel's mean is below 64 / above 191;</item>
     /// <item>low contrast: the middle 98% of the pixels (1% cut at each end) spans fewer than 128 levels;</item>
     /// <item>high contrast: the standard deviation is above 80 (a flat histogram has about 74), so
     /// the pixels crowd at both ends;</item>
@@ -14,14 +14,14 @@ namespace WP7.Cydemex.Imaging
     {
         public BitmapAnalysis(Histogram histogram, Histogram.Channel channel)
         {
-            int median = histogram.GetMedian(channel);
+            double mean = histogram.GetMean(channel);
             int spread = histogram.GetUpperBound(channel, 1) - histogram.GetLowerBound(channel, 1);
             double red = histogram.GetMean(Histogram.Channel.Red),
                    green = histogram.GetMean(Histogram.Channel.Green),
                    blue = histogram.GetMean(Histogram.Channel.Blue);
 
-            IsTooDark = median < 64;
-            IsTooBright = median > 191;
+            IsTooDark = mean < 64;
+            IsTooBright = mean > 191;
             HasLowContrast = spread < 128;
             HasHighContrast = histogram.GetStandardDeviation(channel) > 80;
             IsNotBalanced = Math.Max(red, Math.Max(green, blue)) - Math.Min(red, Math.Min(green, blue)) > 32;
