@@ -1,0 +1,89 @@
+// Stand-in of the phone's application lifetime object: the host raises Launching, Activated, Deactivated and Closing.
+using System.Collections.Generic;
+
+namespace Microsoft.Phone.Shell
+{
+    public enum IdleDetectionMode
+    {
+        Enabled,
+        Disabled
+    }
+
+    public class LaunchingEventArgs : EventArgs
+    {
+    }
+
+    public class ActivatedEventArgs : EventArgs
+    {
+        public bool IsApplicationInstancePreserved { get; set; }
+    }
+
+    public class DeactivatedEventArgs : EventArgs
+    {
+    }
+
+    public class ClosingEventArgs : EventArgs
+    {
+    }
+
+    public class PhoneApplicationService
+    {
+        private readonly Dictionary<string, object> _state = new Dictionary<string, object>();
+
+        public PhoneApplicationService()
+        {
+            Current = this;
+        }
+
+        public static PhoneApplicationService Current { get; private set; }
+
+        public IDictionary<string, object> State
+        {
+            get { return _state; }
+        }
+
+        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
+
+        public IdleDetectionMode UserIdleDetectionMode { get; set; }
+
+        public event EventHandler<LaunchingEventArgs> Launching;
+
+        public event EventHandler<ActivatedEventArgs> Activated;
+
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+
+        public event EventHandler<ClosingEventArgs> Closing;
+
+        public void RaiseLaunching()
+        {
+            if (Launching != null)
+            {
+                Launching(this, new LaunchingEventArgs());
+            }
+        }
+
+        public void RaiseActivated(bool isApplicationInstancePreserved)
+        {
+            if (Activated != null)
+            {
+                Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = isApplicationInstancePreserved });
+            }
+        }
+
+        public void RaiseDeactivated()
+        {
+            if (Deactivated != null)
+            {
+                Deactivated(this, new DeactivatedEventArgs());
+            }
+        }
+
+        public void RaiseClosing()
+        {
+            if (Closing != null)
+            {
+                Closing(this, new ClosingEventArgs());
+            }
+        }
+    }
+}
