@@ -19,7 +19,8 @@ namespace Microsoft.Phone.Controls
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(source.OriginalString.Split('?')[0]);
                 Type pageType = AppDomain.CurrentDomain.GetAssemblies()
-                    .SelectMany(a => a.GetTypes())
+                    .Where(a => !a.IsDynamic)
+                    .SelectMany(a => a.GetExportedTypes())
                     .First(t => t.Name == name && typeof(PhoneApplicationPage).IsAssignableFrom(t));
                 object page = Activator.CreateInstance(pageType);
 
