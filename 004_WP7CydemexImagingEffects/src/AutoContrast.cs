@@ -39,10 +39,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
 		protected override void Initialize()
 		{
-		    _histogram = new Histogram(Source, Histogram.Sampling.Grayscale);
+		    _histogram = new Histogram(Source, Histogram.Sampling.All);
 
-		    double min = _histogram.GetLowerBound(Histogram.Channel.Luminosity, 1) / 255.0;
-            double max = _histogram.GetUpperBound(Histogram.Channel.Luminosity, 1) / 255.0;
+		    double min = _histogram.GetLowerBound(Histogram.Channel.Intensity, 1) / 255.0;
+            double max = _histogram.GetUpperBound(Histogram.Channel.Intensity, 1) / 255.0;
 
 		    // Indexed by [pixel luminosity, channel value]. Every pixel with the same luminosity
 		    // gets the same shift on all three channels.

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media.Imaging;
-using WP7.Cydemex.CommonTypes;
 using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects

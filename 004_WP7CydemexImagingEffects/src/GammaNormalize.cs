@@ -18,9 +18,9 @@ namespace WP7.Cydemex.Imaging.Effects
         /// </summary>
         protected override void Initialize()
         {
-            var hist = new Histogram(this.Source, Histogram.Sampling.Sampling);
-            double ka = hist.GetLowerBound(Histogram.Channel.GrayScale, 1.0) / 255.0, kw = hist.GetUpperBound(Histogram.Channel.GrayScale, 1.0) / 255.0;
-            var avg = hist.GetMean(Histogram.Channel.GrayScale);
+            var hist = new Histogram(this.Source, Histogram.Sampling.Half);
+            double ka = hist.GetLowerBound(Histogram.Channel.Intensity, 1.0) / 255.0, kw = hist.GetUpperBound(Histogram.Channel.Intensity, 1.0) / 255.0;
+            var avg = hist.GetMean(Histogram.Channel.Intensity);
 
             double gamma = Math.Log(0.5) / Math.Log((255.0 - avg) / 255.0);
 

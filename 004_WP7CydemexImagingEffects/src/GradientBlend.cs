@@ -2,11 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using WP7.Cydemex.CommonTypes;
 using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects
 {
+    using GradientStop = System.Windows.Media.GradientStop;
     /// <summary>
     /// Lowers saturation with Hsl, then soft-light blends the result with a diagonal gradient
     /// between Color1 and Color2.

@@ -7,7 +7,7 @@ namespace WP7.Cydemex.Imaging.Effects
     /// Stretches levels: a luminance lower and upper bound are taken from a histogram, and every
     /// channel is mapped through one table so the lower bound goes to 0 and the upper to 255.
     /// </summary>
-    [EffectCategory(EffectCategory.CorrectiveAndAdjustment)]
+    [EffectCategory(EffectCategory.CorrectiveAndAdjustment, false)]
     public class Normalize : BaseEffect
     {
         /// <summary>
@@ -38,11 +38,11 @@ namespace WP7.Cydemex.Imaging.Effects
         /// </summary>
         protected override void Initialize()
         {
-            _histogram = new Histogram(Source, Histogram.Sampling.Small);
+            _histogram = new Histogram(Source, Histogram.Sampling.Quarter);
 
             // Bounds are divided by 255, so they lie in 0..1 like i / 255.0 below.
-            double lower = _histogram.GetLowerBound(Histogram.Channel.Luminance, 1) / 255.0;
-            double upper = _histogram.GetUpperBound(Histogram.Channel.Luminance, 1) / 255.0;
+            double lower = _histogram.GetLowerBound(Histogram.Channel.Intensity, 1) / 255.0;
+            double upper = _histogram.GetUpperBound(Histogram.Channel.Intensity, 1) / 255.0;
 
             _lut = new byte[256];
             for (int i = 0; i < 256; i++)

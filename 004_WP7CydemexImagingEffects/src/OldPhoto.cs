@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media.Imaging;
-using WP7.Cydemex.CommonTypes;
 
 namespace WP7.Cydemex.Imaging.Effects
 {
@@ -8,7 +7,7 @@ namespace WP7.Cydemex.Imaging.Effects
     /// Sepia tone from per-channel lookup tables, darkened with distance from the centre, then
     /// overlay-blended with a paper texture stretched to the photo's size.
     /// </summary>
-    [EffectCategory(EffectCategory.Filter)]
+    [EffectCategory(EffectCategory.Filter, false)]
     public class OldPhoto : BaseEffect
     {
         #region private fields

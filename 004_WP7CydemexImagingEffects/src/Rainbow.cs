@@ -4,10 +4,10 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using WP7.Cydemex.Imaging;
 using WP7.Cydemex.PropertyModel;
-using WP7.Cydemex.Utils;
 
 namespace WP7.Cydemex.Imaging.Effects
 {
+    using GradientStop = System.Windows.Media.GradientStop;
     /// <summary>
     /// Renders a diagonal rainbow the size of the photo, rotates its hue by Hue and soft-light
     /// blends it over the photo.

@@ -1,7 +1,6 @@
 using System.Windows.Media.Imaging;
 using WP7.Cydemex.Imaging;
 using WP7.Cydemex.PropertyModel;
-using WP7.Cydemex.Utils;
 
 namespace WP7.Cydemex.Imaging.Effects
 {

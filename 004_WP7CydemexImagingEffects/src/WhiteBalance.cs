@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using WP7.Cydemex.PropertyModel;
-using WP7.Cydemex.Utils;
 
 namespace WP7.Cydemex.Imaging.Effects
 {

@@ -12,6 +12,17 @@ namespace WP7.Cydemex.Imaging.Effects
         public EffectCategoryAttribute() : this(EffectCategory.Unknown, false) { }
 
         /// <summary>
+        /// The effect has settings and is marked as synchronous.
+        /// </summary>
+        public EffectCategoryAttribute(EffectCategory category) : this(category, true, false) { }
+
+        /// <summary>
+        /// The form with named arguments (color, register, creatable); nothing reads those three.
+        /// </summary>
+        public EffectCategoryAttribute(EffectCategory category, bool configurable = false, bool workAsync = false, bool color = false, bool register = true, bool creatable = true)
+            : this(category, configurable, workAsync) { }
+
+        /// <summary>
         /// The effect is marked as synchronous.
         /// </summary>
         public EffectCategoryAttribute(EffectCategory category, bool configurable) : this(category, configurable, false) { }
