@@ -246,7 +246,7 @@ namespace WP7.Cydemex.Imaging
             for (int yy = 0; yy < resultHeight; ++yy)
             {
                 originalPixelPos = PixelOps.GetPixelPosition(originalWidth, originalHeight, x, y + yy);
-                resultPixelPos = PixelOps.GetPixelPosition(resultWidth, resultHeight, 0, yy);
+                resultPixelPos = PixelOps.GetPixelPosition(width, height, 0, yy);
 
                 for (int xx = 0; xx < resultWidth; ++xx)
                 {

@@ -27,12 +27,13 @@ namespace WP7.Cydemex.Imaging.Effects
             _lut = new byte[256];
             for (int i = 0; i < 256; i++)
             {
-                if (gamma > 0) Math.Pow(MathHelper.Clamp(i / 255.0, 0.0, 1.0), 1.0 / gamma);
                 // For example, with ka = 20/255 and kw = 235/255, 20 maps to 0, 235 maps to 255
                 // and 127 stays near 127. Equal bounds (a flat image) would divide by zero, so the
                 // identity table is used instead.
                 if (ka != kw) _lut[i] = MathHelper.ClampToByte(255 * ((i / 255.0) - ka) / (kw - ka));
                 else _lut[i] = (byte)i;
+                // Then the gamma brings the mean towards the middle grey.
+                if (gamma > 0) _lut[i] = MathHelper.ClampToByte(255 * Math.Pow(MathHelper.Clamp(_lut[i] / 255.0, 0.0, 1.0), 1.0 / gamma));
             }
         }
         protected override void Execute()

@@ -19,15 +19,21 @@ namespace WP7.Cydemex.Imaging.Effects
         }
 
         public Median()
-        { }
+        {
+            // The base field starts at the base configuration's default of 0.
+            Amount = AmountConfiguration.DefaultValue;
+        }
 
         public Median(WriteableBitmap bitmap)
             : base(bitmap)
-        { }
+        {
+            Amount = AmountConfiguration.DefaultValue;
+        }
 
         internal Median(BaseEffect master, WriteableBitmap bitmap, int progressBegin, int progressEnd)
             : base(master, bitmap, progressBegin, progressEnd)
         {
+            Amount = AmountConfiguration.DefaultValue;
         }
 
         /// <summary>

@@ -216,7 +216,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
                 for (int x = 1; x < width; x++)
                 {
-                    // Each step adds column x + brushSize and removes column x − brushSize,
+                    // Each step adds column x + brushSize and removes column x − brushSize − 1,
                     // keeping the bucket counts and color sums in step.
                     for (int i = -this._brushSize; i <= this._brushSize; i++)
                     {
@@ -236,9 +236,9 @@ namespace WP7.Cydemex.Imaging.Effects
                             totalBlue[curIntensity] += curPixelBlue;
                         }
 
-                        if (WP7.Cydemex.Imaging.PixelOps.IsPixelInside(width, height, x - this._brushSize, y + i))
+                        if (WP7.Cydemex.Imaging.PixelOps.IsPixelInside(width, height, x - this._brushSize - 1, y + i))
                         {
-                            var pos = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x - this._brushSize, y + i);
+                            var pos = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x - this._brushSize - 1, y + i);
                             var curIntensity = this._intensityTable[(byte)gray[pos]];
 
                             intesityCount[curIntensity] -= 1;

@@ -1,0 +1,56 @@
+using System.Windows.Media.Imaging;
+using WP7.Cydemex.Imaging;
+using WP7.Cydemex.Imaging.Effects;
+using Xunit;
+
+namespace WP7.Cydemex.Tests
+{
+    public partial class SlipsTests
+    {
+        internal static WriteableBitmap Filled(int width, int height, int gray)
+        {
+            WriteableBitmap bitmap = new WriteableBitmap(width, height);
+
+            for (int i = 0; i < bitmap.Pixels.Length; ++i)
+            {
+                bitmap.Pixels[i] = unchecked((int)0xFF000000) | (gray << 16) | (gray << 8) | gray;
+            }
+
+            return bitmap;
+        }
+
+        [Fact]
+        public void CropPastTheRightEdgeKeepsTheRowsApart()
+        {
+            WriteableBitmap result = BitmapOps.Crop(ImagingTests.Indexed(4, 3), 2, 0, 3, 2);
+
+            Assert.Equal(new[] { 2, 3, 0, 6, 7, 0 }, result.Pixels);
+        }
+
+        [Fact]
+        public void GammaNormalizeBrightensADarkPictureWithAFullRange()
+        {
+            // Black and white bound the range, so the stretch alone changes nothing.
+            WriteableBitmap bitmap = Filled(10, 10, 64);
+            bitmap.Pixels[0] = unchecked((int)0xFF000000);
+            bitmap.Pixels[2] = -1;
+
+            int[] pixels = new GammaNormalize(bitmap).Apply().Pixels;
+
+            Assert.Equal(0, pixels[0] & 0xFF);
+            Assert.Equal(255, pixels[2] & 0xFF);
+            Assert.True((pixels[5] & 0xFF) > 128);
+        }
+
+        [Fact]
+        public void MedianByDefaultRemovesALonePixel()
+        {
+            WriteableBitmap bitmap = Filled(11, 11, 100);
+            bitmap.Pixels[60] = -1;
+
+            int[] pixels = new Median(bitmap).Apply().Pixels;
+
+            Assert.True((pixels[60] & 0xFF) < 128);
+        }
+    }
+}
