@@ -107,6 +107,35 @@ namespace WP7.Cydemex.Tests
             Assert.IsType<NullReferenceException>(completed.Error);
         }
 
+        /// <summary>
+        /// Mirror, Cartoon, OilPaint and others call CrossThreadContext through bitmap work that is
+        /// not all in the build yet; this effect calls it alone.
+        /// </summary>
+        private class OnTheUiThread : BaseEffect
+        {
+            public Thread Ran;
+
+            protected override void Execute()
+            {
+                CrossThreadContext(() =>
+                {
+                    Ran = Thread.CurrentThread;
+                    throw new InvalidOperationException();
+                });
+            }
+        }
+
+        [Fact]
+        public void CrossThreadContextRunsOnTheUiThreadAndPassesItsErrorBack()
+        {
+            OnTheUiThread effect = new OnTheUiThread();
+
+            EffectProcessCompletedEventArgs completed = RunAsync(effect, new List<int>());
+
+            Assert.Same(Thread.CurrentThread, effect.Ran);
+            Assert.IsType<InvalidOperationException>(completed.Error);
+        }
+
         [Fact]
         public void NeonsSubEffectsReportProgressThatNeverGoesBack()
         {
