@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Info;
-using Telerik.Windows.Controls.Primitives;
 using WP7.Cydemex.ExifLibrary;
 using WP7.Cydemex.Imaging;
 using System.Collections.Generic;

@@ -59,15 +59,63 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string AppBarAboutMenuItem {
+            get {
+                return ResourceManager.GetString("AppBarAboutMenuItem", resourceCulture);
+            }
+        }
+        
         public static string AppBarCancelButton {
             get {
                 return ResourceManager.GetString("AppBarCancelButton", resourceCulture);
             }
         }
         
+        public static string AppBarInfoButton {
+            get {
+                return ResourceManager.GetString("AppBarInfoButton", resourceCulture);
+            }
+        }
+        
         public static string AppBarOKButton {
             get {
                 return ResourceManager.GetString("AppBarOKButton", resourceCulture);
+            }
+        }
+        
+        public static string AppBarOpenButton {
+            get {
+                return ResourceManager.GetString("AppBarOpenButton", resourceCulture);
+            }
+        }
+        
+        public static string AppBarResetMenuItem {
+            get {
+                return ResourceManager.GetString("AppBarResetMenuItem", resourceCulture);
+            }
+        }
+        
+        public static string AppBarSaveButton {
+            get {
+                return ResourceManager.GetString("AppBarSaveButton", resourceCulture);
+            }
+        }
+        
+        public static string AppBarSettingsButton {
+            get {
+                return ResourceManager.GetString("AppBarSettingsButton", resourceCulture);
+            }
+        }
+        
+        public static string AppBarSettingsMenuItem {
+            get {
+                return ResourceManager.GetString("AppBarSettingsMenuItem", resourceCulture);
+            }
+        }
+        
+        public static string AppBarShareButton {
+            get {
+                return ResourceManager.GetString("AppBarShareButton", resourceCulture);
             }
         }
         
@@ -416,6 +464,24 @@ namespace WP7.Cydemex.UI.Assets {
         public static string LomographyAmountParam {
             get {
                 return ResourceManager.GetString("LomographyAmountParam", resourceCulture);
+            }
+        }
+        
+        public static string MainPageAdjustPivot {
+            get {
+                return ResourceManager.GetString("MainPageAdjustPivot", resourceCulture);
+            }
+        }
+        
+        public static string MainPageEditPivot {
+            get {
+                return ResourceManager.GetString("MainPageEditPivot", resourceCulture);
+            }
+        }
+        
+        public static string MainPageEffectsPivot {
+            get {
+                return ResourceManager.GetString("MainPageEffectsPivot", resourceCulture);
             }
         }
         

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Microsoft.Phone.Shell;
-using Telerik.Windows.Controls.Primitives;
 using WP7.Cydemex.Imaging;
 using WP7.Cydemex.Imaging.Effects;
 using System.ComponentModel;

@@ -7,7 +7,7 @@ namespace WP7.Cydemex.UI.Presenters
     /// <summary>
     /// Indica el presentador del efecto de transformación "GesturedBaseEffect"
     /// </summary>
-    public class GesturedBaseEffectTransformationPresenter : BaseEffectTransformationPresenter
+    public abstract class GesturedBaseEffectTransformationPresenter : BaseEffectTransformationPresenter
     {
         #region Constructors
         /// <summary>

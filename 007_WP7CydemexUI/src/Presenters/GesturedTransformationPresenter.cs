@@ -5,9 +5,7 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using WP7.Cydemex.Imaging.Transformations;
 using WP7.Cydemex.UI.Views;
-using System.Windows.Media.Effects;
 using WP7.Cydemex.UI.Assets;
 using WP7.Cydemex.Utils;
 

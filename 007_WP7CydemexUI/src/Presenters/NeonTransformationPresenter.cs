@@ -6,11 +6,8 @@ using Microsoft.Phone.Controls;
 using WP7.Cydemex.Controls;
 using WP7.Cydemex.UI.Views;
 using WP7.Cydemex.UI.Assets;
-using WP7.Cydemex.Imaging.Effects.Neon;
 using WP7.Cydemex.Imaging.Effects;
 using WP7.Cydemex.PropertyModel;
-using WP7.Cydemex.Imaging.Effects.Parisienne;
-using WP7.Cydemex.Imaging.Effects.OldPhoto;
 
 namespace WP7.Cydemex.UI.Presenters
 {

@@ -4,7 +4,6 @@ using Microsoft.Phone.Controls;
 using WP7.Cydemex.Controls;
 using WP7.Cydemex.UI.Views;
 using WP7.Cydemex.UI.Assets;
-using WP7.Cydemex.Imaging.Effects.OldPhoto;
 using WP7.Cydemex.Imaging.Effects;
 using WP7.Cydemex.PropertyModel;
 

@@ -6,11 +6,10 @@ using Microsoft.Phone.Controls;
 using WP7.Cydemex.Controls;
 using WP7.Cydemex.UI.Views;
 using WP7.Cydemex.UI.Assets;
-using WP7.Cydemex.Imaging.Effects.Psycho;
+using static WP7.Cydemex.Imaging.Effects.Psycho;
 using WP7.Cydemex.Imaging.Effects;
 using WP7.Cydemex.PropertyModel;
 using System.Collections.Generic;
-using WP7.Cydemex.Imaging.Effects.Thanos;
 
 namespace WP7.Cydemex.UI.Presenters
 {

@@ -7,6 +7,15 @@ namespace Microsoft.Phone.Controls
 {
     public partial class PhoneApplicationFrame : ContentControl
     {
+        /// <summary>
+        /// The phone's screen, portrait.
+        /// </summary>
+        public PhoneApplicationFrame()
+        {
+            Width = 480;
+            Height = 800;
+        }
+
         public event NavigatedEventHandler Navigated;
 
         public event NavigationFailedEventHandler NavigationFailed;

@@ -1,0 +1,17 @@
+using System.Reflection;
+using System.Windows;
+
+namespace WP7.Cydemex.Utils
+{
+    public static class Client
+    {
+        /// <summary>
+        /// The version of the running application, e.g. "1.0.0.0".
+        /// </summary>
+        public static string GetVersion()
+        {
+            Assembly application = Application.Current != null ? Application.Current.GetType().Assembly : Assembly.GetExecutingAssembly();
+            return application.GetName().Version.ToString();
+        }
+    }
+}
