@@ -112,6 +112,17 @@ namespace System.Windows.Threading
             return true;
         }
 
+        private int QueueLength
+        {
+            get
+            {
+                lock (_queue)
+                {
+                    return _queue.Count;
+                }
+            }
+        }
+
         private Action Dequeue(int waitMilliseconds)
         {
             lock (_queue)

@@ -51,6 +51,20 @@ namespace System.Windows.Threading
     {
         private readonly List<DispatcherTimer> _timers = new List<DispatcherTimer>();
 
+        /// <summary>
+        /// Nothing queued and no timer running.
+        /// </summary>
+        public bool IsIdle
+        {
+            get
+            {
+                lock (_timers)
+                {
+                    return _timers.Count == 0 && QueueLength == 0;
+                }
+            }
+        }
+
         internal void AddTimer(DispatcherTimer timer)
         {
             lock (_timers)
