@@ -7,6 +7,7 @@ using Xunit;
 
 namespace WP7.Cydemex.Tests
 {
+    [Collection("Settings")]
     public class SettingsTests
     {
         private class RestartedSettings : Settings

@@ -49,7 +49,7 @@ namespace WP7.Cydemex.Controls
                     if (FontLogics.Instances.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Count() > 0)
                         FontList.SelectedItem = FontLogics.Instances.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Single();
                     else
-                        FontList.SelectedItem = FontLogics.Instances.PortableUserInterface;
+                        FontList.SelectedItem = FontLogics.Instances.Fonts.Single(f => f.FontFamily == FontLogics.Instances.PortableUserInterface);
                 }
             }
         }

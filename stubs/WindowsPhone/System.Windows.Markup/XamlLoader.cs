@@ -13,7 +13,7 @@ namespace System.Windows.Markup
     /// <summary>
     /// Creates each element by its type name and xmlns, sets attribute values, wires event attributes
     /// to the component's methods, registers x:Name in the component's name table and adds children,
-    /// content and resources. Markup extensions, unknown attributes and unknown element types are
+    /// content and resources. Markup extensions (but a plain {Binding}), unknown attributes and unknown element types are
     /// skipped.
     /// </summary>
     internal class XamlLoader
@@ -212,6 +212,12 @@ namespace System.Windows.Markup
                     Register(target, value);
                 }
 
+                return;
+            }
+
+            if (value == "{Binding}" && target is FrameworkElement)
+            {
+                FrameworkElement.BindToDataContext((FrameworkElement)target, FindProperty(target.GetType(), name));
                 return;
             }
 

@@ -121,6 +121,7 @@ namespace System.Windows
         private ResourceDictionary _resources;
         private double _width = double.NaN;
         private double _height = double.NaN;
+        private object _dataContext;
 
         public FrameworkElement()
         {
@@ -132,7 +133,15 @@ namespace System.Windows
 
         public object Tag { get; set; }
 
-        public object DataContext { get; set; }
+        public object DataContext
+        {
+            get { return _dataContext; }
+            set
+            {
+                _dataContext = value;
+                ApplyDataContext(this, value);
+            }
+        }
 
         public Style Style { get; set; }
 
