@@ -13,8 +13,8 @@ namespace System.Windows.Markup
     /// <summary>
     /// Creates each element by its type name and xmlns, sets attribute values, wires event attributes
     /// to the component's methods, registers x:Name in the component's name table and adds children,
-    /// content and resources. Markup extensions (but a plain {Binding}), unknown attributes and unknown element types are
-    /// skipped.
+    /// content and resources. Markup extensions (but a plain {Binding}), unknown attributes and unknown
+    /// element types are skipped.
     /// </summary>
     internal class XamlLoader
     {
