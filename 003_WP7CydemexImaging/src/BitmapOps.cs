@@ -82,7 +82,7 @@ namespace WP7.Cydemex.Imaging
         /// inside maxWidth × maxHeight. For example, 800×600 into 400×400 scales by min(0.5, 0.667)
         /// = 0.5, giving 400×300. Scales above 1 enlarge the image.
         /// </summary>
-        public static WriteableBitmap AdjustBitmapSize(WriteableBitmap bitmap, int maxWidth, int maxHeight, bool constrainProportions)
+        public static WriteableBitmap AdjustBitmapSize(this WriteableBitmap bitmap, int maxWidth, int maxHeight, bool constrainProportions)
         {
             double scaleX,
                    scaleY;
@@ -267,7 +267,7 @@ namespace WP7.Cydemex.Imaging
         /// the longer side, so portrait images get a portrait rectangle. For example, 800×600 with
         /// 16:9 gives (0, 75, 800, 450), and 600×800 gives (75, 0, 450, 800).
         /// </summary>
-        public static Rect CalculateAspectRatioRect(WriteableBitmap bitmap, AspectsRatios aspectRatioOption)
+        public static Rect CalculateAspectRatioRect(this WriteableBitmap bitmap, AspectsRatios aspectRatioOption)
         {
             int width = bitmap.PixelWidth,
                 height = bitmap.PixelHeight;
@@ -354,7 +354,7 @@ namespace WP7.Cydemex.Imaging
             return new Rect(x, y, currentW, currentH);
         }
 
-        public static WriteableBitmap CropToAspectRatio(WriteableBitmap bitmap, AspectsRatios aspectRatio)
+        public static WriteableBitmap CropToAspectRatio(this WriteableBitmap bitmap, AspectsRatios aspectRatio)
         {
             Rect rect = CalculateAspectRatioRect(bitmap, aspectRatio);
 

@@ -22,7 +22,7 @@ namespace WP7.Cydemex.UI
         /// the result carries that exception's message instead of the original one, tagged
         /// "FormatExceptionMessage".
         /// </summary>
-        public static string FormatExceptionMessage(Exception exception)
+        public static string FormatExceptionMessage(this Exception exception)
         {
             var presenter = string.Empty;
 

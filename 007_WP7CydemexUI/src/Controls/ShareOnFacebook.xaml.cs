@@ -121,7 +121,7 @@ namespace WP7.Cydemex.UI.Controls
                         AnalyticsHelper.Instance.Track("Share", "Facebook");
 
                         // Show ActionAfterSave popup if required and store the result
-                        if (AppSettings.Current.ActionAfterSave == ActionAfterSave.Ask)
+                        if (AppSettings.Current.ActionAfterSave == ActionAfterSave.NotDefined)
                         {
                             var result = MessageBox.Show(Strings.ShareOnFacebookAfterSaveMsg, Strings.AppTitle, MessageBoxButton.OKCancel);
                             // Yes is accepted alongside OK so either affirmative result stores the

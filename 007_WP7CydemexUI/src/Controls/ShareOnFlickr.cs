@@ -117,7 +117,7 @@ namespace WP7.Cydemex.UI.Controls
 										// The save action is asked for only once; after the user
 										// answers, AskWhatToDo is replaced and this prompt no
 										// longer appears.
-										if (AppSettings.Current.ActionAfterSave == ActionAfterSave.AskWhatToDo)
+										if (AppSettings.Current.ActionAfterSave == ActionAfterSave.NotDefined)
 										{
 											var result2 = MessageBox.Show(Strings.ShareOnFlickrAfterSaveMsg, Strings.AppTitle, MessageBoxButton.OKCancel);
 											// With OKCancel only OK can confirm; Yes is also

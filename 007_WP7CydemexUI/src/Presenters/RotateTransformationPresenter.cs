@@ -124,21 +124,21 @@ namespace WP7.Cydemex.UI.Presenters
             Quadrant endQuadrant = GestureUtils.DetectQuadrant( endPoint, View.TransformationGrid );
 
 
-            // Moving to the next quadrant in order Q1 to Q2 to Q3 to Q4 and back to Q1 counts as a
-            // quarter turn clockwise.
-            if ( ( startQuadrant == Quadrant.Q1 && endQuadrant == Quadrant.Q2 ) ||
-                ( startQuadrant == Quadrant.Q2 && endQuadrant == Quadrant.Q3 ) ||
-                ( startQuadrant == Quadrant.Q3 && endQuadrant == Quadrant.Q4 ) ||
-                ( startQuadrant == Quadrant.Q4 && endQuadrant == Quadrant.Q1 ) )
+            // Moving to the next quadrant clockwise (top-right, bottom-right, bottom-left, top-left
+            // and back to top-right) counts as a quarter turn clockwise.
+            if ( ( startQuadrant == Quadrant.PositiveXPositiveY && endQuadrant == Quadrant.PositiveXNegativeY ) ||
+                ( startQuadrant == Quadrant.PositiveXNegativeY && endQuadrant == Quadrant.NegativeXNegativeY ) ||
+                ( startQuadrant == Quadrant.NegativeXNegativeY && endQuadrant == Quadrant.NegativeXPositiveY ) ||
+                ( startQuadrant == Quadrant.NegativeXPositiveY && endQuadrant == Quadrant.PositiveXPositiveY ) )
             {
                 // Rotación clockwise
                 Rotation = RotationType.Clockwise;
             }
             // The reverse order counts as a quarter turn counterclockwise.
-            if ( ( startQuadrant == Quadrant.Q1 && endQuadrant == Quadrant.Q4 ) ||
-                ( startQuadrant == Quadrant.Q4 && endQuadrant == Quadrant.Q3 ) ||
-                ( startQuadrant == Quadrant.Q3 && endQuadrant == Quadrant.Q2 ) ||
-                ( startQuadrant == Quadrant.Q2 && endQuadrant == Quadrant.Q1 ) )
+            if ( ( startQuadrant == Quadrant.PositiveXPositiveY && endQuadrant == Quadrant.NegativeXPositiveY ) ||
+                ( startQuadrant == Quadrant.NegativeXPositiveY && endQuadrant == Quadrant.NegativeXNegativeY ) ||
+                ( startQuadrant == Quadrant.NegativeXNegativeY && endQuadrant == Quadrant.PositiveXNegativeY ) ||
+                ( startQuadrant == Quadrant.PositiveXNegativeY && endQuadrant == Quadrant.PositiveXPositiveY ) )
             {
                 // Rotación counterclockwise
                 Rotation = RotationType.CounterClockwise;
@@ -146,10 +146,10 @@ namespace WP7.Cydemex.UI.Presenters
 
             // Moving to the diagonally opposite quadrant counts as a half turn. The three pair
             // sets never overlap, so at most one branch matches.
-            if ( ( startQuadrant == Quadrant.Q1 && endQuadrant == Quadrant.Q3 ) ||
-                ( startQuadrant == Quadrant.Q2 && endQuadrant == Quadrant.Q4 ) ||
-                ( startQuadrant == Quadrant.Q3 && endQuadrant == Quadrant.Q1 ) ||
-                ( startQuadrant == Quadrant.Q4 && endQuadrant == Quadrant.Q2 ) )
+            if ( ( startQuadrant == Quadrant.PositiveXPositiveY && endQuadrant == Quadrant.NegativeXNegativeY ) ||
+                ( startQuadrant == Quadrant.PositiveXNegativeY && endQuadrant == Quadrant.NegativeXPositiveY ) ||
+                ( startQuadrant == Quadrant.NegativeXNegativeY && endQuadrant == Quadrant.PositiveXPositiveY ) ||
+                ( startQuadrant == Quadrant.NegativeXPositiveY && endQuadrant == Quadrant.PositiveXNegativeY ) )
             {
                 // Rotación 180
                 Rotation = RotationType.Rotate180;

@@ -303,6 +303,11 @@ namespace System.Windows.Controls
         {
             element.SetValue(ZIndexProperty, value);
         }
+
+        public static int GetZIndex(UIElement element)
+        {
+            return (int)element.GetValue(ZIndexProperty);
+        }
     }
 
     public partial class StackPanel : Panel

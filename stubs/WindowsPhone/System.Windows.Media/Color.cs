@@ -259,3 +259,28 @@ namespace System.Windows.Media
     {
     }
 }
+
+namespace System.Windows.Media
+{
+    public enum FillRule
+    {
+        EvenOdd,
+        Nonzero
+    }
+
+    public class GeometryGroup : Geometry
+    {
+        public GeometryGroup()
+        {
+            Children = new GeometryCollection();
+        }
+
+        public GeometryCollection Children { get; set; }
+
+        public FillRule FillRule { get; set; }
+    }
+
+    public class GeometryCollection : List<Geometry>
+    {
+    }
+}
