@@ -9,6 +9,7 @@ using Xunit;
 
 namespace WP7.Cydemex.Tests
 {
+    [Collection("Dispatcher")]
     public class EffectsTests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);

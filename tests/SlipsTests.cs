@@ -1,12 +1,21 @@
+using System.Linq;
 using System.Windows.Media.Imaging;
+using System.Windows.Threading;
 using WP7.Cydemex.Imaging;
 using WP7.Cydemex.Imaging.Effects;
 using Xunit;
 
 namespace WP7.Cydemex.Tests
 {
+    [Collection("Dispatcher")]
     public partial class SlipsTests
     {
+        public SlipsTests()
+        {
+            // Cartoon loads its pattern through CrossThreadContext.
+            Dispatcher.Reset();
+        }
+
         internal static WriteableBitmap Filled(int width, int height, int gray)
         {
             WriteableBitmap bitmap = new WriteableBitmap(width, height);
@@ -51,6 +60,37 @@ namespace WP7.Cydemex.Tests
             int[] pixels = new Median(bitmap).Apply().Pixels;
 
             Assert.True((pixels[60] & 0xFF) < 128);
+        }
+
+        [Fact]
+        public void CartoonWithoutSaturationIsGrey()
+        {
+            int[] pixels = new Cartoon(EffectFamiliesTests.Made()) { Saturation = -100 }.Apply().Pixels;
+
+            Assert.All(pixels, p => Assert.True(EffectFamiliesTests.IsGrey(p)));
+        }
+
+        [Fact]
+        public void SilentMovieShowsYellowLighterThanBlue()
+        {
+            WriteableBitmap bitmap = Filled(10, 10, 0);
+            bitmap.Pixels[44] = unchecked((int)0xFF0000FF);
+            bitmap.Pixels[55] = unchecked((int)0xFFFFFF00);
+
+            int[] pixels = new SilentMovie(bitmap) { NoiseIntensity = 0 }.Apply().Pixels;
+
+            Assert.True((pixels[55] & 0xFF) > (pixels[44] & 0xFF));
+        }
+
+        [Fact]
+        public void EdgeEffectsLeaveAFlatImageFlatAtAnyAngle()
+        {
+            // At 180 degrees the neighbours lie left of and above the pixel being written.
+            int[] neon = new Neon(Filled(20, 20, 128)) { Angle = 180 }.Apply().Pixels;
+            int[] smooth = new SmoothEdges(Filled(20, 20, 128)) { Angle = 180 }.Apply().Pixels;
+
+            Assert.Single(neon.Distinct());
+            Assert.Single(smooth.Distinct());
         }
     }
 }

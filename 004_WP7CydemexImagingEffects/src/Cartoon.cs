@@ -184,9 +184,11 @@ namespace WP7.Cydemex.Imaging.Effects
                     byte g2 = (byte)(pixel >> 8);
                     byte b2 = (byte)pixel;
 
+                    // Green and blue take the pixel's own red and green, not those just written.
+                    byte r0 = r1, g0 = g1;
                     r1 = MathHelper.ClampToByte(r1 * _rr + g1 * _rg + b1 * _rb);
-                    g1 = MathHelper.ClampToByte(r1 * _gr + g1 * _gg + b1 * _gb);
-                    b1 = MathHelper.ClampToByte(r1 * _br + g1 * _bg + b1 * _bb);
+                    g1 = MathHelper.ClampToByte(r0 * _gr + g1 * _gg + b1 * _gb);
+                    b1 = MathHelper.ClampToByte(r0 * _br + g0 * _bg + b1 * _bb);
 
                     // The posterised channel is the first index and the pattern channel the
                     // second.

@@ -98,6 +98,8 @@ namespace WP7.Cydemex.Imaging.Effects
             }.Apply();
             {
                 new Grayscale(this, source, 60, 70).Apply();
+                // Neighbours are read from a copy: at angles past 90° they lie in pixels already written.
+                int[] grey = (int[])sourcePixels.Clone();
                 {
                     int pos = 0;
                     for (int y = 0; y < height && !this.Cancelled; y++)
@@ -108,12 +110,12 @@ namespace WP7.Cydemex.Imaging.Effects
                             byte R = (byte)(argbOld >> 16), G = (byte)(argbOld >> 8), B = (byte)argbOld;
 
                             // Only the low (blue) byte of the smoothed grey image is read.
-                            byte BelvitraBYTE = (byte)sourcePixels[pos];
+                            byte BelvitraBYTE = (byte)grey[pos];
                             // Neighbours can fall past any edge because offsets may be negative,
                             // so their positions go through GetSafePixelPosition rather than pos
                             // plus an offset.
-                            byte BelvitraRBYTE = (byte)sourcePixels[PixelOps.GetSafePixelPosition(width, height, x + _offsetX, y)];
-                            byte BelvitraBBYTE = (byte)sourcePixels[PixelOps.GetSafePixelPosition(width, height, x, y + _offsetY)];
+                            byte BelvitraRBYTE = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x + _offsetX, y)];
+                            byte BelvitraBBYTE = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x, y + _offsetY)];
 
                             int BelvitraB = (BelvitraBYTE - BelvitraRBYTE) * (BelvitraBYTE - BelvitraRBYTE);
                             int BelvitraA = (BelvitraBYTE - BelvitraBBYTE) * (BelvitraBYTE - BelvitraBBYTE);
@@ -134,7 +136,7 @@ namespace WP7.Cydemex.Imaging.Effects
                         }
                     }
                 }
-                GCHelper.Collect(copy);
+                GCHelper.Collect(copy, grey);
             }
         }
     }

@@ -167,7 +167,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = (byte)(color);
 
                     // using grayscale
-                    bw = MathHelper.ClampToByte(_lut[b] + random.Next(-_noiseIntensity, _noiseIntensity));
+                    bw = MathHelper.ClampToByte(_lut[(byte)((b * 117 + g * 601 + r * 306) >> 10)] + random.Next(-_noiseIntensity, _noiseIntensity));
 
                     xx = (_centerX - x) * _scaleX;
                     d = MathHelper.Distance(xx, yy);

@@ -141,6 +141,8 @@ namespace WP7.Cydemex.Imaging.Effects
             // grayscale
             Grayscale grayscaleEffect = new Grayscale(this, source, 60, 70);
             grayscaleEffect.Apply();
+            // Neighbours are read from a copy: at angles past 90° they lie in pixels already written.
+            int[] grey = (int[])sourcePixels.Clone();
 
             // edge detection
             int pixelPosition = 0;
@@ -158,17 +160,17 @@ namespace WP7.Cydemex.Imaging.Effects
                     originalG = (byte)(px >> 8);
                     originalB = (byte)px;
 
-                    py = sourcePixels[pixelPosition];
+                    py = grey[pixelPosition];
                     // Only the lowest (blue) byte of the blurred grayscale pixel is compared.
                     pointR = (byte)py;
 
                     // Neighbour positions past the image edge go through GetSafePixelPosition
                     // instead of indexing the array directly. A negative offset from the angle
                     // samples to the left or above.
-                    pz = sourcePixels[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width + _offsetX, height)];
+                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width + _offsetX, height)];
                     pointXR = (byte)pz;
 
-                    pz = sourcePixels[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width, height + _offsetY)];
+                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width, height + _offsetY)];
                     pointYR = (byte)pz;
 
                     deltaX = (pointR - pointXR) * (pointR - pointXR);
@@ -196,7 +198,7 @@ namespace WP7.Cydemex.Imaging.Effects
             }
 
             // garbage collection
-            System.GCHelper.Collect(originalPixels);
+            System.GCHelper.Collect(originalPixels, grey);
         }
 
         #endregion
