@@ -110,7 +110,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             byte R = (byte)(argbOld >> 16), G = (byte)(argbOld >> 8), B = (byte)argbOld;
 
                             // Only the low (blue) byte of the smoothed grey image is read.
-                            byte BelvitraBYTE = (byte)grey[pos];
+                            byte BelvitraBYTE = (byte)sourcePixels[pos];
                             // Neighbours can fall past any edge because offsets may be negative,
                             // so their positions go through GetSafePixelPosition rather than pos
                             // plus an offset.

@@ -160,7 +160,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     originalG = (byte)(px >> 8);
                     originalB = (byte)px;
 
-                    py = grey[pixelPosition];
+                    py = sourcePixels[pixelPosition];
                     // Only the lowest (blue) byte of the blurred grayscale pixel is compared.
                     pointR = (byte)py;
 
