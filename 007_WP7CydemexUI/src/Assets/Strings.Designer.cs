@@ -221,6 +221,24 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string ColorBalanceBlueBalanceParam {
+            get {
+                return ResourceManager.GetString("ColorBalanceBlueBalanceParam", resourceCulture);
+            }
+        }
+        
+        public static string ColorBalanceGreenBalanceParam {
+            get {
+                return ResourceManager.GetString("ColorBalanceGreenBalanceParam", resourceCulture);
+            }
+        }
+        
+        public static string ColorBalanceRedBalanceParam {
+            get {
+                return ResourceManager.GetString("ColorBalanceRedBalanceParam", resourceCulture);
+            }
+        }
+        
         public static string ColorFilterPercentageParam {
             get {
                 return ResourceManager.GetString("ColorFilterPercentageParam", resourceCulture);
@@ -245,6 +263,18 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string ColoredBorderColorParam {
+            get {
+                return ResourceManager.GetString("ColoredBorderColorParam", resourceCulture);
+            }
+        }
+        
+        public static string ColoredBorderThicknessParam {
+            get {
+                return ResourceManager.GetString("ColoredBorderThicknessParam", resourceCulture);
+            }
+        }
+        
         public static string ColorizeHueParam {
             get {
                 return ResourceManager.GetString("ColorizeHueParam", resourceCulture);
@@ -254,6 +284,30 @@ namespace WP7.Cydemex.UI.Assets {
         public static string ColorizeSaturationParam {
             get {
                 return ResourceManager.GetString("ColorizeSaturationParam", resourceCulture);
+            }
+        }
+        
+        public static string CrossProcessingBlueParam {
+            get {
+                return ResourceManager.GetString("CrossProcessingBlueParam", resourceCulture);
+            }
+        }
+        
+        public static string CrossProcessingGreenParam {
+            get {
+                return ResourceManager.GetString("CrossProcessingGreenParam", resourceCulture);
+            }
+        }
+        
+        public static string CrossProcessingRedParam {
+            get {
+                return ResourceManager.GetString("CrossProcessingRedParam", resourceCulture);
+            }
+        }
+        
+        public static string CrystallizeSizeParam {
+            get {
+                return ResourceManager.GetString("CrystallizeSizeParam", resourceCulture);
             }
         }
         
@@ -332,6 +386,12 @@ namespace WP7.Cydemex.UI.Assets {
         public static string CydemexSettingsWatermarkVerticalAlignmentTop {
             get {
                 return ResourceManager.GetString("CydemexSettingsWatermarkVerticalAlignmentTop", resourceCulture);
+            }
+        }
+        
+        public static string DiffuseIntensityParam {
+            get {
+                return ResourceManager.GetString("DiffuseIntensityParam", resourceCulture);
             }
         }
         
@@ -428,6 +488,72 @@ namespace WP7.Cydemex.UI.Assets {
         public static string GrainBalanceParam {
             get {
                 return ResourceManager.GetString("GrainBalanceParam", resourceCulture);
+            }
+        }
+        
+        public static string HslColorizeParam {
+            get {
+                return ResourceManager.GetString("HslColorizeParam", resourceCulture);
+            }
+        }
+        
+        public static string HslHueParam {
+            get {
+                return ResourceManager.GetString("HslHueParam", resourceCulture);
+            }
+        }
+        
+        public static string HslLightnessParam {
+            get {
+                return ResourceManager.GetString("HslLightnessParam", resourceCulture);
+            }
+        }
+        
+        public static string HslSaturationParam {
+            get {
+                return ResourceManager.GetString("HslSaturationParam", resourceCulture);
+            }
+        }
+        
+        public static string InfraredFilmNoiseIntensityParam {
+            get {
+                return ResourceManager.GetString("InfraredFilmNoiseIntensityParam", resourceCulture);
+            }
+        }
+        
+        public static string InfraredFilmSmoothnessParam {
+            get {
+                return ResourceManager.GetString("InfraredFilmSmoothnessParam", resourceCulture);
+            }
+        }
+        
+        public static string InstantCameraAngelinaFont {
+            get {
+                return ResourceManager.GetString("InstantCameraAngelinaFont", resourceCulture);
+            }
+        }
+        
+        public static string InstantCameraHandwritingFont {
+            get {
+                return ResourceManager.GetString("InstantCameraHandwritingFont", resourceCulture);
+            }
+        }
+        
+        public static string InstantCameraScribbleFont {
+            get {
+                return ResourceManager.GetString("InstantCameraScribbleFont", resourceCulture);
+            }
+        }
+        
+        public static string InstantCameraSweetieFont {
+            get {
+                return ResourceManager.GetString("InstantCameraSweetieFont", resourceCulture);
+            }
+        }
+        
+        public static string InstantCameraTextParam {
+            get {
+                return ResourceManager.GetString("InstantCameraTextParam", resourceCulture);
             }
         }
         

@@ -1,0 +1,18 @@
+using WP7.Cydemex.Imaging.Effects;
+using WP7.Cydemex.UI.Views;
+
+namespace WP7.Cydemex.UI.Presenters
+{
+	public class InvertTransformationPresenter : BaseEffectTransformationPresenter
+	{
+		public InvertTransformationPresenter(ITransformationView view)
+			: base(view)
+		{
+		}
+
+		protected override BaseEffect GetCydemexEffect()
+		{
+			return new Invert();
+		}
+	}
+}
