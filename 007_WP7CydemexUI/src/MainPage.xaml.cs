@@ -148,7 +148,7 @@ namespace WP7.Cydemex.UI
                 pivot.Transformations.Add(new Transformation
                 {
                     // "BlackAndWhite" is shown as "Black And White".
-                    Title = Regex.Replace(key.ToString(), "(?<=[a-z0-9])(?=[A-Z])|(?<=[a-z])(?=[0-9])", " "),
+                    Title = Regex.Replace(key.ToString(), "(?<=[a-z])(?=[A-Z0-9])|(?<=[0-9A-Z])(?=[A-Z][a-z])", " "),
                     Icon = new Uri(Images.ResourceManager.GetString(IconKey(key)), UriKind.Relative),
                     PresenterKey = key
                 });

@@ -1,5 +1,6 @@
 // Stand-in of Silverlight's MEF host: one container over the catalogs given at start, on the System.ComponentModel.Composition package.
 using System.ComponentModel.Composition.Primitives;
+using System.Linq;
 
 namespace System.ComponentModel.Composition.Hosting
 {
@@ -7,9 +8,14 @@ namespace System.ComponentModel.Composition.Hosting
     {
         internal static CompositionContainer Container { get; private set; }
 
+        /// <summary>
+        /// The phone's analytics framework comes in assemblies of its own; here they are all the
+        /// one stand-in assembly, so a catalog of an assembly already given is left out.
+        /// </summary>
         public static void Initialize(params ComposablePartCatalog[] catalogs)
         {
-            Container = new CompositionContainer(new AggregateCatalog(catalogs));
+            var distinct = catalogs.GroupBy(c => c is AssemblyCatalog ? ((AssemblyCatalog)c).Assembly : (object)c).Select(g => g.First());
+            Container = new CompositionContainer(new AggregateCatalog(distinct));
         }
     }
 }

@@ -26,12 +26,14 @@ namespace System.Windows.Controls
 
         protected override void InsertItem(int index, UIElement item)
         {
+            _owner.VerifyAccess();
             base.InsertItem(index, item);
             FrameworkElement.Adopt(_owner, item);
         }
 
         protected override void SetItem(int index, UIElement item)
         {
+            _owner.VerifyAccess();
             FrameworkElement.Release(this[index]);
             base.SetItem(index, item);
             FrameworkElement.Adopt(_owner, item);
@@ -39,6 +41,7 @@ namespace System.Windows.Controls
 
         protected override void RemoveItem(int index)
         {
+            _owner.VerifyAccess();
             UIElement item = this[index];
             base.RemoveItem(index);
             FrameworkElement.Release(item);
@@ -46,6 +49,7 @@ namespace System.Windows.Controls
 
         protected override void ClearItems()
         {
+            _owner.VerifyAccess();
             List<UIElement> old = this.ToList();
             base.ClearItems();
             old.ForEach(FrameworkElement.Release);
@@ -362,6 +366,7 @@ namespace System.Windows.Controls
             get { return _source; }
             set
             {
+                VerifyAccess();
                 Size old = new Size(ActualWidth, ActualHeight);
                 _source = value;
                 RaiseSizeChanged(old);

@@ -75,7 +75,7 @@ namespace System.Windows.Threading
 
             while ((next = Dequeue(0)) != null)
             {
-                next();
+                Run(next);
                 ++count;
             }
 
@@ -103,13 +103,32 @@ namespace System.Windows.Threading
 
                 if (next != null)
                 {
-                    next();
+                    Run(next);
                 }
 
                 TimerTick();
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// An exception that escapes a queued action goes to the application's UnhandledException,
+        /// as on the phone; unhandled there, it ends the program.
+        /// </summary>
+        private static void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                if (Application.Current == null || !Application.Current.RaiseUnhandledException(ex))
+                {
+                    throw;
+                }
+            }
         }
 
         private int QueueLength

@@ -90,6 +90,19 @@ namespace System.Windows
     public partial class DependencyObject
     {
         private readonly Dictionary<DependencyProperty, object> _values = new Dictionary<DependencyProperty, object>();
+        private readonly System.Threading.Thread _owner = System.Threading.Thread.CurrentThread;
+
+        /// <summary>
+        /// An element belongs to the thread that made it: changing what is shown from another
+        /// thread (a finalizer, a worker) throws, as on the phone.
+        /// </summary>
+        internal void VerifyAccess()
+        {
+            if (System.Threading.Thread.CurrentThread != _owner)
+            {
+                throw new UnauthorizedAccessException("Invalid cross-thread access.");
+            }
+        }
 
         public Dispatcher Dispatcher
         {

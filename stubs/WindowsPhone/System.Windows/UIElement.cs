@@ -35,11 +35,30 @@ namespace System.Windows
             IsHitTestVisible = true;
         }
 
-        public Visibility Visibility { get; set; }
+        private Visibility _visibility;
+        private bool _isHitTestVisible;
+
+        public Visibility Visibility
+        {
+            get { return _visibility; }
+            set
+            {
+                VerifyAccess();
+                _visibility = value;
+            }
+        }
 
         public double Opacity { get; set; }
 
-        public bool IsHitTestVisible { get; set; }
+        public bool IsHitTestVisible
+        {
+            get { return _isHitTestVisible; }
+            set
+            {
+                VerifyAccess();
+                _isHitTestVisible = value;
+            }
+        }
 
         public Transform RenderTransform { get; set; }
 
@@ -49,7 +68,17 @@ namespace System.Windows
 
         public CacheMode CacheMode { get; set; }
 
-        public Size RenderSize { get; set; }
+        /// <summary>
+        /// With no layout pass, the element's actual size.
+        /// </summary>
+        public Size RenderSize
+        {
+            get
+            {
+                FrameworkElement element = this as FrameworkElement;
+                return element != null ? new Size(element.ActualWidth, element.ActualHeight) : new Size();
+            }
+        }
 
         public Size DesiredSize { get; set; }
 
