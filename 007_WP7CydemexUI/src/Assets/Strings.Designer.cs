@@ -527,6 +527,42 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string MirrorHorizontalParam {
+            get {
+                return ResourceManager.GetString("MirrorHorizontalParam", resourceCulture);
+            }
+        }
+        
+        public static string MirrorInvertXAxisParam {
+            get {
+                return ResourceManager.GetString("MirrorInvertXAxisParam", resourceCulture);
+            }
+        }
+        
+        public static string MirrorInvertYAxisParam {
+            get {
+                return ResourceManager.GetString("MirrorInvertYAxisParam", resourceCulture);
+            }
+        }
+        
+        public static string MirrorVerticalParam {
+            get {
+                return ResourceManager.GetString("MirrorVerticalParam", resourceCulture);
+            }
+        }
+        
+        public static string MosaicSizeParam {
+            get {
+                return ResourceManager.GetString("MosaicSizeParam", resourceCulture);
+            }
+        }
+        
+        public static string MultiplyMultiplierParam {
+            get {
+                return ResourceManager.GetString("MultiplyMultiplierParam", resourceCulture);
+            }
+        }
+        
         public static string NeonBorderWidthParam {
             get {
                 return ResourceManager.GetString("NeonBorderWidthParam", resourceCulture);
@@ -548,6 +584,18 @@ namespace WP7.Cydemex.UI.Assets {
         public static string NightVisionInvertedParam {
             get {
                 return ResourceManager.GetString("NightVisionInvertedParam", resourceCulture);
+            }
+        }
+        
+        public static string OilPaintBrushSizeParam {
+            get {
+                return ResourceManager.GetString("OilPaintBrushSizeParam", resourceCulture);
+            }
+        }
+        
+        public static string OilPaintSmoothnessParam {
+            get {
+                return ResourceManager.GetString("OilPaintSmoothnessParam", resourceCulture);
             }
         }
         
@@ -647,6 +695,42 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string RainDropsAmountParam {
+            get {
+                return ResourceManager.GetString("RainDropsAmountParam", resourceCulture);
+            }
+        }
+        
+        public static string RainDropsCoefficientParam {
+            get {
+                return ResourceManager.GetString("RainDropsCoefficientParam", resourceCulture);
+            }
+        }
+        
+        public static string RainDropsLimitAreaParam {
+            get {
+                return ResourceManager.GetString("RainDropsLimitAreaParam", resourceCulture);
+            }
+        }
+        
+        public static string RainDropsMaximumDropSizeParam {
+            get {
+                return ResourceManager.GetString("RainDropsMaximumDropSizeParam", resourceCulture);
+            }
+        }
+        
+        public static string RainDropsMinimumDropSizeParam {
+            get {
+                return ResourceManager.GetString("RainDropsMinimumDropSizeParam", resourceCulture);
+            }
+        }
+        
+        public static string RainbowHueParam {
+            get {
+                return ResourceManager.GetString("RainbowHueParam", resourceCulture);
+            }
+        }
+        
         public static string RedEyeRemovalSizeParam {
             get {
                 return ResourceManager.GetString("RedEyeRemovalSizeParam", resourceCulture);
@@ -719,6 +803,42 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string ShadowHighlightHighlightsAmountParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightHighlightsAmountParam", resourceCulture);
+            }
+        }
+        
+        public static string ShadowHighlightHighlightsSaturationParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightHighlightsSaturationParam", resourceCulture);
+            }
+        }
+        
+        public static string ShadowHighlightHighlightsTonalRangeParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightHighlightsTonalRangeParam", resourceCulture);
+            }
+        }
+        
+        public static string ShadowHighlightShadowsAmountParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightShadowsAmountParam", resourceCulture);
+            }
+        }
+        
+        public static string ShadowHighlightShadowsSaturationParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightShadowsSaturationParam", resourceCulture);
+            }
+        }
+        
+        public static string ShadowHighlightShadowsTonalRangeParam {
+            get {
+                return ResourceManager.GetString("ShadowHighlightShadowsTonalRangeParam", resourceCulture);
+            }
+        }
+        
         public static string ShareOnFacebookAfterSaveMsg {
             get {
                 return ResourceManager.GetString("ShareOnFacebookAfterSaveMsg", resourceCulture);
@@ -770,6 +890,12 @@ namespace WP7.Cydemex.UI.Assets {
         public static string ShareOnTwitterUploadSucceeded {
             get {
                 return ResourceManager.GetString("ShareOnTwitterUploadSucceeded", resourceCulture);
+            }
+        }
+        
+        public static string SharpenAmountParam {
+            get {
+                return ResourceManager.GetString("SharpenAmountParam", resourceCulture);
             }
         }
         

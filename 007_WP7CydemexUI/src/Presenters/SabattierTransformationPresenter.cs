@@ -1,0 +1,21 @@
+using WP7.Cydemex.Imaging.Effects;
+using WP7.Cydemex.UI.Views;
+
+namespace WP7.Cydemex.UI.Presenters
+{
+    /// <summary>
+    /// The Sabattier effect has no settings; the presenter supplies only the effect to apply.
+    /// </summary>
+    public class SabattierTransformationPresenter : BaseEffectTransformationPresenter
+    {
+        public SabattierTransformationPresenter(ITransformationView view)
+            : base(view)
+        {
+        }
+
+        protected override BaseEffect GetCydemexEffect()
+        {
+            return new Sabattier();
+        }
+    }
+}
