@@ -425,6 +425,7 @@ namespace WP7.Cydemex.UI
             AddButton(_mainBar, Strings.AppBarSaveButton, Images.Save, SavePhoto);
             AddButton(_mainBar, Strings.AppBarShareButton, Images.SaveOrUpload,
                 () => ShowScreen(new ShareSelector(ActionAfterSave.OpenSharePage), "ShareSelector"));
+            AddButton(_mainBar, Strings.AppBarInfoButton, Images.Show, NavigateToPhotoInformation);
             AddMenuItem(_mainBar, Strings.AppBarSettingsMenuItem, () => NavigateToSettings(CydemexSettings.SettingsPivot.General));
             AddMenuItem(_mainBar, Strings.AppBarAboutMenuItem, () => ShowScreen(new AboutCydemex(), "About"));
 

@@ -75,6 +75,7 @@ namespace PhoneHost
             FlickrNet.Flickr.RestUrl = url + "/services/rest/";
             FlickrNet.Flickr.UploadUrl = url + "/services/upload/";
             FlickrNet.Flickr.AuthMobileUrl = url + "/services/auth/";
+            WP7.Cydemex.UI.Bing.Geocode.GeocodeServiceClient.ServiceUri = new Uri(url + "/webservices/v1/geocodeservice/GeocodeService.svc");
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
-// Stand-in of Facebook, TwitPic and Flickr: answers on 127.0.0.1 the requests the app sends.
+// Stand-in of Facebook, TwitPic, Flickr and Bing geocoding: answers on 127.0.0.1 the requests the app sends.
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 
 namespace Services
 {
@@ -50,7 +52,8 @@ namespace Services
                 { "/api/uploadAndPost", TwitPicUpload },
                 { "/services/rest/", FlickrRest },
                 { "/services/auth/", FlickrLogin },
-                { "/services/upload/", FlickrUpload }
+                { "/services/upload/", FlickrUpload },
+                { "/webservices/v1/geocodeservice/GeocodeService.svc", Geocode }
             };
         }
 
@@ -273,6 +276,51 @@ namespace Services
         private void FlickrReply(HttpListenerContext context, string content)
         {
             Reply(context, 200, "text/xml", "<?xml version=\"1.0\" encoding=\"utf-8\" ?><rsp stat=\"ok\">" + content + "</rsp>");
+        }
+
+        #endregion
+
+        #region Bing geocoding
+
+        private const string GeocodeNamespace = "http://dev.virtualearth.net/webservices/v1/geocode";
+        private const string CommonNamespace = "http://dev.virtualearth.net/webservices/v1/common";
+
+        /// <summary>
+        /// The SOAP Geocode operation: a query that reads as "latitude, longitude" gives one result
+        /// at that location; any other gives no results.
+        /// </summary>
+        private void Geocode(HttpListenerContext context)
+        {
+            XDocument request = XDocument.Load(context.Request.InputStream);
+            XElement query = request.Descendants().FirstOrDefault(e => e.Name.LocalName == "Query");
+            string[] parts = query == null ? new string[0] : query.Value.Split(',');
+            double latitude = 0, longitude = 0;
+            bool found = parts.Length == 2
+                && double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude)
+                && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude)
+                && Math.Abs(latitude) <= 90 && Math.Abs(longitude) <= 180;
+
+            XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/", contracts = GeocodeNamespace + "/contracts";
+            XNamespace geocode = GeocodeNamespace, common = CommonNamespace;
+            var results = new XElement(geocode + "Results");
+            if (found)
+            {
+                results.Add(new XElement(common + "GeocodeResult",
+                    new XElement(common + "Locations",
+                        new XElement(common + "Location",
+                            new XElement(common + "Altitude", 0),
+                            new XElement(common + "Latitude", latitude),
+                            new XElement(common + "Longitude", longitude)))));
+            }
+            var reply = new XElement(soap + "Envelope",
+                new XAttribute(XNamespace.Xmlns + "s", soap),
+                new XElement(soap + "Body",
+                    new XElement(contracts + "GeocodeResponse",
+                        new XElement(contracts + "GeocodeResult",
+                            new XAttribute(XNamespace.Xmlns + "a", geocode),
+                            new XAttribute(XNamespace.Xmlns + "b", common),
+                            results))));
+            Reply(context, 200, "text/xml", reply.ToString(SaveOptions.DisableFormatting));
         }
 
         #endregion

@@ -90,7 +90,7 @@ namespace WP7.Cydemex.UI.Controls
             this.LoadGpsLocation();
 
             // Generate histogram and extract information
-            var histogram = new Histogram(bitmap, Histogram.Sampling.Medium);
+            var histogram = new Histogram(bitmap, Histogram.Sampling.Half);
 
             // Generate and display histogram graphic
             this.LoadHistogramGraph(histogram);
@@ -98,7 +98,7 @@ namespace WP7.Cydemex.UI.Controls
             // Analyze photo
             bool needAutoCorrect;
             // Only the combined RGB channel is analysed; individual channels are not checked.
-            this.Analyze(histogram, Histogram.Channel.RGB, out needAutoCorrect);
+            this.Analyze(histogram, Histogram.Channel.Intensity, out needAutoCorrect);
             if (needAutoCorrect)
                 this.AutoCorrectButton.Visibility = Visibility.Visible;
         }
