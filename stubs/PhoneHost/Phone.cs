@@ -105,7 +105,7 @@ namespace PhoneHost
             {
                 dispatcher.PumpUntil(idle, end - DateTime.UtcNow);
 
-                if (!dispatcher.PumpUntil(() => !idle(), TimeSpan.FromMilliseconds(300)))
+                if (!dispatcher.PumpUntil(() => !idle(), TimeSpan.FromMilliseconds(100)))
                 {
                     return;
                 }
