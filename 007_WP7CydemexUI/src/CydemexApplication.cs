@@ -92,6 +92,11 @@ namespace WP7.Cydemex.UI
             }
         }
 
+        /// <summary>
+        /// Address of the changelog file; settable so a stand-in can serve it
+        /// </summary>
+        public static string ChangelogUrl = "http://changelog.example/wp7/photoeditor/changelog.xml";
+
         public static void DownloadChangelog(Action<Changelog> action)
         {
             WebClient client = new WebClient();
@@ -107,8 +112,7 @@ namespace WP7.Cydemex.UI
                 }
             };
 
-            var url = "http://changelog.example/wp7/photoeditor/changelog.xml";
-            client.OpenReadAsync(new Uri(url, UriKind.Absolute));
+            client.OpenReadAsync(new Uri(ChangelogUrl, UriKind.Absolute));
         }
 
         #endregion

@@ -54,6 +54,13 @@ namespace PhoneHost
                 MediaLibrary.PicturesFolder = picturesFolder;
             }
 
+            // On the phone each start is a new process: the app's singletons and settings are read afresh.
+            IsolatedStorageSettings.Unload();
+            foreach (Type type in new[] { typeof(AppSettings), typeof(WP7.Cydemex.Utils.Settings), typeof(CydemexApplication) })
+            {
+                type.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Single(f => f.FieldType == type).SetValue(null, null);
+            }
+
             TaskHost.Shown += phone.TaskShown;
             phone.App = new App();
             phone.App.StartServices();
@@ -76,6 +83,7 @@ namespace PhoneHost
             FlickrNet.Flickr.UploadUrl = url + "/services/upload/";
             FlickrNet.Flickr.AuthMobileUrl = url + "/services/auth/";
             WP7.Cydemex.UI.Bing.Geocode.GeocodeServiceClient.ServiceUri = new Uri(url + "/webservices/v1/geocodeservice/GeocodeService.svc");
+            CydemexApplication.ChangelogUrl = url + "/wp7/photoeditor/changelog.xml";
         }
 
         /// <summary>
@@ -262,6 +270,12 @@ namespace PhoneHost
         {
             DependencyObject element = Find(target);
 
+            // A text box, switch or font list with its hint is set through the control it holds.
+            if (element is UserControl)
+            {
+                element = Visible(element, 0).Select(e => e.Key).FirstOrDefault(e => e is TextBox || e is ToggleSwitch || e is ListPicker) ?? element;
+            }
+
             if (element is PasswordBox)
             {
                 ((PasswordBox)element).Password = value;
@@ -281,7 +295,8 @@ namespace PhoneHost
             else if (element is ListPicker)
             {
                 var list = (ListPicker)element;
-                list.SelectedIndex = list.Items.ToList().FindIndex(i => Same(list.DisplayText(i), value));
+                // Items of a dictionary (key and shown text) are also found by their key.
+                list.SelectedIndex = list.Items.ToList().FindIndex(i => Same(list.DisplayText(i), value) || Same(Convert.ToString(i.GetType().GetProperty("Key")?.GetValue(i)), value));
             }
             else if (element != null && element.GetType().GetProperty("SelectedColor") != null)
             {
@@ -408,7 +423,7 @@ namespace PhoneHost
                 {
                     text.AppendFormat("{0}{1}{2}{3}\n", new string(' ', pair.Value), element.GetType().Name,
                         string.IsNullOrEmpty(element.Name) ? string.Empty : " #" + element.Name,
-                        string.IsNullOrEmpty(shown) ? string.Empty : " \"" + shown + "\"" + StateOf(element));
+                        (string.IsNullOrEmpty(shown) ? string.Empty : " \"" + shown + "\"") + StateOf(element));
                 }
             }
 

@@ -1,4 +1,4 @@
-// Stand-in of Facebook, TwitPic, Flickr and Bing geocoding: answers on 127.0.0.1 the requests the app sends.
+// Stand-in of Facebook, TwitPic, Flickr, Bing geocoding and the changelog file: answers on 127.0.0.1 the requests the app sends.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -26,7 +26,8 @@ namespace Services
             { "--port", "8080" },
             { "--store", "received" },
             { "--twitpic", "cydemex:secret" },
-            { "--flickr", "YOUR_FLICKR_API_KEY:YOUR_FLICKR_API_SECRET" }
+            { "--flickr", "YOUR_FLICKR_API_KEY:YOUR_FLICKR_API_SECRET" },
+            { "--changelog", Path.Combine(AppContext.BaseDirectory, "changelog.xml") }
         };
 
         private readonly HashSet<string> _facebookTokens = new HashSet<string>();
@@ -53,7 +54,8 @@ namespace Services
                 { "/services/rest/", FlickrRest },
                 { "/services/auth/", FlickrLogin },
                 { "/services/upload/", FlickrUpload },
-                { "/webservices/v1/geocodeservice/GeocodeService.svc", Geocode }
+                { "/webservices/v1/geocodeservice/GeocodeService.svc", Geocode },
+                { "/wp7/photoeditor/changelog.xml", context => Reply(context, 200, "text/xml", File.ReadAllText(_options["--changelog"])) }
             };
         }
 
