@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls.Maps;
@@ -123,10 +121,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void TheMapSearchesPinsAndTheSavedPhotoCarriesThePosition()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = SharingServicesFixture.FreePort();
 
             using (var server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Path.Combine(_folder, "received") }))
             {

@@ -20,10 +20,7 @@ namespace WP7.Cydemex.Tests
     {
         public SharingServicesFixture()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = FreePort();
 
             Store = Path.Combine(Path.GetTempPath(), "sharing-" + Guid.NewGuid().ToString("N"));
             Server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Store, "--twitpic", "alice:right", "--flickr", "key:secret" });
@@ -42,6 +39,18 @@ namespace WP7.Cydemex.Tests
                 bitmap.Erase(new SKColor(200, 120, 40));
                 Jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90).ToArray();
             }
+        }
+
+        /// <summary>
+        /// A loopback port nobody listens on.
+        /// </summary>
+        internal static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public ServicesServer Server { get; private set; }
