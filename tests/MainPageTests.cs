@@ -136,7 +136,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void EveryTransformationOpensAndChangesThePhoto()
         {
-            var phone = Phone.Start(MakePhoto(96, 64), _pictures);
+            var phone = Phone.Start(MakePhoto(128, 96), _pictures);
             var unchanged = new List<ValidTransformationPresenter>();
 
             foreach (var transformation in CydemexApplication.Instance.TransformationPivots.SelectMany(p => p.Transformations).ToList())
@@ -171,10 +171,17 @@ namespace WP7.Cydemex.Tests
             Assert.True(unchanged.Count == 0, string.Join(", ", unchanged));
         }
 
+        /// <summary>
+        /// Sliders go three quarters up, switches on, lists to their last option, numbers in text
+        /// boxes to half and other text boxes get a text; the touch-driven ones are touched as
+        /// their help says.
+        /// </summary>
         private static void MoveSettings(Phone phone, ValidTransformationPresenter key)
         {
             foreach (var element in phone.Visible().ToList())
             {
+                int number;
+
                 if (element is EditableSlider)
                 {
                     var slider = (EditableSlider)element;
@@ -184,11 +191,27 @@ namespace WP7.Cydemex.Tests
                 {
                     ((ToggleButton)element).IsChecked = true;
                 }
+                else if (element is Microsoft.Phone.Controls.ListPicker)
+                {
+                    var list = (Microsoft.Phone.Controls.ListPicker)element;
+                    list.SelectedIndex = list.Items.Count - 1;
+                }
+                else if (element is TextBox)
+                {
+                    var text = (TextBox)element;
+                    text.Text = int.TryParse(text.Text, out number) ? (number / 2).ToString() : "Cydemex";
+                }
             }
 
-            // Rotate and Flip turn on a drag from one side across; the gestured effects move
-            // their centre with it.
-            phone.Gesture("drag", new[] { new Point(400, 100), new Point(400, 700) }, null);
+            if (key == ValidTransformationPresenter.Rotate || key == ValidTransformationPresenter.Flip)
+            {
+                phone.Gesture("drag", new[] { new Point(400, 100), new Point(400, 700) }, null);
+            }
+            else if (key == ValidTransformationPresenter.RedEyeRemoval)
+            {
+                phone.Gesture("tap", new[] { new Point(10, 10) }, null);
+            }
+
             phone.Settle();
         }
 
