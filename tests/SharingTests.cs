@@ -76,6 +76,8 @@ namespace WP7.Cydemex.Tests
         }
     }
 
+    // The clients' addresses are shared with the UI tests, which point them at their own service.
+    [Collection("UI")]
     public class SharingTests : IClassFixture<SharingServicesFixture>
     {
         private readonly SharingServicesFixture _services;

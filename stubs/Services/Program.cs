@@ -4,7 +4,7 @@ using System.Threading;
 namespace Services
 {
     /// <summary>
-    /// Services --port N --store DIR [--twitpic USER:PASSWORD] [--flickr KEY:SECRET]
+    /// Services --port N --store DIR [--twitpic USER:PASSWORD] [--flickr KEY:SECRET] [--facebook-signin allow|refuse]
     /// </summary>
     public static class Program
     {

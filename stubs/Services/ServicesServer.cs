@@ -26,7 +26,8 @@ namespace Services
             { "--port", "8080" },
             { "--store", "received" },
             { "--twitpic", "cydemex:secret" },
-            { "--flickr", "YOUR_FLICKR_API_KEY:YOUR_FLICKR_API_SECRET" }
+            { "--flickr", "YOUR_FLICKR_API_KEY:YOUR_FLICKR_API_SECRET" },
+            { "--facebook-signin", "allow" }
         };
 
         private readonly HashSet<string> _facebookTokens = new HashSet<string>();
@@ -113,10 +114,16 @@ namespace Services
 
         /// <summary>
         /// The OAuth dialog signs in at once: it sends the browser to redirect_uri with a new
-        /// token in the fragment, as FacebookLogin reads it.
+        /// token in the fragment, as FacebookLogin reads it; with --facebook-signin refuse the user
+        /// declines and it sends the browser to redirect_uri with Facebook's error instead.
         /// </summary>
         private void FacebookLogin(HttpListenerContext context)
         {
+            if (_options["--facebook-signin"] == "refuse")
+            {
+                Redirect(context, context.Request.QueryString["redirect_uri"] + "?error_reason=user_denied&error=access_denied&error_description=The+user+denied+your+request.");
+                return;
+            }
             var token = NewToken();
             _facebookTokens.Add(token);
             Redirect(context, context.Request.QueryString["redirect_uri"] + "#access_token=" + token + "&expires_in=0");

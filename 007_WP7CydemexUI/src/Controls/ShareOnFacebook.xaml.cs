@@ -77,9 +77,7 @@ namespace WP7.Cydemex.UI.Controls
 
                     Utils.SaveBitmap(actualBitmap, CydemexApplication.Instance.ExifData, AppSettings.Current.JpegQuality, (stream, fileName) =>
                     {
-                        // GetBuffer returns the stream's whole internal array, which can be longer
-                        // than the written JPEG data.
-                        FacebookApi.UploadPhoto(this.AccessToken, MimeType.Jpeg, stream.GetBuffer(), message, this.OnUploadCompleted);
+                        FacebookApi.UploadPhoto(this.AccessToken, MimeType.Jpeg, stream.ToArray(), message, this.OnUploadCompleted);
                     });
                 });
             }

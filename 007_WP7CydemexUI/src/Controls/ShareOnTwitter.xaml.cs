@@ -101,7 +101,7 @@ namespace WP7.Cydemex.UI.Controls
                         (stream, fileName) =>
                         {
                             TwitterApi.UploadPhoto(username, password, MimeType.Jpeg,
-                            stream.GetBuffer(), message, OnUploadCompleted);
+                            stream.ToArray(), message, OnUploadCompleted);
                         });
                 });
             }

@@ -1,4 +1,4 @@
-// Stand-in of the phone's browser control: Navigate fetches the page over HTTP (following redirects) and reports where it ended.
+// Stand-in of the phone's browser control: Navigate fetches the page over HTTP, follows redirects and reports each address.
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
@@ -20,7 +20,7 @@ namespace Microsoft.Phone.Controls
 
     public partial class WebBrowser : FrameworkElement
     {
-        private static readonly HttpClient Client = new HttpClient();
+        private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
         public bool IsScriptEnabled { get; set; }
 
@@ -37,6 +37,11 @@ namespace Microsoft.Phone.Controls
 
         public event NavigationFailedEventHandler NavigationFailed;
 
+        /// <summary>
+        /// Raises Navigating for the address and for each one a redirect sends it on to, and
+        /// LoadCompleted where it ends. Only this machine is reached: a page elsewhere (the real
+        /// services' addresses a sign-in ends at) is reported as loaded, empty, without fetching it.
+        /// </summary>
         public void Navigate(Uri uri)
         {
             NavigatingEventArgs navigating = new NavigatingEventArgs(uri);
@@ -51,6 +56,12 @@ namespace Microsoft.Phone.Controls
                 return;
             }
 
+            if (!uri.IsLoopback)
+            {
+                Complete(uri, string.Empty);
+                return;
+            }
+
             Task.Run(async () =>
             {
                 try
@@ -58,15 +69,16 @@ namespace Microsoft.Phone.Controls
                     using (HttpResponseMessage response = await Client.GetAsync(uri))
                     {
                         string html = await response.Content.ReadAsStringAsync();
-                        Uri final = response.RequestMessage.RequestUri;
+                        Uri next = response.Headers.Location;
                         Dispatcher.BeginInvoke(() =>
                         {
-                            Source = final;
-                            Html = html;
-
-                            if (LoadCompleted != null)
+                            if (next != null)
                             {
-                                LoadCompleted(this, new NavigationEventArgs(null, final));
+                                Navigate(new Uri(uri, next));
+                            }
+                            else
+                            {
+                                Complete(uri, html);
                             }
                         });
                     }
@@ -82,6 +94,17 @@ namespace Microsoft.Phone.Controls
                     });
                 }
             });
+        }
+
+        private void Complete(Uri uri, string html)
+        {
+            Source = uri;
+            Html = html;
+
+            if (LoadCompleted != null)
+            {
+                LoadCompleted(this, new NavigationEventArgs(null, uri));
+            }
         }
     }
 }
