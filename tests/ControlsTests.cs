@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WP7.Cydemex.Tests
 {
-    [Collection("Settings")]
+    [Collection("UI")]
     public class ControlsTests
     {
         /// <summary>

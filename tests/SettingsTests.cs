@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WP7.Cydemex.Tests
 {
-    [Collection("Settings")]
+    [Collection("UI")]
     public class SettingsTests
     {
         private class RestartedSettings : Settings

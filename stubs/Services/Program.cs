@@ -5,6 +5,7 @@ namespace Services
 {
     /// <summary>
     /// Services --port N --store DIR [--twitpic USER:PASSWORD] [--flickr KEY:SECRET] [--changelog FILE]
+    ///          [--facebook-signin allow|refuse]
     /// </summary>
     public static class Program
     {
