@@ -141,42 +141,48 @@ namespace WP7.Cydemex.Tests
 
             foreach (var transformation in CydemexApplication.Instance.TransformationPivots.SelectMany(p => p.Transformations).ToList())
             {
-                phone.Tap(Strings.AppBarOpenButton);
-                var before = CydemexApplication.Instance.Bitmap;
-                phone.Page.OpenTransformation(transformation);
-                phone.Settle();
-                Assert.NotNull(phone.Page.CurrentPresenter);
-
-                // Lens Flare's one setting, its centre, is set by touch.
-                var settings = phone.Page.ConfigurationPanel;
-                if (phone.Page.CurrentPresenter is BaseEffectTransformationPresenter && ((ApplicationBarIconButton)phone.Page.ApplicationBar.Buttons[1]).IsEnabled
-                    && transformation.PresenterKey != ValidTransformationPresenter.LensFlare)
-                {
-                    Assert.True(settings.Visibility == Visibility.Visible && settings.Children.Count > 0, transformation.Title);
-                }
-
-                MoveSettings(phone, transformation.PresenterKey);
-                phone.Tap(Strings.AppBarOKButton);
-
-                var after = CydemexApplication.Instance.Bitmap;
-                if (after == before || after.PixelWidth == before.PixelWidth && after.PixelHeight == before.PixelHeight && after.Pixels.SequenceEqual(before.Pixels))
+                // A setting three quarters up may be too much for a small photo (Rain Drops' drops
+                // no longer fit), so a quarter is tried as well.
+                if (!AppliesAChange(phone, transformation, 0.75) && !AppliesAChange(phone, transformation, 0.25))
                 {
                     unchanged.Add(transformation.PresenterKey);
                 }
-
-                phone.Page.NavigateToMain();
             }
 
             phone.Quit();
             Assert.True(unchanged.Count == 0, string.Join(", ", unchanged));
         }
 
+        private static bool AppliesAChange(Phone phone, Transformation transformation, double fraction)
+        {
+            phone.Tap(Strings.AppBarOpenButton);
+            var before = CydemexApplication.Instance.Bitmap;
+            phone.Page.OpenTransformation(transformation);
+            phone.Settle();
+            Assert.NotNull(phone.Page.CurrentPresenter);
+
+            // Lens Flare's one setting, its centre, is set by touch.
+            var settings = phone.Page.ConfigurationPanel;
+            if (phone.Page.CurrentPresenter is BaseEffectTransformationPresenter && ((ApplicationBarIconButton)phone.Page.ApplicationBar.Buttons[1]).IsEnabled
+                && transformation.PresenterKey != ValidTransformationPresenter.LensFlare)
+            {
+                Assert.True(settings.Visibility == Visibility.Visible && settings.Children.Count > 0, transformation.Title);
+            }
+
+            MoveSettings(phone, transformation.PresenterKey, fraction);
+            phone.Tap(Strings.AppBarOKButton);
+            var after = CydemexApplication.Instance.Bitmap;
+            phone.Page.NavigateToMain();
+
+            return after != before && (after.PixelWidth != before.PixelWidth || after.PixelHeight != before.PixelHeight || !after.Pixels.SequenceEqual(before.Pixels));
+        }
+
         /// <summary>
-        /// Sliders go three quarters up, switches on, lists to their last option, numbers in text
-        /// boxes to half and other text boxes get a text; the touch-driven ones are touched as
-        /// their help says.
+        /// Sliders go to the given fraction of their range, switches on, lists to their last
+        /// option, numbers in text boxes to half and other text boxes get a text; the
+        /// touch-driven ones are touched as their help says.
         /// </summary>
-        private static void MoveSettings(Phone phone, ValidTransformationPresenter key)
+        private static void MoveSettings(Phone phone, ValidTransformationPresenter key, double fraction)
         {
             foreach (var element in phone.Visible().ToList())
             {
@@ -185,7 +191,7 @@ namespace WP7.Cydemex.Tests
                 if (element is EditableSlider)
                 {
                     var slider = (EditableSlider)element;
-                    slider.Value = slider.Minimum + (slider.Maximum - slider.Minimum) * 0.75;
+                    slider.Value = slider.Minimum + (slider.Maximum - slider.Minimum) * fraction;
                 }
                 else if (element is ToggleButton)
                 {
