@@ -276,6 +276,14 @@ namespace PhoneHost
                 element = Visible(element, 0).Select(e => e.Key).FirstOrDefault(e => e is TextBox || e is ToggleSwitch || e is ListPicker) ?? element;
             }
 
+            // A caption names the control that follows it (Resize's "width" and its text box).
+            var caption = element as TextBlock;
+            if (caption != null && caption.Parent is Panel)
+            {
+                var children = ((Panel)caption.Parent).Children;
+                element = children.Skip(children.IndexOf(caption) + 1).FirstOrDefault(c => c is Control) ?? element;
+            }
+
             if (element is PasswordBox)
             {
                 ((PasswordBox)element).Password = value;
