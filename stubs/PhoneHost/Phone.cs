@@ -243,10 +243,6 @@ namespace PhoneHost
             {
                 ((ButtonBase)element).PerformClick();
             }
-            else if (element is ToggleSwitch)
-            {
-                ((ToggleSwitch)element).IsChecked = ((ToggleSwitch)element).IsChecked != true;
-            }
             else if (element is FrameworkElement)
             {
                 var ui = (FrameworkElement)element;
@@ -291,10 +287,6 @@ namespace PhoneHost
             else if (element is TextBox)
             {
                 ((TextBox)element).Text = value;
-            }
-            else if (element is ToggleSwitch)
-            {
-                ((ToggleSwitch)element).IsChecked = IsOn(value);
             }
             else if (element is ToggleButton)
             {

@@ -15,35 +15,12 @@ namespace Microsoft.Phone.Controls
         Full
     }
 
-    public partial class ToggleSwitch : ContentControl
+    /// <summary>
+    /// A toggle button with a header: checking raises Checked, unchecking Unchecked.
+    /// </summary>
+    public partial class ToggleSwitch : System.Windows.Controls.Primitives.ToggleButton
     {
-        private bool? _isChecked = false;
-
         public object Header { get; set; }
-
-        public bool? IsChecked
-        {
-            get { return _isChecked; }
-            set
-            {
-                if (_isChecked == value)
-                {
-                    return;
-                }
-
-                _isChecked = value;
-                RoutedEventHandler handler = value == true ? Checked : value == false ? Unchecked : null;
-
-                if (handler != null)
-                {
-                    handler(this, new RoutedEventArgs { OriginalSource = this });
-                }
-            }
-        }
-
-        public event RoutedEventHandler Checked;
-
-        public event RoutedEventHandler Unchecked;
     }
 
     /// <summary>
