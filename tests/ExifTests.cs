@@ -33,7 +33,7 @@ namespace WP7.Cydemex.Tests
         }
 
         /// <summary>Back to decimal degrees, as PhotoInformation.LoadGpsLocation does.</summary>
-        private static double Degrees(ExifProperty property)
+        internal static double Degrees(ExifProperty property)
         {
             var position = (GpsLatitudeLongitude)property;
             return (double)position.Degrees.Numerator / position.Degrees.Denominator

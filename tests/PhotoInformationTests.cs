@@ -66,14 +66,6 @@ namespace WP7.Cydemex.Tests
             return exif.SaveExifData(new MemoryStream(jpeg)).ToArray();
         }
 
-        private static double Degrees(ExifFile exif, ExifTag tag)
-        {
-            var value = (GpsLatitudeLongitude)exif.Properties[tag];
-            return (double)value.Degrees.Numerator / value.Degrees.Denominator
-                + (double)value.Minutes.Numerator / value.Minutes.Denominator / 60
-                + (double)value.Seconds.Numerator / value.Seconds.Denominator / 3600;
-        }
-
         private static string Text(Phone phone, string name)
         {
             return ((TextBlock)phone.Find(name)).Text;
@@ -139,11 +131,7 @@ namespace WP7.Cydemex.Tests
                 phone.Set("QueryText", "48.8584, 2.2945");
                 phone.Tap("GeocodeRequestButton");
                 var map = (Map)phone.Find("MapControl");
-                for (int i = 0; i < 100 && map.Center.Latitude != 48.8584; i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    phone.Settle();
-                }
+                ShareUiTests.Until(phone, () => map.Center.Latitude == 48.8584);
                 Assert.Equal(2.2945, map.Center.Longitude);
 
                 phone.Gesture("hold", new[] { new Point(map.ActualWidth / 2, map.ActualHeight / 2) }, null);
@@ -155,8 +143,8 @@ namespace WP7.Cydemex.Tests
 
             var saved = Directory.GetFiles(_pictures).Single();
             var exif = ExifFile.Read(new MemoryStream(File.ReadAllBytes(saved)));
-            Assert.Equal(48.8584, Degrees(exif, ExifTag.GPSLatitude), 4);
-            Assert.Equal(2.2945, Degrees(exif, ExifTag.GPSLongitude), 4);
+            Assert.Equal(48.8584, ExifTests.Degrees(exif.Properties[ExifTag.GPSLatitude]), 4);
+            Assert.Equal(2.2945, ExifTests.Degrees(exif.Properties[ExifTag.GPSLongitude]), 4);
             Assert.Equal(GpsLatitudeRef.North, exif.Properties[ExifTag.GPSLatitudeRef].Value);
             Assert.Equal(GpsLongitudeRef.East, exif.Properties[ExifTag.GPSLongitudeRef].Value);
         }

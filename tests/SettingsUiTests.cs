@@ -99,11 +99,7 @@ namespace WP7.Cydemex.Tests
 
                 phone.Tap("ChangelogButton");
                 var text = (TextBlock)phone.Visible().Last();
-                for (int i = 0; i < 100 && string.IsNullOrEmpty(text.Text); i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    phone.Settle();
-                }
+                ShareUiTests.Until(phone, () => !string.IsNullOrEmpty(text.Text));
                 Assert.StartsWith("1.1 (2011-10-01)\n- Watermark on save and share", text.Text);
 
                 phone.Back();

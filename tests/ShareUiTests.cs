@@ -86,7 +86,10 @@ namespace WP7.Cydemex.Tests
             return phone;
         }
 
-        private static void Until(Phone phone, Func<bool> condition)
+        /// <summary>
+        /// Pumps the app until an answer from the network has arrived.
+        /// </summary>
+        internal static void Until(Phone phone, Func<bool> condition)
         {
             for (int i = 0; i < 200 && !condition(); i++)
             {
