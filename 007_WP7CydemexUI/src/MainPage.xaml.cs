@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Device.Location;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -412,6 +413,26 @@ namespace WP7.Cydemex.UI
         public void NavigateToShareOnTwitter()
         {
             ShowScreen(new ShareOnTwitter(), "ShareOnTwitter");
+        }
+
+        private void NavigateToPhotoInformation()
+        {
+            if (CydemexApplication.Instance.Bitmap != null)
+            {
+                ShowScreen(new PhotoInformation(), "PhotoInformation");
+            }
+        }
+
+        public void NavigateToMaps(GeoCoordinate coordinate, bool loadPushpin)
+        {
+            var map = new PhotoGpsMap { Center = coordinate };
+
+            if (loadPushpin)
+            {
+                map.Pushpins.Add(new PushpinModel { Location = coordinate });
+            }
+
+            ShowScreen(map, "Maps");
         }
 
         #endregion
