@@ -52,7 +52,7 @@ namespace WP7.Cydemex.Tests
         /// <summary>
         /// Sum of the blue differences between horizontal neighbours.
         /// </summary>
-        private static int Roughness(WriteableBitmap bitmap)
+        internal static int Roughness(WriteableBitmap bitmap)
         {
             int[] p = bitmap.Pixels;
             return Enumerable.Range(1, p.Length - 1).Where(i => i % bitmap.PixelWidth != 0).Sum(i => Math.Abs((p[i] & 0xFF) - (p[i - 1] & 0xFF)));

@@ -83,6 +83,23 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void RemoveNoiseSmoothsANoisyPicture()
+        {
+            System.Random random = new System.Random(7);
+            WriteableBitmap bitmap = new WriteableBitmap(40, 30);
+            for (int i = 0; i < bitmap.Pixels.Length; ++i)
+            {
+                int gray = random.Next(60, 200);
+                bitmap.Pixels[i] = unchecked((int)0xFF000000) | (gray << 16) | (gray << 8) | gray;
+            }
+            int before = EffectFamiliesTests.Roughness(bitmap);
+
+            int after = EffectFamiliesTests.Roughness(new RemoveNoise(bitmap.Clone()).Apply());
+
+            Assert.True(after < before);
+        }
+
+        [Fact]
         public void EdgeEffectsLeaveAFlatImageFlatAtAnyAngle()
         {
             // At 180 degrees the neighbours lie left of and above the pixel being written.

@@ -73,9 +73,8 @@ namespace WP7.Cydemex.Imaging.Effects
             double blurStrength = _strength * (1 - 0.75 * intensity);
 
             byte avgr, avgg, avgb;
-            int i, rr = r, rg = g, rb = b;
-            // rr starts at r and adds the number of window pixels with a lower red value. The same
-            // holds for rg and rb.
+            int i, rr = 0, rg = 0, rb = 0;
+            // rr counts the window pixels with a lower red value. The same holds for rg and rb.
             for (i = 0; i < r; i++)
             {
                 rr += hr[i];
