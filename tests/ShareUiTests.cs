@@ -130,6 +130,24 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void AfterSaveShareInTheTrialShowsTheNotAvailableMessage()
+        {
+            var phone = StartSharing(true, Strings.AppBarShareButton);
+
+            foreach (var action in new[] { ActionAfterSave.ShareOnFacebook, ActionAfterSave.ShareOnFlickr, ActionAfterSave.ShareOnTwitter })
+            {
+                phone.Back();
+                AppSettings.Current.ActionAfterSave = action;
+                MessageBox.Shown.Clear();
+
+                phone.Tap(Strings.AppBarSaveButton);
+
+                Assert.Equal(new[] { Strings.AppFeatureNotAvailableInTrial }, MessageBox.Shown);
+                Assert.Equal("ShareSelector", phone.Page.CurrentView);
+            }
+        }
+
+        [Fact]
         public void FacebookSignsInAndUploadsThePhoto()
         {
             var phone = StartSharing(false, Strings.AppBarShareButton);
@@ -152,7 +170,13 @@ namespace WP7.Cydemex.Tests
             phone.Tap("ShareOnTwitterButton");
             phone.Set("UserText", "cydemex");
             phone.Set("PasswordText", "secret");
+            // OK to the success message, then to the question whether to share after every save.
+            MessageBox.Answer(MessageBoxResult.OK);
+            MessageBox.Answer(MessageBoxResult.OK);
             UploadsTheJpeg(phone, "ShareOnTwitter", "twitpic", Strings.ShareOnTwitterUploadSucceeded);
+
+            Assert.Single(MessageBox.Shown, Strings.ShareOnTwitterAfterSaveMsg);
+            Assert.Equal(ActionAfterSave.ShareOnTwitter, AppSettings.Current.ActionAfterSave);
         }
 
         [Fact]

@@ -142,9 +142,9 @@ namespace WP7.Cydemex.UI.Controls
 
                         AnalyticsHelper.Instance.Track("Share", "Twitter");
 
-                        // The app asks only while no after-save action is set. Declining keeps
-                        // None, so the question comes back after the next successful post.
-                        if (AppSettings.Current.ActionAfterSave == ActionAfterSave.None)
+                        // The app asks only while no after-save action is set. Declining stores
+                        // None, so the question is not asked again.
+                        if (AppSettings.Current.ActionAfterSave == ActionAfterSave.NotDefined)
                         {
                             var choice = MessageBox.Show(Strings.ShareOnTwitterAfterSaveMsg, Strings.AppTitle, MessageBoxButton.OKCancel);
                             // An OKCancel box returns OK or Cancel. Yes is accepted as well.

@@ -98,22 +98,19 @@ namespace WP7.Cydemex.UI.Controls
 			}
 
             // If a share target was already chosen before saving, the picker skips itself and
-            // opens that flow directly; OpenSharePage and other values leave the buttons showing.
-            // This path does not check for trial mode.
+            // follows that target's button, with its trial check; OpenSharePage and other values
+            // leave the buttons showing.
             if ( ActionAfterSave == ActionAfterSave.ShareOnFacebook )
 			{
-				CydemexApplication.Instance.UserHistorySteps.Add("Facebook");
-				CydemexApplication.Instance.MainPage.NavigateToFacebookLogin();
+				ShareOnFacebookButton_Click(this, e);
 			}
             else if (ActionAfterSave == ActionAfterSave.ShareOnFlickr)
 			{
-				CydemexApplication.Instance.UserHistorySteps.Add("Flickr");
-				CydemexApplication.Instance.MainPage.NavigateToFlickrLogin();
+				ShareOnFlickrButton_Click(this, e);
 			}
             else if (ActionAfterSave == ActionAfterSave.ShareOnTwitter)
 			{
-				CydemexApplication.Instance.UserHistorySteps.Add("Twitter");
-				CydemexApplication.Instance.MainPage.NavigateToShareOnTwitter();
+				ShareOnTwitterButton_Click(this, e);
 			}
 		}
 
