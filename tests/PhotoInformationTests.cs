@@ -37,9 +37,10 @@ namespace WP7.Cydemex.Tests
         }
 
         /// <summary>
-        /// A dark, flat JPEG with Artist, Software and a GPS position (47°38'22.66" N, 122°7'39.77" W).
+        /// A dark, flat JPEG with Artist, Software and a GPS position (47°38'22.66" N, 122°7'39.77" W,
+        /// or at other degrees north).
         /// </summary>
-        internal static byte[] MakePhoto()
+        internal static byte[] MakePhoto(uint latitudeDegrees = 47)
         {
             byte[] jpeg;
             using (var bitmap = new SKBitmap(64, 48))
@@ -58,7 +59,7 @@ namespace WP7.Cydemex.Tests
             exif.Properties[ExifTag.Artist] = new ExifAscii(ExifTag.Artist, "Ada");
             exif.Properties[ExifTag.Software] = new ExifAscii(ExifTag.Software, "Cydemex Tests");
             exif.Properties[ExifTag.GPSLatitude] = new GpsLatitudeLongitude(ExifTag.GPSLatitude,
-                new[] { new MathEx.UFraction32(47, 1), new MathEx.UFraction32(38, 1), new MathEx.UFraction32(2266, 100) });
+                new[] { new MathEx.UFraction32(latitudeDegrees, 1), new MathEx.UFraction32(38, 1), new MathEx.UFraction32(2266, 100) });
             exif.Properties[ExifTag.GPSLatitudeRef] = new ExifEnumProperty<GpsLatitudeRef>(ExifTag.GPSLatitudeRef, GpsLatitudeRef.North);
             exif.Properties[ExifTag.GPSLongitude] = new GpsLatitudeLongitude(ExifTag.GPSLongitude,
                 new[] { new MathEx.UFraction32(122, 1), new MathEx.UFraction32(7, 1), new MathEx.UFraction32(3977, 100) });
@@ -107,6 +108,22 @@ namespace WP7.Cydemex.Tests
 
             Assert.Equal("PhotoInformation", phone.Page.CurrentView);
             Assert.Equal(shown + 1, MessageBox.Shown.Count);
+            phone.Quit();
+        }
+
+        [Fact]
+        public void AnOutOfRangePositionOpensNoMap()
+        {
+            // 120° north: the coordinate is rejected and the map dropped, not shown with a wrong pin.
+            File.WriteAllBytes(_photo, MakePhoto(120));
+            LicenseInformation.SetTrial(false);
+            var phone = Phone.Start(_photo, _pictures);
+            phone.Tap(Strings.AppBarOpenButton);
+            phone.Tap(Strings.AppBarInfoButton);
+
+            phone.Tap("MapsButton");
+
+            Assert.Equal("PhotoInformation", phone.Page.CurrentView);
             phone.Quit();
         }
 

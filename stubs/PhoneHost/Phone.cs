@@ -342,14 +342,17 @@ namespace PhoneHost
                     return false;
                 }
 
+                // The touch keeps its place on the screen while the element under it moves.
+                Point start = CanvasPosition(element);
+                Func<Point, Point> at = p => new Point(p.X + start.X - CanvasPosition(element).X, p.Y + start.Y - CanvasPosition(element).Y);
                 element.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(points[0]));
 
                 for (int step = 1; step <= 4 && points.Length > 1; ++step)
                 {
-                    element.RaiseMouseMove(new MouseEventArgs(Lerp(points[0], points[1], step / 4.0)));
+                    element.RaiseMouseMove(new MouseEventArgs(at(Lerp(points[0], points[1], step / 4.0))));
                 }
 
-                element.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(points[points.Length - 1]));
+                element.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(at(points[points.Length - 1])));
             }
             else
             {
@@ -387,6 +390,22 @@ namespace PhoneHost
             return true;
         }
 
+        /// <summary>
+        /// Where the canvases the element stands on have put it.
+        /// </summary>
+        private static Point CanvasPosition(UIElement element)
+        {
+            double x = 0, y = 0;
+
+            for (DependencyObject e = element; e is UIElement; e = e is FrameworkElement ? ((FrameworkElement)e).Parent : null)
+            {
+                x += Canvas.GetLeft((UIElement)e);
+                y += Canvas.GetTop((UIElement)e);
+            }
+
+            return new Point(x, y);
+        }
+
         private static Point Lerp(Point from, Point to, double t)
         {
             return new Point(from.X + (to.X - from.X) * t, from.Y + (to.Y - from.Y) * t);
@@ -419,7 +438,7 @@ namespace PhoneHost
                 var element = pair.Key as FrameworkElement;
                 string shown = TextOf(pair.Key) ?? LabelOf(pair.Key);
 
-                if (element != null && (!string.IsNullOrEmpty(element.Name) || !string.IsNullOrEmpty(shown)))
+                if (element != null && (!string.IsNullOrEmpty(element.Name) || !string.IsNullOrEmpty(shown) || element is ListPicker || element is ToggleButton))
                 {
                     text.AppendFormat("{0}{1}{2}{3}\n", new string(' ', pair.Value), element.GetType().Name,
                         string.IsNullOrEmpty(element.Name) ? string.Empty : " #" + element.Name,
@@ -453,9 +472,9 @@ namespace PhoneHost
         {
             PropertyInfo value = element.GetType().GetProperty("Value");
 
-            if (element is ToggleSwitch)
+            if (element is ToggleButton)
             {
-                return ((ToggleSwitch)element).IsChecked == true ? " on" : " off";
+                return ((ToggleButton)element).IsChecked == true ? " on" : " off";
             }
 
             if (element is ListPicker)
@@ -468,11 +487,13 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// The transformation's preview, or on the other views the photo, as PNG.
+        /// The transformation's preview (or the image its screen shows instead), or on the other
+        /// views the photo, as PNG.
         /// </summary>
         public bool Shot(string file)
         {
-            var bitmap = (Page.CurrentPresenter != null ? Page.PreviewImage.Source : CydemexApplication.Instance.Bitmap) as WriteableBitmap;
+            var bitmap = (Page.CurrentPresenter == null ? CydemexApplication.Instance.Bitmap
+                : Page.PreviewImage.Source ?? Visible().OfType<Image>().Select(i => i.Source).FirstOrDefault(i => i is WriteableBitmap)) as WriteableBitmap;
 
             if (bitmap == null)
             {

@@ -32,9 +32,36 @@ namespace System.Device.Location
             Longitude = longitude;
         }
 
-        public double Latitude { get; set; }
+        private double _latitude;
+        private double _longitude;
 
-        public double Longitude { get; set; }
+        /// <summary>
+        /// -90..90, as on the phone: a value outside throws ArgumentOutOfRangeException.
+        /// </summary>
+        public double Latitude
+        {
+            get { return _latitude; }
+            set { _latitude = InRange(value, 90, "Latitude"); }
+        }
+
+        /// <summary>
+        /// -180..180, as on the phone: a value outside throws ArgumentOutOfRangeException.
+        /// </summary>
+        public double Longitude
+        {
+            get { return _longitude; }
+            set { _longitude = InRange(value, 180, "Longitude"); }
+        }
+
+        private static double InRange(double value, double limit, string name)
+        {
+            if (value < -limit || value > limit)
+            {
+                throw new ArgumentOutOfRangeException(name);
+            }
+
+            return value;
+        }
 
         public bool IsUnknown
         {
