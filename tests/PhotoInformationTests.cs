@@ -67,6 +67,17 @@ namespace WP7.Cydemex.Tests
             return exif.SaveExifData(new MemoryStream(jpeg)).ToArray();
         }
 
+        /// <summary>
+        /// Starts the app, opens the photo and shows its information.
+        /// </summary>
+        private Phone OpenInformation()
+        {
+            var phone = Phone.Start(_photo, _pictures);
+            phone.Tap(Strings.AppBarOpenButton);
+            phone.Tap(Strings.AppBarInfoButton);
+            return phone;
+        }
+
         private static string Text(Phone phone, string name)
         {
             return ((TextBlock)phone.Find(name)).Text;
@@ -75,9 +86,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void InformationShowsExifSizeAndAnalysisAndAutoCorrectChangesThePhoto()
         {
-            var phone = Phone.Start(_photo, _pictures);
-            phone.Tap(Strings.AppBarOpenButton);
-            phone.Tap(Strings.AppBarInfoButton);
+            var phone = OpenInformation();
 
             Assert.Equal("PhotoInformation", phone.Page.CurrentView);
             Assert.Equal("Ada", Text(phone, "ArtistText"));
@@ -99,9 +108,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void TheMapIsATrialMessageInTheTrial()
         {
-            var phone = Phone.Start(_photo, _pictures);
-            phone.Tap(Strings.AppBarOpenButton);
-            phone.Tap(Strings.AppBarInfoButton);
+            var phone = OpenInformation();
             int shown = MessageBox.Shown.Count;
 
             phone.Tap("MapsButton");
@@ -117,9 +124,7 @@ namespace WP7.Cydemex.Tests
             // 120° north: the coordinate is rejected and the map dropped, not shown with a wrong pin.
             File.WriteAllBytes(_photo, MakePhoto(120));
             LicenseInformation.SetTrial(false);
-            var phone = Phone.Start(_photo, _pictures);
-            phone.Tap(Strings.AppBarOpenButton);
-            phone.Tap(Strings.AppBarInfoButton);
+            var phone = OpenInformation();
 
             phone.Tap("MapsButton");
 
@@ -138,9 +143,7 @@ namespace WP7.Cydemex.Tests
                 GeocodeServiceClient.ServiceUri = new Uri(server.BaseUrl + "webservices/v1/geocodeservice/GeocodeService.svc");
                 LicenseInformation.SetTrial(false);
 
-                var phone = Phone.Start(_photo, _pictures);
-                phone.Tap(Strings.AppBarOpenButton);
-                phone.Tap(Strings.AppBarInfoButton);
+                var phone = OpenInformation();
                 phone.Tap("MapsButton");
                 Assert.Equal("Maps", phone.Page.CurrentView);
 
