@@ -246,9 +246,7 @@ namespace PhoneHost
             else if (element is FrameworkElement)
             {
                 var ui = (FrameworkElement)element;
-                var centre = new Point(ui.ActualWidth / 2, ui.ActualHeight / 2);
-                ui.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(centre));
-                ui.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(centre));
+                Touch(ui, new[] { new Point(ui.ActualWidth / 2, ui.ActualHeight / 2) });
             }
             else
             {
@@ -342,17 +340,7 @@ namespace PhoneHost
                     return false;
                 }
 
-                // The touch keeps its place on the screen while the element under it moves.
-                Point start = CanvasPosition(element);
-                Func<Point, Point> at = p => new Point(p.X + start.X - CanvasPosition(element).X, p.Y + start.Y - CanvasPosition(element).Y);
-                element.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(points[0]));
-
-                for (int step = 1; step <= 4 && points.Length > 1; ++step)
-                {
-                    element.RaiseMouseMove(new MouseEventArgs(at(Lerp(points[0], points[1], step / 4.0))));
-                }
-
-                element.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(at(points[points.Length - 1])));
+                Touch(element, points);
             }
             else
             {
@@ -391,19 +379,57 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// A touch from the first point, moving to the second: the points are in the element's own
+        /// space where the touch begins, and the touch keeps its place on the screen while the
+        /// element under it moves. As on the phone, each event is raised on the element and then on
+        /// each element holding it, until one handles it.
+        /// </summary>
+        private static void Touch(UIElement element, Point[] points)
+        {
+            Point start = CanvasPosition(element);
+            Func<Point, Point> at = p => new Point(p.X + start.X - CanvasPosition(element).X, p.Y + start.Y - CanvasPosition(element).Y);
+            var down = new MouseButtonEventArgs(points[0]);
+
+            foreach (UIElement holder in Holders(element).TakeWhile(h => !down.Handled))
+            {
+                holder.RaiseMouseLeftButtonDown(down);
+            }
+
+            for (int step = 1; step <= 4 && points.Length > 1; ++step)
+            {
+                var move = new MouseEventArgs(at(Lerp(points[0], points[1], step / 4.0)));
+
+                foreach (UIElement holder in Holders(element))
+                {
+                    holder.RaiseMouseMove(move);
+                }
+            }
+
+            var up = new MouseButtonEventArgs(at(points[points.Length - 1]));
+
+            foreach (UIElement holder in Holders(element).TakeWhile(h => !up.Handled))
+            {
+                holder.RaiseMouseLeftButtonUp(up);
+            }
+        }
+
+        /// <summary>
+        /// The element and the elements holding it, innermost first.
+        /// </summary>
+        private static IEnumerable<UIElement> Holders(UIElement element)
+        {
+            for (DependencyObject e = element; e is UIElement; e = e is FrameworkElement ? ((FrameworkElement)e).Parent : null)
+            {
+                yield return (UIElement)e;
+            }
+        }
+
+        /// <summary>
         /// Where the canvases the element stands on have put it.
         /// </summary>
         private static Point CanvasPosition(UIElement element)
         {
-            double x = 0, y = 0;
-
-            for (DependencyObject e = element; e is UIElement; e = e is FrameworkElement ? ((FrameworkElement)e).Parent : null)
-            {
-                x += Canvas.GetLeft((UIElement)e);
-                y += Canvas.GetTop((UIElement)e);
-            }
-
-            return new Point(x, y);
+            return new Point(Holders(element).Sum(e => Canvas.GetLeft(e)), Holders(element).Sum(e => Canvas.GetTop(e)));
         }
 
         private static Point Lerp(Point from, Point to, double t)
