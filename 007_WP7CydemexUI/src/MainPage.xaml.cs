@@ -151,6 +151,8 @@ namespace WP7.Cydemex.UI
                     // "BlackAndWhite" is shown as "Black And White".
                     Title = Regex.Replace(key.ToString(), "(?<=[a-z])(?=[A-Z0-9])|(?<=[0-9A-Z])(?=[A-Z][a-z])", " "),
                     Icon = new Uri(Images.ResourceManager.GetString(IconKey(key)), UriKind.Relative),
+                    // Only the screens worked by touch have a help text.
+                    Help = Strings.ResourceManager.GetString(key + "Help"),
                     PresenterKey = key
                 });
             }
