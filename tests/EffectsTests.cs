@@ -109,8 +109,8 @@ namespace WP7.Cydemex.Tests
         }
 
         /// <summary>
-        /// Mirror, Cartoon, OilPaint and others call CrossThreadContext through bitmap work that is
-        /// not all in the build yet; this effect calls it alone.
+        /// Mirror, Cartoon, OilPaint and others call CrossThreadContext amid their bitmap work; this
+        /// effect calls it alone.
         /// </summary>
         private class OnTheUiThread : BaseEffect
         {

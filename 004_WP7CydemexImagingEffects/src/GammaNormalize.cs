@@ -13,8 +13,9 @@ namespace WP7.Cydemex.Imaging.Effects
 
         private byte[] _lut;
         /// <summary>
-        /// Builds one table that stretches the grayscale histogram range [ka, kw] to 0..255. The
-        /// same table is applied to R, G and B, so the channels are not levelled separately.
+        /// Builds one table that stretches the grayscale histogram range [ka, kw] to 0..255 and then
+        /// applies a gamma that brings the mean towards the middle grey. The same table is applied
+        /// to R, G and B, so the channels are not levelled separately.
         /// </summary>
         protected override void Initialize()
         {
@@ -27,9 +28,9 @@ namespace WP7.Cydemex.Imaging.Effects
             _lut = new byte[256];
             for (int i = 0; i < 256; i++)
             {
-                // For example, with ka = 20/255 and kw = 235/255, 20 maps to 0, 235 maps to 255
-                // and 127 stays near 127. Equal bounds (a flat image) would divide by zero, so the
-                // identity table is used instead.
+                // For example, with ka = 20/255 and kw = 235/255, the stretch maps 20 to 0 and 235
+                // to 255. Equal bounds (a flat image) would divide by zero, so the identity table
+                // is used instead.
                 if (ka != kw) _lut[i] = MathHelper.ClampToByte(255 * ((i / 255.0) - ka) / (kw - ka));
                 else _lut[i] = (byte)i;
                 // Then the gamma brings the mean towards the middle grey.

@@ -6,7 +6,9 @@ using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects
 {
+    // Inside the namespace, so that it wins over WP7.Cydemex.Imaging.GradientStop.
     using GradientStop = System.Windows.Media.GradientStop;
+
     /// <summary>
     /// Lowers saturation with Hsl, then soft-light blends the result with a diagonal gradient
     /// between Color1 and Color2.

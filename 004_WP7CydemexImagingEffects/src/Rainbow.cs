@@ -7,7 +7,9 @@ using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects
 {
+    // Inside the namespace, so that it wins over WP7.Cydemex.Imaging.GradientStop.
     using GradientStop = System.Windows.Media.GradientStop;
+
     /// <summary>
     /// Renders a diagonal rainbow the size of the photo, rotates its hue by Hue and soft-light
     /// blends it over the photo.

@@ -171,14 +171,14 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Address of Facebook's login dialog; settable so a stand-in can answer it
+        /// Address of Facebook's login dialog; settable so a caller can point it elsewhere
         /// </summary>
         public static string LoginDialogUrl { get; set; } = "https://www.facebook.com/dialog/oauth";
 
         /// <summary>
-        /// Uri used by Facebook to post a photo
+        /// Uri used by Facebook to post a photo, to the album of whoever owns the access token;
+        /// settable so a caller can point it elsewhere
         /// </summary>
-        // This posts the photo to the album of whoever owns the access token.
         public static Uri PostPhotoUri { get; set; } = new Uri("https://graph.facebook.com/me/photos", UriKind.Absolute);
 
         /// <summary>

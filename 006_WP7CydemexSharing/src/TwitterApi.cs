@@ -143,7 +143,7 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Uri used to post a photo
+        /// Uri used to post a photo; settable so a caller can point it elsewhere
         /// </summary>
         public static Uri PostPhotoUri { get; set; } = new Uri("https://twitpic.com/api/uploadAndPost", UriKind.Absolute);
 

@@ -93,9 +93,9 @@ namespace WP7.Cydemex.UI
         }
 
         /// <summary>
-        /// Address of the changelog file; settable so a stand-in can serve it
+        /// Address of the changelog file; settable so a caller can point it elsewhere
         /// </summary>
-        public static string ChangelogUrl = "http://changelog.example/wp7/photoeditor/changelog.xml";
+        public static string ChangelogUrl { get; set; } = "http://changelog.example/wp7/photoeditor/changelog.xml";
 
         public static void DownloadChangelog(Action<Changelog> action)
         {

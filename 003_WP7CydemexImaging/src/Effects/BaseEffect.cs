@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
@@ -122,7 +123,7 @@ namespace WP7.Cydemex.Imaging.Effects
         public void ApplyAsync()
         {
             // The UI thread's dispatcher is made here if no one asked yet, not on the worker.
-            Dispatcher.Main.CheckAccess();
+            Deployment.Current.Dispatcher.CheckAccess();
             Stopwatch watch = Stopwatch.StartNew();
             _cancelled = false;
             Raise(EffectStarted, new EffectProcessStartedEventArgs());
@@ -190,7 +191,7 @@ namespace WP7.Cydemex.Imaging.Effects
         /// </summary>
         protected void CrossThreadContext(Action action)
         {
-            Dispatcher dispatcher = Dispatcher.Main;
+            Dispatcher dispatcher = Deployment.Current.Dispatcher;
 
             if (dispatcher.CheckAccess())
             {
@@ -235,13 +236,13 @@ namespace WP7.Cydemex.Imaging.Effects
                 return;
             }
 
-            if (Dispatcher.Main.CheckAccess())
+            if (Deployment.Current.Dispatcher.CheckAccess())
             {
                 handler(this, args);
             }
             else
             {
-                Dispatcher.Main.BeginInvoke(() => handler(this, args));
+                Deployment.Current.Dispatcher.BeginInvoke(() => handler(this, args));
             }
         }
 

@@ -97,7 +97,7 @@ namespace WP7.Cydemex.UI.Controls
 
             // Analyze photo
             bool needAutoCorrect;
-            // Only the combined RGB channel is analysed; individual channels are not checked.
+            // Only the intensity (luma) channel is analysed; individual channels are not checked.
             this.Analyze(histogram, Histogram.Channel.Intensity, out needAutoCorrect);
             if (needAutoCorrect)
                 this.AutoCorrectButton.Visibility = Visibility.Visible;

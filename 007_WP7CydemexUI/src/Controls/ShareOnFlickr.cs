@@ -115,7 +115,7 @@ namespace WP7.Cydemex.UI.Controls
 										AnalyticsHelper.Instance.Track("Share", "Flickr");
 
 										// The save action is asked for only once; after the user
-										// answers, AskWhatToDo is replaced and this prompt no
+										// answers, NotDefined is replaced and this prompt no
 										// longer appears.
 										if (AppSettings.Current.ActionAfterSave == ActionAfterSave.NotDefined)
 										{

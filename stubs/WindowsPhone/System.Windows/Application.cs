@@ -19,6 +19,19 @@ namespace System.Windows
         public bool Handled { get; set; }
     }
 
+    /// <summary>
+    /// The running application's deployment; its Dispatcher is the UI thread's.
+    /// </summary>
+    public sealed class Deployment : DependencyObject
+    {
+        private static readonly Deployment CurrentDeployment = new Deployment();
+
+        public static Deployment Current
+        {
+            get { return CurrentDeployment; }
+        }
+    }
+
     public partial class Application
     {
         private UIElement _rootVisual;

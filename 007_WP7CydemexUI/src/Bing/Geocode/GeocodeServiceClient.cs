@@ -28,7 +28,10 @@ namespace WP7.Cydemex.UI.Bing.Geocode {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class GeocodeServiceClient : System.ServiceModel.ClientBase<WP7.Cydemex.UI.Bing.Geocode.IGeocodeService> {
         
-        public static System.Uri ServiceUri = new System.Uri("http://dev.virtualearth.net/webservices/v1/geocodeservice/GeocodeService.svc");
+        /// <summary>
+        /// Address of Bing's geocode service; settable so a caller can point it elsewhere.
+        /// </summary>
+        public static System.Uri ServiceUri { get; set; } = new System.Uri("http://dev.virtualearth.net/webservices/v1/geocodeservice/GeocodeService.svc");
         
         public GeocodeServiceClient() : 
                 base(new System.ServiceModel.BasicHttpBinding() { MaxReceivedMessageSize = 2147483647 }, new System.ServiceModel.EndpointAddress(ServiceUri)) {
@@ -51,7 +54,7 @@ namespace WP7.Cydemex.UI.Bing.Geocode {
                 catch (System.Exception ex) {
                     error = ex;
                 }
-                System.Windows.Threading.Dispatcher.Main.BeginInvoke(delegate() {
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(delegate() {
                     if ((this.GeocodeCompleted != null)) {
                         this.GeocodeCompleted(this, new GeocodeCompletedEventArgs(results, error, false, userState));
                     }
