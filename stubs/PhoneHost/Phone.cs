@@ -387,7 +387,11 @@ namespace PhoneHost
         private static void Touch(UIElement element, Point[] points)
         {
             Point start = CanvasPosition(element);
-            Func<Point, Point> at = p => new Point(p.X + start.X - CanvasPosition(element).X, p.Y + start.Y - CanvasPosition(element).Y);
+            Func<Point, Point> at = p =>
+            {
+                Point now = CanvasPosition(element);
+                return new Point(p.X + start.X - now.X, p.Y + start.Y - now.Y);
+            };
             var down = new MouseButtonEventArgs(points[0]);
 
             foreach (UIElement holder in Holders(element).TakeWhile(h => !down.Handled))
