@@ -12,11 +12,9 @@ namespace WP7.Cydemex.Tests
         /// <summary>
         /// Sets the adorner up as CropTransformationPresenter.ResetCropFrame does for a 400x300 preview.
         /// </summary>
-        private static Adorner CropAdorner(out int updates)
+        private static Adorner CropAdorner()
         {
             Adorner adorner = new Adorner();
-            int count = 0;
-            adorner.Updated += () => count++;
             adorner.SetAdornerFrame(new CropFrame());
             new Canvas().Children.Add(adorner);
 
@@ -28,19 +26,19 @@ namespace WP7.Cydemex.Tests
             adorner.Height = 240;
             Assert.Equal(80, Canvas.GetLeft(adorner));
             Assert.Equal(280, Canvas.GetTop(adorner));
-
-            adorner.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(160, 120)));
-            adorner.RaiseMouseMove(new MouseEventArgs(new Point(260, 220)));
-            adorner.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(160, 120)));
-            updates = count;
             return adorner;
         }
 
         [Fact]
         public void ADragInsideMovesTheFrameAndStopsAtTheBounds()
         {
-            int updates;
-            Adorner adorner = CropAdorner(out updates);
+            Adorner adorner = CropAdorner();
+            int updates = 0;
+            adorner.Updated += () => updates++;
+
+            adorner.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(160, 120)));
+            adorner.RaiseMouseMove(new MouseEventArgs(new Point(260, 220)));
+            adorner.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(160, 120)));
 
             // Dragged 100 right and 100 down: room was 40 and 30.
             Assert.Equal(80, adorner.X);
@@ -54,10 +52,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void ADragOnACornerResizesAgainstTheOppositeCorner()
         {
-            int updates;
-            Adorner adorner = CropAdorner(out updates);
-            adorner.X = 40;
-            adorner.Y = 30;
+            Adorner adorner = CropAdorner();
             int count = 0;
             adorner.Updated += () => count++;
 

@@ -103,7 +103,9 @@ namespace WP7.Cydemex.Tests
             ColorSpaceConverter.RgbToHsv(0.2, 0.4, 0.8, out h, out s, out v);
             Assert.Equal(3.6667, h, 4);
             ColorSpaceConverter.HsvToRgb(h, s, v, out r, out g, out b);
-            Assert.Equal(new[] { 0.2, 0.4, 0.8 }, new[] { r, g, b }, new DoubleTolerance(1e-9));
+            Assert.Equal(0.2, r, 1e-9);
+            Assert.Equal(0.4, g, 1e-9);
+            Assert.Equal(0.8, b, 1e-9);
 
             // Hsl wraps a shifted hue into 0..6 and keeps 6 itself.
             ColorSpaceConverter.HsvToRgb(6, 1, 1, out r, out g, out b);
@@ -146,26 +148,6 @@ namespace WP7.Cydemex.Tests
 
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, original.Pixels);
             Assert.All(copy.Pixels, p => Assert.Equal(unchecked((int)0xFFFFFFFF), p));
-        }
-
-        private class DoubleTolerance : IEqualityComparer<double>
-        {
-            private readonly double _tolerance;
-
-            public DoubleTolerance(double tolerance)
-            {
-                _tolerance = tolerance;
-            }
-
-            public bool Equals(double x, double y)
-            {
-                return Math.Abs(x - y) <= _tolerance;
-            }
-
-            public int GetHashCode(double value)
-            {
-                return 0;
-            }
         }
     }
 }

@@ -5,12 +5,10 @@ using System.Windows.Controls;
 using Microsoft.Phone.Controls.Maps;
 using Microsoft.Phone.Marketplace;
 using PhoneHost;
-using Services;
 using SkiaSharp;
 using WP7.Cydemex.ExifLibrary;
 using WP7.Cydemex.UI;
 using WP7.Cydemex.UI.Assets;
-using WP7.Cydemex.UI.Bing.Geocode;
 using Xunit;
 
 namespace WP7.Cydemex.Tests
@@ -135,12 +133,8 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void TheMapSearchesPinsAndTheSavedPhotoCarriesThePosition()
         {
-            var port = SharingServicesFixture.FreePort();
-
-            using (var server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Path.Combine(_folder, "received") }))
+            using (var server = SharingServicesFixture.StartServices(Path.Combine(_folder, "received")))
             {
-                server.Start();
-                GeocodeServiceClient.ServiceUri = new Uri(server.BaseUrl + "webservices/v1/geocodeservice/GeocodeService.svc");
                 LicenseInformation.SetTrial(false);
 
                 var phone = OpenInformation();

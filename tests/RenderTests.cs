@@ -19,13 +19,7 @@ namespace WP7.Cydemex.Tests
         /// </summary>
         private static WriteableBitmap Marked(int width, int height)
         {
-            WriteableBitmap bitmap = new WriteableBitmap(width, height);
-
-            for (int i = 0; i < bitmap.Pixels.Length; ++i)
-            {
-                bitmap.Pixels[i] = Black;
-            }
-
+            WriteableBitmap bitmap = SlipsTests.Filled(width, height, 0);
             bitmap.Pixels[0] = Red;
             return bitmap;
         }

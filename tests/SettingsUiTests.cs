@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Phone.Tasks;
 using PhoneHost;
-using Services;
 using SkiaSharp;
 using WP7.Cydemex.Controls;
 using WP7.Cydemex.UI;
@@ -86,12 +85,8 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void AboutShowsVersionAndBuyListsTheServedChangelogAndMailsFeedback()
         {
-            var port = SharingServicesFixture.FreePort();
-
-            using (var server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Path.Combine(_folder, "received") }))
+            using (var server = SharingServicesFixture.StartServices(Path.Combine(_folder, "received")))
             {
-                server.Start();
-                CydemexApplication.ChangelogUrl = server.BaseUrl + "wp7/photoeditor/changelog.xml";
                 var phone = Phone.Start(_photo, _pictures);
                 phone.Tap(Strings.AppBarAboutMenuItem);
                 Assert.Contains(Client.GetVersion(), ((TextBlock)phone.Find("ApplicationTitle")).Text);

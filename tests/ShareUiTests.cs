@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows;
 using Microsoft.Phone.Marketplace;
@@ -67,13 +65,7 @@ namespace WP7.Cydemex.Tests
         /// </summary>
         private Phone StartSharing(bool trial, string button, params string[] options)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Path.Combine(_folder, "received") }.Concat(options).ToArray());
-            _server.Start();
-            Phone.PointServicesAt(_server.BaseUrl);
+            _server = SharingServicesFixture.StartServices(Path.Combine(_folder, "received"), options);
             LicenseInformation.SetTrial(trial);
             AppSettings.Current.ActionAfterSave = ActionAfterSave.NotDefined;
             // Without EXIF the screens upload the encoder's own stream.

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using FlickrNet;
+using PhoneHost;
 using Services;
 using SkiaSharp;
 using WP7.Cydemex.Sharing;
@@ -20,19 +21,9 @@ namespace WP7.Cydemex.Tests
     {
         public SharingServicesFixture()
         {
-            var port = FreePort();
-
             Store = Path.Combine(Path.GetTempPath(), "sharing-" + Guid.NewGuid().ToString("N"));
-            Server = new ServicesServer(new[] { "--port", port.ToString(), "--store", Store, "--twitpic", "alice:right", "--flickr", "key:secret" });
-            Server.Start();
-
+            Server = StartServices(Store, "--twitpic", "alice:right", "--flickr", "key:secret");
             FacebookApi.AppId = "app";
-            FacebookApi.LoginDialogUrl = Server.BaseUrl + "dialog/oauth";
-            FacebookApi.PostPhotoUri = new Uri(Server.BaseUrl + "me/photos");
-            TwitterApi.PostPhotoUri = new Uri(Server.BaseUrl + "api/uploadAndPost");
-            Flickr.RestUrl = Server.BaseUrl + "services/rest/";
-            Flickr.UploadUrl = Server.BaseUrl + "services/upload/";
-            Flickr.AuthMobileUrl = Server.BaseUrl + "services/auth/";
 
             using (var bitmap = new SKBitmap(64, 48))
             {
@@ -51,6 +42,18 @@ namespace WP7.Cydemex.Tests
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Starts stubs/Services on a free port, keeping what it receives under store, and points
+        /// the app's outside services at it.
+        /// </summary>
+        internal static ServicesServer StartServices(string store, params string[] options)
+        {
+            var server = new ServicesServer(new[] { "--port", FreePort().ToString(), "--store", store }.Concat(options).ToArray());
+            server.Start();
+            Phone.PointServicesAt(server.BaseUrl);
+            return server;
         }
 
         public ServicesServer Server { get; private set; }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WP7.Cydemex.Imaging;
@@ -19,12 +20,7 @@ namespace WP7.Cydemex.Tests
         internal static WriteableBitmap Filled(int width, int height, int gray)
         {
             WriteableBitmap bitmap = new WriteableBitmap(width, height);
-
-            for (int i = 0; i < bitmap.Pixels.Length; ++i)
-            {
-                bitmap.Pixels[i] = unchecked((int)0xFF000000) | (gray << 16) | (gray << 8) | gray;
-            }
-
+            WriteableBitmapExtension.Fill(bitmap, Color.FromArgb(255, (byte)gray, (byte)gray, (byte)gray));
             return bitmap;
         }
 
@@ -89,8 +85,8 @@ namespace WP7.Cydemex.Tests
             WriteableBitmap bitmap = new WriteableBitmap(40, 30);
             for (int i = 0; i < bitmap.Pixels.Length; ++i)
             {
-                int gray = random.Next(60, 200);
-                bitmap.Pixels[i] = unchecked((int)0xFF000000) | (gray << 16) | (gray << 8) | gray;
+                byte gray = (byte)random.Next(60, 200);
+                bitmap.Pixels[i] = PixelOps.GetPixelInt(gray, gray, gray);
             }
             int before = EffectFamiliesTests.Roughness(bitmap);
 
