@@ -6,7 +6,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -28,8 +27,6 @@ namespace PhoneHost
         private Phone()
         {
         }
-
-        public App App { get; private set; }
 
         public MainPage Page
         {
@@ -62,10 +59,10 @@ namespace PhoneHost
             }
 
             TaskHost.Shown += phone.TaskShown;
-            phone.App = new App();
-            phone.App.StartServices();
+            var app = new App();
+            app.StartServices();
             PhoneApplicationService.Current.RaiseLaunching();
-            phone.App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+            app.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
             phone.Settle();
             return phone;
         }
@@ -422,7 +419,7 @@ namespace PhoneHost
         /// </summary>
         private static IEnumerable<UIElement> Holders(UIElement element)
         {
-            for (DependencyObject e = element; e is UIElement; e = e is FrameworkElement ? ((FrameworkElement)e).Parent : null)
+            for (DependencyObject e = element; e is UIElement; e = VisualTreeHelper.GetParent(e))
             {
                 yield return (UIElement)e;
             }
@@ -530,21 +527,11 @@ namespace PhoneHost
                 return false;
             }
 
-            var info = new SKImageInfo(bitmap.PixelWidth, bitmap.PixelHeight, SKColorType.Bgra8888, SKAlphaType.Premul);
-            GCHandle pixels = GCHandle.Alloc(bitmap.Pixels, GCHandleType.Pinned);
-
-            try
+            using (SKImage image = bitmap.ToSKImage())
+            using (SKData png = image.Encode(SKEncodedImageFormat.Png, 100))
+            using (FileStream stream = File.Create(file))
             {
-                using (SKImage image = SKImage.FromPixelCopy(info, pixels.AddrOfPinnedObject(), info.RowBytes))
-                using (SKData png = image.Encode(SKEncodedImageFormat.Png, 100))
-                using (FileStream stream = File.Create(file))
-                {
-                    png.SaveTo(stream);
-                }
-            }
-            finally
-            {
-                pixels.Free();
+                png.SaveTo(stream);
             }
 
             return true;

@@ -178,11 +178,6 @@ namespace Microsoft.Phone.Controls
             Raise(Hold, e);
         }
 
-        public void RaiseFlick(FlickGestureEventArgs e)
-        {
-            Raise(Flick, e);
-        }
-
         public void RaiseDragStarted(DragStartedGestureEventArgs e)
         {
             Raise(DragStarted, e);

@@ -26,11 +26,6 @@ namespace Microsoft.Phone.Controls
 
         public Uri Source { get; private set; }
 
-        /// <summary>
-        /// The text of the page last loaded.
-        /// </summary>
-        public string Html { get; private set; }
-
         public event EventHandler<NavigatingEventArgs> Navigating;
 
         public event LoadCompletedEventHandler LoadCompleted;
@@ -58,7 +53,7 @@ namespace Microsoft.Phone.Controls
 
             if (!uri.IsLoopback)
             {
-                Complete(uri, string.Empty);
+                Complete(uri);
                 return;
             }
 
@@ -68,7 +63,6 @@ namespace Microsoft.Phone.Controls
                 {
                     using (HttpResponseMessage response = await Client.GetAsync(uri))
                     {
-                        string html = await response.Content.ReadAsStringAsync();
                         Uri next = response.Headers.Location;
                         Dispatcher.BeginInvoke(() =>
                         {
@@ -78,7 +72,7 @@ namespace Microsoft.Phone.Controls
                             }
                             else
                             {
-                                Complete(uri, html);
+                                Complete(uri);
                             }
                         });
                     }
@@ -96,10 +90,9 @@ namespace Microsoft.Phone.Controls
             });
         }
 
-        private void Complete(Uri uri, string html)
+        private void Complete(Uri uri)
         {
             Source = uri;
-            Html = html;
 
             if (LoadCompleted != null)
             {

@@ -1,4 +1,4 @@
-// Stand-in of the phone's device information: the memory figures of this machine and process.
+// Stand-in of the phone's device information: the memory of this machine.
 namespace Microsoft.Phone.Info
 {
     public static class DeviceStatus
@@ -6,16 +6,6 @@ namespace Microsoft.Phone.Info
         public static long DeviceTotalMemory
         {
             get { return GC.GetGCMemoryInfo().TotalAvailableMemoryBytes; }
-        }
-
-        public static long ApplicationCurrentMemoryUsage
-        {
-            get { return Environment.WorkingSet; }
-        }
-
-        public static long ApplicationMemoryUsageLimit
-        {
-            get { return DeviceTotalMemory; }
         }
     }
 }

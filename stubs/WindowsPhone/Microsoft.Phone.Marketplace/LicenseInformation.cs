@@ -2,6 +2,7 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("WP7.Cydemex.Tests")]
+[assembly: InternalsVisibleTo("PhoneHost")]
 
 namespace Microsoft.Phone.Marketplace
 {

@@ -1,4 +1,4 @@
-// Stand-in of the phone's application lifetime object: the host raises Launching, Activated, Deactivated and Closing.
+// Stand-in of the phone's application lifetime object: the host raises Launching and Closing.
 using System.Collections.Generic;
 
 namespace Microsoft.Phone.Shell
@@ -15,7 +15,6 @@ namespace Microsoft.Phone.Shell
 
     public class ActivatedEventArgs : EventArgs
     {
-        public bool IsApplicationInstancePreserved { get; set; }
     }
 
     public class DeactivatedEventArgs : EventArgs
@@ -59,22 +58,6 @@ namespace Microsoft.Phone.Shell
             if (Launching != null)
             {
                 Launching(this, new LaunchingEventArgs());
-            }
-        }
-
-        public void RaiseActivated(bool isApplicationInstancePreserved)
-        {
-            if (Activated != null)
-            {
-                Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = isApplicationInstancePreserved });
-            }
-        }
-
-        public void RaiseDeactivated()
-        {
-            if (Deactivated != null)
-            {
-                Deactivated(this, new DeactivatedEventArgs());
             }
         }
 

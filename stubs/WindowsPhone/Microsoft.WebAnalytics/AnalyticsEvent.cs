@@ -1,5 +1,4 @@
-// Stand-in of the Microsoft.WebAnalytics framework: events are not sent anywhere; the exported "Log" records each one.
-using System.Collections.Generic;
+// Stand-in of the Microsoft.WebAnalytics framework: events are not sent anywhere; the exported "Log" drops each one.
 using System.ComponentModel.Composition;
 
 namespace Microsoft.WebAnalytics
@@ -17,20 +16,10 @@ namespace Microsoft.WebAnalytics
 
     public class AnalyticsLog
     {
-        private static readonly List<AnalyticsEvent> Logged = new List<AnalyticsEvent>();
-
-        /// <summary>
-        /// Every event logged so far.
-        /// </summary>
-        public static IList<AnalyticsEvent> Events
-        {
-            get { return Logged; }
-        }
-
         [Export("Log")]
         public Action<AnalyticsEvent> Log
         {
-            get { return e => Logged.Add(e); }
+            get { return e => { }; }
         }
     }
 }
