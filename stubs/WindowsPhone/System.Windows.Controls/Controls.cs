@@ -96,15 +96,6 @@ namespace System.Windows.Controls
         {
             return true;
         }
-
-        public virtual void OnApplyTemplate()
-        {
-        }
-
-        protected DependencyObject GetTemplateChild(string childName)
-        {
-            return FindName(childName) as DependencyObject;
-        }
     }
 
     public class ControlTemplate
@@ -230,11 +221,6 @@ namespace System.Windows.Controls
         public static void SetColumn(FrameworkElement element, int value)
         {
             element.SetValue(ColumnProperty, value);
-        }
-
-        public static int GetColumn(FrameworkElement element)
-        {
-            return (int)element.GetValue(ColumnProperty);
         }
 
         public static void SetRowSpan(FrameworkElement element, int value)

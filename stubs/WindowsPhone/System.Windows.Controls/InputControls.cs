@@ -123,23 +123,9 @@ namespace System.Windows.Controls
 
     public partial class ScrollViewer : ContentControl
     {
-        public double HorizontalOffset { get; private set; }
-
-        public double VerticalOffset { get; private set; }
-
         public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
 
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
-
-        public void ScrollToHorizontalOffset(double offset)
-        {
-            HorizontalOffset = offset;
-        }
-
-        public void ScrollToVerticalOffset(double offset)
-        {
-            VerticalOffset = offset;
-        }
     }
 
     public enum ScrollBarVisibility

@@ -31,24 +31,5 @@ namespace System.Windows
         public event KeyEventHandler KeyDown;
 
         public event MouseEventHandler LostMouseCapture;
-
-        /// <summary>
-        /// The host's key press on the element.
-        /// </summary>
-        public void RaiseKeyDown(KeyEventArgs e)
-        {
-            if (KeyDown != null)
-            {
-                KeyDown(this, e);
-            }
-        }
-
-        public void RaiseLostMouseCapture(MouseEventArgs e)
-        {
-            if (LostMouseCapture != null)
-            {
-                LostMouseCapture(this, e);
-            }
-        }
     }
 }

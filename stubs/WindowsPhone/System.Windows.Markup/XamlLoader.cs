@@ -293,20 +293,24 @@ namespace System.Windows.Markup
         /// </summary>
         private void SetAttached(object target, XNamespace xmlns, string owner, string name, string value)
         {
-            Type type = ResolveType(xmlns, owner);
-            MethodInfo setter = type != null ? type.GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Static) : null;
-
-            if (setter == null || setter.GetParameters().Length != 2 || !setter.GetParameters()[0].ParameterType.IsInstanceOfType(target))
-            {
-                return;
-            }
-
+            MethodInfo setter = AttachedSetter(target, xmlns, owner, name);
             object converted;
 
-            if (TryConvert(value, setter.GetParameters()[1].ParameterType, out converted))
+            if (setter != null && TryConvert(value, setter.GetParameters()[1].ParameterType, out converted))
             {
                 setter.Invoke(null, new[] { target, converted });
             }
+        }
+
+        /// <summary>
+        /// The owner's static SetProperty(element, value) that takes the target, or null.
+        /// </summary>
+        private MethodInfo AttachedSetter(object target, XNamespace xmlns, string owner, string name)
+        {
+            Type type = ResolveType(xmlns, owner);
+            MethodInfo setter = type != null ? type.GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Static) : null;
+            bool takesTarget = setter != null && setter.GetParameters().Length == 2 && setter.GetParameters()[0].ParameterType.IsInstanceOfType(target);
+            return takesTarget ? setter : null;
         }
 
         /// <summary>
@@ -319,11 +323,10 @@ namespace System.Windows.Markup
 
             if (property == null)
             {
-                Type type = ResolveType(element.Name.Namespace, owner);
-                MethodInfo setter = type != null ? type.GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Static) : null;
                 object value = element.Elements().Select(Create).FirstOrDefault(v => v != null);
+                MethodInfo setter = AttachedSetter(target, element.Name.Namespace, owner, name);
 
-                if (setter != null && value != null && setter.GetParameters().Length == 2 && setter.GetParameters()[0].ParameterType.IsInstanceOfType(target))
+                if (setter != null && value != null)
                 {
                     setter.Invoke(null, new[] { target, value });
                 }

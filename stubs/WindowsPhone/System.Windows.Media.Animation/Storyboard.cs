@@ -3,13 +3,6 @@ using System.Windows.Threading;
 
 namespace System.Windows.Media.Animation
 {
-    public enum ClockState
-    {
-        Active,
-        Filling,
-        Stopped
-    }
-
     public abstract class Timeline : DependencyObject
     {
         public event EventHandler Completed;
@@ -25,24 +18,19 @@ namespace System.Windows.Media.Animation
 
     public class Storyboard : Timeline
     {
-        private ClockState _state = ClockState.Stopped;
-
-        public ClockState GetCurrentState()
-        {
-            return _state;
-        }
+        private bool _running;
 
         /// <summary>
         /// Completed follows on the dispatcher, as after a run of no length.
         /// </summary>
         public void Begin()
         {
-            _state = ClockState.Active;
+            _running = true;
             Dispatcher.BeginInvoke(() =>
             {
-                if (_state == ClockState.Active)
+                if (_running)
                 {
-                    _state = ClockState.Filling;
+                    _running = false;
                     RaiseCompleted();
                 }
             });
@@ -50,7 +38,7 @@ namespace System.Windows.Media.Animation
 
         public void Stop()
         {
-            _state = ClockState.Stopped;
+            _running = false;
         }
     }
 }

@@ -65,7 +65,7 @@ namespace System.Windows.Media.Imaging
             {
                 // The element's own transform turns about RenderTransformOrigin, relative to its size.
                 double originX = element.RenderTransformOrigin.X * width, originY = element.RenderTransformOrigin.Y * height;
-                Matrix own = Matrix.Multiply(Matrix.Multiply(new Matrix(1, 0, 0, 1, -originX, -originY), element.RenderTransform.Value), new Matrix(1, 0, 0, 1, originX, originY));
+                Matrix own = Transform.About(originX, originY, element.RenderTransform.Value);
                 matrix = Matrix.Multiply(own, outer);
             }
 

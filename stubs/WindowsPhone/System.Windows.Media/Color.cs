@@ -135,21 +135,9 @@ namespace System.Windows.Media
             EndPoint = new Point(1, 1);
         }
 
-        public LinearGradientBrush(GradientStopCollection gradientStopCollection, double angle) : this()
-        {
-            GradientStops = gradientStopCollection;
-        }
-
         public Point StartPoint { get; set; }
 
         public Point EndPoint { get; set; }
-    }
-
-    public class ImageBrush : Brush
-    {
-        public ImageSource ImageSource { get; set; }
-
-        public Stretch Stretch { get; set; }
     }
 
     public class FontFamily

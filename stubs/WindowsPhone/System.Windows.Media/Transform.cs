@@ -1,5 +1,4 @@
 // Stand-in of Silverlight for Windows Phone: transforms hold their values and give their matrix.
-using System.Collections.Generic;
 
 namespace System.Windows.Media
 {
@@ -48,40 +47,23 @@ namespace System.Windows.Media
                 a.OffsetX * b.M11 + a.OffsetY * b.M21 + b.OffsetX,
                 a.OffsetX * b.M12 + a.OffsetY * b.M22 + b.OffsetY);
         }
-
-        public Point Transform(Point point)
-        {
-            return new Point(point.X * M11 + point.Y * M21 + OffsetX, point.X * M12 + point.Y * M22 + OffsetY);
-        }
     }
 
     public abstract class GeneralTransform : DependencyObject
     {
         public abstract Matrix Value { get; }
-
-        public Point Transform(Point point)
-        {
-            return Value.Transform(point);
-        }
     }
 
     public abstract class Transform : GeneralTransform
     {
-        protected static Matrix About(double centerX, double centerY, Matrix m)
+        /// <summary>
+        /// m applied about (centerX, centerY) instead of the origin.
+        /// </summary>
+        internal static Matrix About(double centerX, double centerY, Matrix m)
         {
             Matrix toOrigin = new Matrix(1, 0, 0, 1, -centerX, -centerY);
             Matrix back = new Matrix(1, 0, 0, 1, centerX, centerY);
             return Matrix.Multiply(Matrix.Multiply(toOrigin, m), back);
-        }
-    }
-
-    public class MatrixTransform : Transform
-    {
-        public Matrix Matrix { get; set; }
-
-        public override Matrix Value
-        {
-            get { return Matrix; }
         }
     }
 
@@ -134,68 +116,6 @@ namespace System.Windows.Media
                 double radians = Angle * Math.PI / 180.0;
                 double cos = Math.Cos(radians), sin = Math.Sin(radians);
                 return About(CenterX, CenterY, new Matrix(cos, sin, -sin, cos, 0, 0));
-            }
-        }
-    }
-
-    public class CompositeTransform : Transform
-    {
-        public CompositeTransform()
-        {
-            ScaleX = 1.0;
-            ScaleY = 1.0;
-        }
-
-        public double ScaleX { get; set; }
-
-        public double ScaleY { get; set; }
-
-        public double Rotation { get; set; }
-
-        public double TranslateX { get; set; }
-
-        public double TranslateY { get; set; }
-
-        public double CenterX { get; set; }
-
-        public double CenterY { get; set; }
-
-        public override Matrix Value
-        {
-            get
-            {
-                Matrix scale = new ScaleTransform { ScaleX = ScaleX, ScaleY = ScaleY, CenterX = CenterX, CenterY = CenterY }.Value;
-                Matrix rotate = new RotateTransform { Angle = Rotation, CenterX = CenterX, CenterY = CenterY }.Value;
-                return Matrix.Multiply(Matrix.Multiply(scale, rotate), new Matrix(1, 0, 0, 1, TranslateX, TranslateY));
-            }
-        }
-    }
-
-    public class TransformCollection : List<Transform>
-    {
-    }
-
-    public class TransformGroup : Transform
-    {
-        public TransformGroup()
-        {
-            Children = new TransformCollection();
-        }
-
-        public TransformCollection Children { get; set; }
-
-        public override Matrix Value
-        {
-            get
-            {
-                Matrix result = Matrix.Identity;
-
-                foreach (Transform child in Children)
-                {
-                    result = Matrix.Multiply(result, child.Value);
-                }
-
-                return result;
             }
         }
     }

@@ -60,28 +60,6 @@ namespace System.Windows.Threading
             return new DispatcherOperation();
         }
 
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
-        /// <summary>
-        /// Runs what is queued now and what those actions queue in turn; returns how many ran.
-        /// </summary>
-        public int Pump()
-        {
-            int count = 0;
-            Action next;
-
-            while ((next = Dequeue(0)) != null)
-            {
-                Run(next);
-                ++count;
-            }
-
-            return count;
-        }
-
         /// <summary>
         /// Pumps the queue, waiting for work from other threads, until the condition holds or the
         /// timeout passes; returns the condition.

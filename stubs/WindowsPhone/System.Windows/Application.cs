@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Markup;
+using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace System.Windows
@@ -118,7 +119,7 @@ namespace System.Windows
 
         static partial void OnDetached(FrameworkElement owner, FrameworkElement child)
         {
-            if (owner != null && IsShown(owner))
+            if (IsShown(owner))
             {
                 RaiseOnTree(child, false);
             }
@@ -139,8 +140,7 @@ namespace System.Windows
                     return true;
                 }
 
-                FrameworkElement framework = current as FrameworkElement;
-                current = framework != null ? framework.Parent : null;
+                current = VisualTreeHelper.GetParent(current);
             }
 
             return false;

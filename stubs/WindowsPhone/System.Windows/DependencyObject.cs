@@ -45,14 +45,13 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
-
         private DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
         {
             Name = name;
             PropertyType = propertyType;
             OwnerType = ownerType;
             Metadata = metadata ?? new PropertyMetadata(null);
+            DefaultValue = Metadata.DefaultValue == null && propertyType.IsValueType ? Activator.CreateInstance(propertyType) : Metadata.DefaultValue;
         }
 
         public string Name { get; private set; }
@@ -63,18 +62,10 @@ namespace System.Windows
 
         public PropertyMetadata Metadata { get; private set; }
 
-        public object DefaultValue
-        {
-            get
-            {
-                if (Metadata.DefaultValue == null && PropertyType.IsValueType)
-                {
-                    return Activator.CreateInstance(PropertyType);
-                }
-
-                return Metadata.DefaultValue;
-            }
-        }
+        /// <summary>
+        /// The metadata's default, or the type's own for a value type without one.
+        /// </summary>
+        public object DefaultValue { get; private set; }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
@@ -109,11 +100,6 @@ namespace System.Windows
             get { return Dispatcher.Main; }
         }
 
-        public bool CheckAccess()
-        {
-            return Dispatcher.CheckAccess();
-        }
-
         public object GetValue(DependencyProperty dp)
         {
             object value;
@@ -129,17 +115,6 @@ namespace System.Windows
             {
                 dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, value));
             }
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            _values.Remove(dp);
-        }
-
-        public object ReadLocalValue(DependencyProperty dp)
-        {
-            object value;
-            return _values.TryGetValue(dp, out value) ? value : DependencyProperty.UnsetValue;
         }
     }
 }

@@ -32,16 +32,6 @@ namespace System.Windows
         public double Width { get; set; }
 
         public double Height { get; set; }
-
-        public static Size Empty
-        {
-            get { return new Size(); }
-        }
-
-        public bool IsEmpty
-        {
-            get { return Width == 0 && Height == 0; }
-        }
     }
 
     public struct Rect
@@ -52,11 +42,6 @@ namespace System.Windows
             Y = y;
             Width = width;
             Height = height;
-        }
-
-        public Rect(Point a, Point b)
-            : this(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Abs(a.X - b.X), Math.Abs(a.Y - b.Y))
-        {
         }
 
         public double X { get; set; }
@@ -85,16 +70,6 @@ namespace System.Windows
         public double Bottom
         {
             get { return Y + Height; }
-        }
-
-        public bool IsEmpty
-        {
-            get { return Width <= 0 || Height <= 0; }
-        }
-
-        public bool Contains(Point point)
-        {
-            return point.X >= X && point.X <= Right && point.Y >= Y && point.Y <= Bottom;
         }
 
         public override string ToString()
@@ -186,10 +161,5 @@ namespace System.Windows
     {
         Wrap,
         NoWrap
-    }
-
-    public enum FontStretch
-    {
-        Normal
     }
 }

@@ -188,8 +188,6 @@ namespace System.Windows
 
         public double MaxHeight { get; set; }
 
-        public FlowDirection FlowDirection { get; set; }
-
         /// <summary>
         /// The element that holds this one (a panel, a content control or a border).
         /// </summary>
@@ -304,12 +302,6 @@ namespace System.Windows
         }
     }
 
-    public enum FlowDirection
-    {
-        LeftToRight,
-        RightToLeft
-    }
-
     public class Style
     {
         public Style()
@@ -334,11 +326,6 @@ namespace System.Windows
                 return TryGetValue(key, out value) ? value : null;
             }
             set { base[key] = value; }
-        }
-
-        public bool Contains(object key)
-        {
-            return ContainsKey(key);
         }
     }
 
