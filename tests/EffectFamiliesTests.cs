@@ -150,13 +150,13 @@ namespace WP7.Cydemex.Tests
         public void FramesPaintTheEdgeAndKeepTheCentre()
         {
             int[] before = Made().Pixels;
-            // Thickness 10 % of the 48-pixel side is 5 pixels (columns 0..5 and 59..63).
+            // Thickness 10 % of the 48-pixel side is 5 pixels (columns 0..4 and 59..63).
             int[] bordered = new ColoredBorder(Made()) { Thickness = 10, Color = Colors.Red }.Apply().Pixels;
             int[] vignetted = new Vignette(Made()).Apply().Pixels;
 
-            Assert.Equal(unchecked((int)0xFFFF0000), bordered[5 * 64 + 5]);
+            Assert.Equal(unchecked((int)0xFFFF0000), bordered[4 * 64 + 4]);
             Assert.Equal(unchecked((int)0xFFFF0000), bordered[43 * 64 + 59]);
-            Assert.Equal(before[6 * 64 + 6], bordered[6 * 64 + 6]);
+            Assert.Equal(before[5 * 64 + 5], bordered[5 * 64 + 5]);
             Assert.Equal(before[42 * 64 + 58], bordered[42 * 64 + 58]);
             Assert.Equal(before[24 * 64 + 32], vignetted[24 * 64 + 32]);
             Assert.True((vignetted[47 * 64 + 63] & 0xFF) < (before[47 * 64 + 63] & 0xFF));

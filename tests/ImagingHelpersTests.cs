@@ -148,6 +148,10 @@ namespace WP7.Cydemex.Tests
 
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, original.Pixels);
             Assert.All(copy.Pixels, p => Assert.Equal(unchecked((int)0xFFFFFFFF), p));
+
+            Bitmap bitmap = Bitmap.CreateFrom(original);
+            bitmap.Clone().Pixels[0] = -1;
+            Assert.Equal(0, bitmap.Pixels[0].Argb);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using WP7.Cydemex.Imaging;
 using Xunit;
@@ -35,6 +36,21 @@ namespace WP7.Cydemex.Tests
             WriteableBitmap result = BitmapOps.CropToAspectRatio(Indexed(4, 2), AspectsRatios.OneOne);
 
             Assert.Equal(new[] { 1, 2, 5, 6 }, result.Pixels);
+        }
+
+        [Fact]
+        public void AsciiOfAPictureLowerThanALineIsEmpty()
+        {
+            Assert.Equal(string.Empty, BitmapOps.ConvertToAscii(Indexed(40, 2), " .:#", new FontFamily("Segoe WP"), 20, 1));
+        }
+
+        [Fact]
+        public void PixelsOrderByTheirPackedValueAcrossTheSign()
+        {
+            Pixel opaque = new Pixel(255, 0, 0, 0);
+
+            Assert.True(opaque.CompareTo(0x7FFFFFFF) < 0);
+            Assert.True(opaque.CompareTo((object)0x7FFFFFFF) < 0);
         }
     }
 }

@@ -67,6 +67,71 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void SaturationMatricesReadEachPixelsOwnChannels()
+        {
+            // Red weighs the same in green and blue, so a change of red alone moves both alike.
+            WriteableBitmap bitmap = Filled(2, 1, 128);
+            bitmap.Pixels[0] = unchecked((int)0xFF008080);
+            bitmap.Pixels[1] = unchecked((int)0xFFFF8080);
+            int[] velvia = new Velvia(bitmap.Clone()).Apply().Pixels;
+            int[] psycho = new Psycho(bitmap).Apply().Pixels;
+
+            foreach (int[] pixels in new[] { velvia, psycho })
+            {
+                int green = ((pixels[1] >> 8) & 0xFF) - ((pixels[0] >> 8) & 0xFF);
+                int blue = (pixels[1] & 0xFF) - (pixels[0] & 0xFF);
+                Assert.InRange(green - blue, -1, 1);
+            }
+        }
+
+        [Fact]
+        public void RetroLovelyWarmsAGrey()
+        {
+            int pixel = new Retro(Filled(4, 4, 128)).Apply().Pixels[5];
+
+            Assert.True(((pixel >> 16) & 0xFF) > (pixel & 0xFF) + 20);
+        }
+
+        [Fact]
+        public void CutoutKeepsADarkColourItSampled()
+        {
+            WriteableBitmap bitmap = Filled(50, 50, 0);
+            for (int i = 0; i < bitmap.Pixels.Length; ++i)
+            {
+                bitmap.Pixels[i] = i < 1250 ? unchecked((int)0xFFC80000) : unchecked((int)0xFF3C0A0A);
+            }
+
+            int pixel = new Cutout(bitmap).Apply().Pixels[2000];
+
+            Assert.True(((pixel >> 16) & 0xFF) > 0);
+        }
+
+        [Fact]
+        public void CrystallizeTakesTheCornersOwnPoint()
+        {
+            Assert.Equal(0, new Crystallize(ImagingTests.Indexed(100, 100)).Apply().Pixels[0]);
+        }
+
+        [Fact]
+        public void ShadowLiftsKeepADimPixelOnBlackAndLiftPureRed()
+        {
+            // The dim pixel blurs to black; the lower half is pure red.
+            WriteableBitmap bitmap = Filled(90, 90, 0);
+            for (int i = 4050; i < 8100; ++i)
+            {
+                bitmap.Pixels[i] = unchecked((int)0xFF780000);
+            }
+            bitmap.Pixels[1820] = unchecked((int)0xFF060000);
+
+            foreach (BaseEffect effect in new BaseEffect[] { new ShadowHighlight(bitmap.Clone()), new PseudoHdr(bitmap) })
+            {
+                int[] pixels = effect.Apply().Pixels;
+                Assert.True(((pixels[1820] >> 16) & 0xFF) > 0);
+                Assert.True(((pixels[6345] >> 8) & 0xFF) > 0);
+            }
+        }
+
+        [Fact]
         public void SilentMovieShowsYellowLighterThanBlue()
         {
             WriteableBitmap bitmap = Filled(10, 10, 0);

@@ -63,11 +63,13 @@ namespace WP7.Cydemex.Imaging
         public Pixel[] Pixels { get; private set; }
 
         /// <summary>
-        /// MemberwiseClone is shallow, so the clone and the original share one Pixels array.
+        /// The clone gets its own copy of the Pixels array, so changing one leaves the other as is.
         /// </summary>
         public Bitmap Clone()
         {
-            return (Bitmap)this.MemberwiseClone();
+            Bitmap result = (Bitmap)this.MemberwiseClone();
+            result.Pixels = (Pixel[])Pixels.Clone();
+            return result;
         }
     }
 }

@@ -396,8 +396,8 @@ namespace WP7.Cydemex.Imaging
                 int charsPerLine = (int)(width / charWidth),
                     totalLines = (int)(height / charHeight);
                 // Each line holds charsPerLine bytes plus 2 for CR LF, except the last line; e.g.
-                // 3 lines of 10 characters need 12 * 3 − 2 = 34 bytes.
-                byte[] buffer = new byte[(charsPerLine + 2) * totalLines - 2];
+                // 3 lines of 10 characters need 12 * 3 − 2 = 34 bytes. No whole line gives no bytes.
+                byte[] buffer = new byte[Math.Max(0, (charsPerLine + 2) * totalLines - 2)];
                 // Every UTF-8 byte counts as one level, so a non-ASCII character takes up several
                 // levels.
                 byte[] dictionary = Encoding.UTF8.GetBytes(alphabet);

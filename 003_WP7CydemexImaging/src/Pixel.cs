@@ -392,7 +392,7 @@ namespace WP7.Cydemex.Imaging
 
         public int CompareTo(int other)
         {
-            return Argb - other;
+            return Argb.CompareTo(other);
         }
 
         public bool Equals(int other)
@@ -404,7 +404,7 @@ namespace WP7.Cydemex.Imaging
         {
             // obj must be a boxed int. Unboxing anything else, a boxed Pixel included, throws
             // InvalidCastException, and null throws NullReferenceException.
-            return Argb - (int)obj;
+            return Argb.CompareTo((int)obj);
         }
 
         public static int SizeOf()

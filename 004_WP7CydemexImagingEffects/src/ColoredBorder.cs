@@ -99,11 +99,10 @@ namespace WP7.Cydemex.Imaging.Effects
                 x = 0;
                 while (x < pim0w)
                 {
-                    // The left and top tests use <=, so those bands are one pixel wider than the
-                    // right and bottom bands. With 30 px on 800 wide, columns 0..30 and 770..799
-                    // are painted.
-                    if (x <= _thickness || x >= inWidth ||
-                        y <= _thickness || y >= inHeight)
+                    // Each band is _thickness pixels wide. With 30 px on 800 wide, columns 0..29 and
+                    // 770..799 are painted.
+                    if (x < _thickness || x >= inWidth ||
+                        y < _thickness || y >= inHeight)
                     {
                         pixels[p] = _color;
                     }

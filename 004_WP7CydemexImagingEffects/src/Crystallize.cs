@@ -140,7 +140,7 @@ namespace WP7.Cydemex.Imaging.Effects
 				for (int i = 0; i <= 1; i++) {
 					px = x / size + i;
 
-					if (!(px <= 0 || px >= gridX || py <= 0 || py >= gridY)) {
+					if (!(px < 0 || px >= gridX || py < 0 || py >= gridY)) {
 						var gridPoint = points [px, py];
 						dist = MathHelper.Distance (x - gridPoint.X, y - gridPoint.Y);
 

@@ -152,7 +152,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             bool _inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci <= _ss; ci++)
+                            for (int ci = 0; ci < _ss; ci++)
                             {
                                 // Matches when all three channels lie within step of the stored
                                 // colour, bounds included.
@@ -192,7 +192,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             bool _inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci <= _mm; ci++)
+                            for (int ci = 0; ci < _mm; ci++)
                             {
                                 if (IsInsideColorRange(_mediumR[ci], _mediumG[ci], _mediumB[ci], r, g, b, step))
                                 {
@@ -231,7 +231,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             bool _inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci <= _hh; ci++)
+                            for (int ci = 0; ci < _hh; ci++)
                             {
                                 if (IsInsideColorRange(_hugestR[ci], _hugestG[ci], _hugestB[ci], r, g, b, step))
                                 {
@@ -273,7 +273,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     // keeps its filtered colour.
                     if (r > g && r > b)
                     {
-                        for (int j = 0; j <= _ss; j++)
+                        for (int j = 0; j < _ss; j++)
                         {
                             if (IsInsideColorRange(_smallestR[j], _smallestG[j], _smallestB[j], r, g, b, step))
                             {
@@ -286,7 +286,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     }
                     else if (g > r && g > b)
                     {
-                        for (int j = 0; j <= _mm; j++)
+                        for (int j = 0; j < _mm; j++)
                         {
                             if (IsInsideColorRange(_mediumR[j], _mediumG[j], _mediumB[j], r, g, b, step))
                             {
@@ -299,7 +299,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     }
                     else
                     {
-                        for (int j = 0; j <= _hh; j++)
+                        for (int j = 0; j < _hh; j++)
                         {
                             if (IsInsideColorRange(_hugestR[j], _hugestG[j], _hugestB[j], r, g, b, step))
                             {

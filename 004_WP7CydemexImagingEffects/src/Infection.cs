@@ -132,11 +132,11 @@ namespace WP7.Cydemex.Imaging.Effects
                     r = _lutR[r];
                     g = _lutG[g];
                     b = _lutB[b];
-                    // The three lines run in sequence, so green uses the red just computed and
-                    // blue uses both new values.
+                    // Green and blue take the pixel's own red and green, not those just written.
+                    byte r0 = r, g0 = g;
                     r = MathHelper.ClampToByte(((r * (_rr)) + (g * (_rg)) + (b * (_rb))));
-                    g = MathHelper.ClampToByte(((r * (_gr)) + (g * (_gg)) + (b * (_gb))));
-                    b = MathHelper.ClampToByte(((r * (_br)) + (g * (_bg)) + (b * (_bb))));
+                    g = MathHelper.ClampToByte(((r0 * (_gr)) + (g * (_gg)) + (b * (_gb))));
+                    b = MathHelper.ClampToByte(((r0 * (_br)) + (g0 * (_bg)) + (b * (_bb))));
 
                     // apply red fill:
 

@@ -192,7 +192,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     index2++;
                     index++;
                 }
-                progress = (int)(((i + 1) * 50d) / height + 50);
+                progress = (int)(((i + 1) * 50d) / bitmapHeight + 50);
                 if (progress % 5 == 0)
                 {
                     this.UpdateProgress(progress);

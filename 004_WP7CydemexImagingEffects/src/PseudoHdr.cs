@@ -237,8 +237,9 @@ namespace WP7.Cydemex.Imaging.Effects
                             b0 = (byte)clonePixel;
 
                             // The channel sum is divided as an int, so the average is truncated:
-                            // 10 + 10 + 11 gives 10.
-                            sAvg = (r + g + b) / 3;
+                            // 10 + 10 + 11 gives 10. An average below 1 counts as 1, so the
+                            // ratios below stay finite.
+                            sAvg = Math.Max((r + g + b) / 3, 1);
                             cB = (r0 + g0 + b0) / 3;
                             sA = sAvg - cB;
                             // _lcIntensity is always 1, so m works out to sAvg, the blurred
@@ -261,22 +262,22 @@ namespace WP7.Cydemex.Imaging.Effects
 
                             // rModSat adds the same brightness offset cB * (rMod - 1) to the
                             // channel, while r0 * rMod scales it. _sSaturation chooses between
-                            // them: 0 keeps the offset, 1 keeps the scaling. The result is turned
-                            // back into a factor of r0.
+                            // them: 0 keeps the offset, 1 keeps the scaling. The result is the
+                            // shadow-adjusted channel.
                             rModSat = r0 + cB * (rMod - 1);
                             discard = (r0 * rMod) - rModSat;
                             maxSourceFactor = rModSat + discard * _sSaturation;
-                            rResult = maxSourceFactor / r0;
+                            rResult = maxSourceFactor;
 
                             gModSat = g0 + cB * (rMod - 1);
                             discard = (g0 * rMod) - gModSat;
                             maxFactor = gModSat + discard * _sSaturation;
-                            gResult = maxFactor / g0;
+                            gResult = maxFactor;
 
                             bModSat = b0 + cB * (rMod - 1);
                             discard = (b0 * rMod) - bModSat;
                             maxResult = bModSat + discard * _sSaturation;
-                            bResult = maxResult / b0;
+                            bResult = maxResult;
 
                             rInv = 255.0 - cB;
                             // The highlight weight mirrors the shadow weight on 255 - m. It is
@@ -288,23 +289,23 @@ namespace WP7.Cydemex.Imaging.Effects
                             // The highlight step starts from the channel already scaled by the
                             // shadow factor, so the shadow pass must run first.
                             rModInvMod = (rInv * rMod) - rInv;
-                            rModSat = cB - (cB - r0 * rResult) * _hSaturation * rFactor * s;
+                            rModSat = cB - (cB - rResult) * _hSaturation * rFactor * s;
                             discard = rModInvMod + cB - rModSat;
                             maxSourceFactor = 1.0 - (discard / rModSat);
 
-                            gModSat = cB - (cB - g0 * gResult) * _hSaturation * rFactor * s;
+                            gModSat = cB - (cB - gResult) * _hSaturation * rFactor * s;
                             discard = rModInvMod + cB - gModSat;
                             maxFactor = 1.0 - (discard / gModSat);
 
-                            bModSat = cB - (cB - b0 * bResult) * _hSaturation * rFactor * s;
+                            bModSat = cB - (cB - bResult) * _hSaturation * rFactor * s;
                             discard = rModInvMod + cB - bModSat;
                             maxResult = 1.0 - (discard / bModSat);
 
-                            // Each channel gets its shadow factor, then its highlight factor. Red
-                            // is held in d.
-                            d = (r0 * rResult) * maxSourceFactor;
-                            gResult = (g0 * gResult) * maxFactor;
-                            bResult = (b0 * bResult) * maxResult;
+                            // Each shadow-adjusted channel gets its highlight factor. Red is held
+                            // in d.
+                            d = rResult * maxSourceFactor;
+                            gResult = gResult * maxFactor;
+                            bResult = bResult * maxResult;
 
                             // Final clamping step.
                             r = MathHelper.ClampToByte(d);

@@ -165,10 +165,12 @@ namespace WP7.Cydemex.Imaging.Effects
                     // through the curves only.
                     if (saturation != 0)
                     {
-                        // ClampToByte turns each double sum back into a byte.
+                        // ClampToByte turns each double sum back into a byte. Green and blue take
+                        // the pixel's own red and green, not those just written.
+                        byte r0 = r, g0 = g;
                         r = MathHelper.ClampToByte(r * var00 + g * var10 + b * var20);
-                        g = MathHelper.ClampToByte(r * var01 + g * var11 + b * var21);
-                        b = MathHelper.ClampToByte(r * var02 + g * var12 + b * var22);
+                        g = MathHelper.ClampToByte(r0 * var01 + g * var11 + b * var21);
+                        b = MathHelper.ClampToByte(r0 * var02 + g0 * var12 + b * var22);
                     }
 
                     // The alpha byte is always written as 0xff, so any transparency in the source

@@ -200,8 +200,8 @@ namespace WP7.Cydemex.Imaging.Effects
 			#region Contrast and Constant
 
 			for (total = 0; total < 256; total++) {
-				tr = (total - 127.0) * (contrast + 1.0) + 127.0;
-				tg = (total - 127.0) * (contrastCast + 1.0) + 127.0;
+				tr = (mainLut.R [total] - 127.0) * (contrast + 1.0) + 127.0;
+				tg = (mainLut.G [total] - 127.0) * (contrastCast + 1.0) + 127.0;
 
 				mainLut.R [total] = MathHelper.ClampToByte (tr);
 				mainLut.G [total] = MathHelper.ClampToByte (tg);

@@ -7,7 +7,7 @@ namespace WP7.Cydemex.Imaging.Effects
 	/// Maps each pixel's luminance through three gamma tables, so the output colour depends only on
 	/// luminance.
 	/// </summary>
-	[EffectCategory(EffectCategory.Blurs, false, true)]
+	[EffectCategory(EffectCategory.ColorTone, false, true)]
 	public class Sepia : BaseEffect
 	{
 		private byte[] _lutR;

@@ -492,7 +492,7 @@ namespace WP7.Cydemex.Imaging.Effects
 					{
 						//< Highlight work variable>
 						double hBiasedL, hMaxK, hK, p;
-						double rs, rg, rh, rk, gs, gg, gh, gk, bs, bg, bh, bk;
+						double rs, rg, rh, gs, gg, gh, bs, bg, bh;
 						double rGrade, rPk, rKp, rOut, gGrade, gPk, gKp, gOut, bGrade, bPk, bKp, bOut;
 
 						// Cancellation is checked once per row. Rows not yet reached keep their
@@ -516,8 +516,9 @@ namespace WP7.Cydemex.Imaging.Effects
 								sb = (byte)(so);
 
 								// Both averages use integer division before widening to double,
-								// e.g. (10 + 10 + 11) / 3 = 10.
-								O = (or + og + ob) / 3;
+								// e.g. (10 + 10 + 11) / 3 = 10. A blurred average below 1
+								// counts as 1, so the ratios below stay finite.
+								O = Math.Max((or + og + ob) / 3, 1);
 								S = (sr + sg + sb) / 3;
 								A = O - S;
 								// lcL slides from the original luminance toward the blurred one:
@@ -549,18 +550,14 @@ namespace WP7.Cydemex.Imaging.Effects
 								rg = sr * k - rs;
 								//for saturation.
 								rh = rs + rg * _sSaturation;
-								//color rate.
-								rk = rh / sr;
 
 								gs = sg + S * (k - 1);
 								gg = sg * k - gs;
 								gh = gs + gg * _sSaturation;
-								gk = gh / sg;
 
 								bs = sb + S * (k - 1);
 								bg = sb * k - bs;
 								bh = bs + bg * _sSaturation;
-								bk = bh / sb;
 
 								//<Highlight calculation>
 								L = 255 - S;
@@ -574,26 +571,26 @@ namespace WP7.Cydemex.Imaging.Effects
 								p = L * hK - L;
 
 								//grade
-								rGrade = S - (S - sr * rk) * _hSaturation * hMaxK * sum;
+								rGrade = S - (S - rh) * _hSaturation * hMaxK * sum;
 								// With highlight saturation 0, rGrade is S and rKp becomes 1 - p /
 								// S. The highlight reduction is then the same fraction for all
 								// three channels.
 								rPk = p + S - rGrade;
 								rKp = 1 - rPk / rGrade;
 
-								gGrade = S - (S - sg * gk) * _hSaturation * hMaxK * sum;
+								gGrade = S - (S - gh) * _hSaturation * hMaxK * sum;
 								gPk = p + S - gGrade;
 								gKp = 1 - gPk / gGrade;
 
-								bGrade = S - (S - sb * bk) * _hSaturation * hMaxK * sum;
+								bGrade = S - (S - bh) * _hSaturation * hMaxK * sum;
 								bPk = p + S - bGrade;
 								bKp = 1 - bPk / bGrade;
 
-								// sr * rk equals rh, so each output is the shadow-adjusted channel
-								// scaled by its highlight factor.
-								rOut = sr * rk * rKp;
-								gOut = sg * gk * gKp;
-								bOut = sb * bk * bKp;
+								// Each output is the shadow-adjusted channel scaled by its
+								// highlight factor.
+								rOut = rh * rKp;
+								gOut = gh * gKp;
+								bOut = bh * bKp;
 
 								or = MathHelper.ClampToByte(rOut);
 								og = MathHelper.ClampToByte(gOut);

@@ -106,10 +106,12 @@ namespace WP7.Cydemex.Imaging.Effects
                     byte b = (byte)_p;
 
                     // Results outside 0..255 are clamped. For example, red (200, 0, 0) at the
-                    // default gives 300 and clamps to 255.
+                    // default gives 300 and clamps to 255. Green and blue take the pixel's own red
+                    // and green, not those just written.
+                    byte r0 = r, g0 = g;
                     r = MathHelper.ClampToByte(_rrgain * r + _rggain * g + _rbgain * b);
-                    g = MathHelper.ClampToByte(_grgain * r + _gggain * g + _gbgain * b);
-                    b = MathHelper.ClampToByte(_brgain * r + _bggain * g + _bbgain * b);
+                    g = MathHelper.ClampToByte(_grgain * r0 + _gggain * g + _gbgain * b);
+                    b = MathHelper.ClampToByte(_brgain * r0 + _bggain * g0 + _bbgain * b);
 
                     //write result back
                     _pixels[x] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
