@@ -96,8 +96,13 @@ namespace WP7.Cydemex.Tests
             phone.Tap(Strings.AppBarOpenButton);
             phone.Tap("Sepia");
             Assert.Equal("Sepia", phone.Page.CurrentView);
+            var log = AnalyticsHelper.Instance.Log;
+            var logged = new List<string>();
+            AnalyticsHelper.Instance.Log = e => logged.Add(e.Name);
 
             phone.Tap(Strings.AppBarOKButton);
+            AnalyticsHelper.Instance.Log = log;
+            Assert.Equal(new[] { "Sepia" }, logged);
             Assert.Equal("Main", phone.Page.CurrentView);
             Assert.True(CydemexApplication.Instance.BitmapModified);
             phone.Tap(Strings.AppBarSaveButton);

@@ -156,6 +156,17 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void FlickrSignInWithTheServicesDownSaysItCannotConnect()
+        {
+            var phone = StartSharing(false, Strings.AppBarShareButton);
+            _server.Dispose();
+            _server = null;
+            phone.Tap("ShareOnFlickrButton");
+
+            Until(phone, () => phone.Screen().Contains(Strings.FlickrLoginFailedMsg));
+        }
+
+        [Fact]
         public void TwitterUploadsThePhotoWithItsUserAndPassword()
         {
             var phone = StartSharing(false, Strings.AppBarShareButton);

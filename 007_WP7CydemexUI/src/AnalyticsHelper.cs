@@ -32,7 +32,7 @@ namespace WP7.Cydemex.UI
             // All exceptions are swallowed, so a failing or missing Log never reaches the caller.
             try
             {
-                if (DeviceInformation.DeviceType == DeviceType.Emulator)
+                if (DeviceInformation.DeviceType == DeviceType.Device)
                 {
                     this.Log(new AnalyticsEvent { Category = category, Name = action });
                 }
@@ -49,7 +49,7 @@ namespace WP7.Cydemex.UI
         {
             try
             {
-                if (DeviceInformation.DeviceType == DeviceType.Emulator)
+                if (DeviceInformation.DeviceType == DeviceType.Device)
                 {
                     this.Log(new AnalyticsEvent { Category = category, Name = action, ObjectName = label });
                 }
@@ -66,7 +66,7 @@ namespace WP7.Cydemex.UI
         {
             try
             {
-                if (DeviceInformation.DeviceType == DeviceType.Emulator)
+                if (DeviceInformation.DeviceType == DeviceType.Device)
                 {
                     this.Log(new AnalyticsEvent { Category = category, Name = action, ObjectName = label, Value = value });
                 }

@@ -437,6 +437,12 @@ namespace WP7.Cydemex.UI.Assets {
             }
         }
         
+        public static string FlickrLoginFailedMsg {
+            get {
+                return ResourceManager.GetString("FlickrLoginFailedMsg", resourceCulture);
+            }
+        }
+        
         public static string FlickrLoginLoginMsg {
             get {
                 return ResourceManager.GetString("FlickrLoginLoginMsg", resourceCulture);

@@ -89,6 +89,10 @@ namespace WP7.Cydemex.UI.Controls
                     var uri = FlickrApi.Instance.AuthCalcUrlMobile(Frob, FlickrNet.AuthLevel.Write);
                     Dispatcher.BeginInvoke(() => { WebBrowser.Navigate(new Uri(uri, UriKind.Absolute)); });
                 }
+                else
+                {
+                    Dispatcher.BeginInvoke(() => { ProgressText.Text = Strings.FlickrLoginFailedMsg; });
+                }
             });
         }
 
@@ -100,6 +104,10 @@ namespace WP7.Cydemex.UI.Controls
                 {
                     AuthToken = result.Result.Token;
                     Dispatcher.BeginInvoke(() => OnFlickrConnected(AuthToken));
+                }
+                else
+                {
+                    Dispatcher.BeginInvoke(() => { ProgressText.Text = Strings.FlickrLoginFailedMsg; });
                 }
             }));
         }

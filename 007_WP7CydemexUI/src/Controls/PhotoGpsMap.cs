@@ -67,8 +67,8 @@ namespace WP7.Cydemex.UI.Controls
                 var zoom = Math.Max(MinZoomLevel, Math.Min(MaxZoomLevel, value));
                 if (_zoom != zoom)
                 {
-                    _zoom = value;
-                    MapControl.ZoomLevel = value;
+                    _zoom = zoom;
+                    MapControl.ZoomLevel = zoom;
                 }
             }
         }

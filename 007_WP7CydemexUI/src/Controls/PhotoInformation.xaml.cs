@@ -20,6 +20,7 @@ namespace WP7.Cydemex.UI.Controls
         private double _latitude;
         private double _longitude;
         private bool _loadPushpin;
+        private GeoCoordinateWatcher _watcher;
 
         #endregion
 
@@ -108,6 +109,10 @@ namespace WP7.Cydemex.UI.Controls
             // Removing a new delegate works because delegate equality compares target and method,
             // so the handler added on load is detached.
             CydemexApplication.Instance.MainPage.PageOrientationChanged -= new EventHandler<OrientationChangedEventArgs>(MainPage_PageOrientationChanged);
+
+            // A watcher still waiting for its first report, or never started, is released here.
+            if (this._watcher != null)
+                this._watcher.Dispose();
         }
 
         void MainPage_PageOrientationChanged(object sender, OrientationChangedEventArgs e)
@@ -176,6 +181,7 @@ namespace WP7.Cydemex.UI.Controls
                     {
                         // Get the latest GPS location asynchronous
                         GeoCoordinateWatcher watcher = new GeoCoordinateWatcher();
+                        this._watcher = watcher;
 
                         if (watcher != null && watcher.Permission == GeoPositionPermission.Granted)
                         {

@@ -178,9 +178,9 @@ namespace WP7.Cydemex.UI.Presenters
             int h = wb.PixelHeight;
 
             double halfSizeDouble = size / 2.0;
-            // Half size is rounded to the nearest integer, so the square of size by size pixels is
-            // centred on the tap: size 7 gives an offset of 4.
-            int halfSizeInt = (int)(halfSizeDouble + 0.5);
+            // Half size is rounded down, so the square of size by size pixels is centred on the
+            // tap: size 7 gives offsets from -3 to 3.
+            int halfSizeInt = (int)halfSizeDouble;
 
             for (int j = 0; j < size; ++j)
             {

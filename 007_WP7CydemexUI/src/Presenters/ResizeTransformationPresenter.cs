@@ -223,6 +223,10 @@ namespace WP7.Cydemex.UI.Presenters
             Grid.SetColumn(this.ResizeGrid, 0);
             Grid.SetRow(this.ResizeGrid, 1);
             View.ConfigurationPanel.Children.Add(this.ResizeGrid);
+
+            // Locked proportions scale the pixel limits from the start, as ticking the box does.
+            if (this.ConstrainProportions)
+                this.ChangeUnit(this.SelectedUnit);
         }
 
         /// <summary>
