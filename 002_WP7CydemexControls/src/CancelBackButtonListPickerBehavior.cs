@@ -31,7 +31,9 @@ namespace WP7.Cydemex.Controls
         {
             // The page is only reachable once the picker is in the visual tree, so the lookup
             // waits for Loaded rather than OnAttached; if no page ancestor exists, back-key
-            // hooking is skipped.
+            // hooking is skipped. A later Loaded first unhooks the page found before.
+            if (this._page != null)
+                this._page.BackKeyPress -= this.Page_BackKeyPress;
             this._page = FindParentOfType<PhoneApplicationPage>(this.AssociatedObject);
             if (this._page != null)
                 this._page.BackKeyPress += this.Page_BackKeyPress;
