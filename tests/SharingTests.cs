@@ -150,6 +150,70 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void CancelStopsARunningUpload()
+        {
+            // A server that takes the upload and never answers; Cancel comes once the upload is sent.
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var uri = new Uri("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/");
+            var connections = new List<TcpClient>();
+            Action sent = () =>
+            {
+                var accept = silent.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(TimeSpan.FromSeconds(20)), "no upload");
+                connections.Add(accept.Result);
+                accept.Result.GetStream().ReadByte();
+            };
+
+            var facebook = Wait<FacebookWorkItem>(done =>
+            {
+                var item = FacebookApi.QueueFileUpload(uri, "t", MimeType.Jpeg, _services.Jpeg, done);
+                sent();
+                FacebookApi.Cancel(item);
+            });
+            var twitter = Wait<TwitterWorkItem>(done =>
+            {
+                var item = TwitterApi.QueueFileUpload(uri, MimeType.Jpeg, _services.Jpeg, done);
+                sent();
+                TwitterApi.Cancel(item);
+            });
+            connections.ForEach(connection => connection.Dispose());
+            silent.Stop();
+
+            Assert.IsType<FacebookException>(facebook.Error);
+            Assert.IsType<WebException>(twitter.Error);
+        }
+
+        [Fact]
+        public void FacebookReportsAnAnswerCutOffAsFacebookException()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            var uri = new Uri("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/");
+            Task.Run(() =>
+            {
+                // Reads the upload to its closing boundary, then the connection drops mid-answer.
+                using (var client = server.AcceptTcpClient())
+                {
+                    var stream = client.GetStream();
+                    var received = new System.Text.StringBuilder();
+                    var buffer = new byte[65536];
+                    int read;
+                    while (!received.ToString().EndsWith("--\r\n") && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        received.Append(System.Text.Encoding.Latin1.GetString(buffer, 0, read));
+                    }
+                    stream.Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\n{\"id\""));
+                }
+            });
+
+            var item = Wait<FacebookWorkItem>(done => FacebookApi.QueueFileUpload(uri, "t", MimeType.Jpeg, _services.Jpeg, done));
+            server.Stop();
+
+            Assert.IsType<FacebookException>(item.Error);
+        }
+
+        [Fact]
         public void FlickrSignsInAndUploadsThePhoto()
         {
             var flickr = new Flickr { ApiKey = "key", ApiSecret = "secret" };

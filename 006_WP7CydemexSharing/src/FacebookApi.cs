@@ -25,9 +25,14 @@ namespace WP7.Cydemex.Sharing
         /// </summary>
         private static bool _isProcessingRequest = false;
         /// <summary>
-        /// Current queue of tasks for the FacebookApi class
+        /// Current queue of tasks for the FacebookApi class; its lock guards it, the flag and the
+        /// running item, since requests complete on other threads
         /// </summary>
         private static List<FacebookWorkItem> _queue = new List<FacebookWorkItem>();
+        /// <summary>
+        /// The item started last, with its upload request (none for Get and Post items)
+        /// </summary>
+        private static HttpWebRequestData _running = new HttpWebRequestData();
         /// <summary>
         /// The webclient handling HttpPost and HttpGet
         /// </summary>
@@ -51,45 +56,58 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Cancels a queued FacebookWorkItem and returns it. Note, only works for
-        /// queued items. Items already being executed will not be cancelled
+        /// Cancels a queued or running FacebookWorkItem and returns it. Note, a running
+        /// item is aborted, and completes with the error that gives
         /// </summary>
         /// <param name="item">Item to cancel</param>
         public static void Cancel(FacebookWorkItem item)
         {
-            // Only waiting items can be removed. The item currently running has already left the
-            // list.
-            for (int i = 0; i < _queue.Count; i++)
+            lock (_queue)
             {
-                var queuedItem = _queue[i];
-                if (queuedItem == item)
+                // Only waiting items can be removed. The item currently running has already left the
+                // list.
+                for (int i = 0; i < _queue.Count; i++)
                 {
-                    // The item is removed before Completed runs, so a callback that queues new
-                    // work cannot pick up the cancelled item.
-                    _queue.RemoveAt(i);
-
-                    // We need to raise the event indicating the items should be "Complete"
-                    if (item.Completed != null)
+                    var queuedItem = _queue[i];
+                    if (queuedItem == item)
                     {
-                        // Save the item result to null
-                        queuedItem.Result = null;
+                        // The item is removed before Completed runs, so a callback that queues new
+                        // work cannot pick up the cancelled item.
+                        _queue.RemoveAt(i);
 
-                        // Process items result to FacebookException if needed
-                        ProcessErrorResponse(item);
+                        // We need to raise the event indicating the items should be "Complete"
+                        if (item.Completed != null)
+                        {
+                            // Save the item result to null
+                            queuedItem.Result = null;
 
-                        // Result is null, so ProcessErrorResponse adds no error. The callback sees
-                        // neither a result nor, unless it was already set, an error.
-                        item.Completed(item);
+                            // Process items result to FacebookException if needed
+                            ProcessErrorResponse(item);
+
+                            // Result is null, so ProcessErrorResponse adds no error. The callback sees
+                            // neither a result nor, unless it was already set, an error.
+                            item.Completed(item);
+                        }
+                        // Returning here means the running item is only looked at when the item was
+                        // not found in the queue.
+                        return;
                     }
-                    // Returning here means CancelAsync only runs when the item was not found in
-                    // the queue.
-                    return;
+                }
+
+                // One item runs at a time: an upload on its own request, a Get or Post on the one web
+                // client
+                if (_running.Item == item)
+                {
+                    if (_running.Request != null)
+                    {
+                        _running.Request.Abort();
+                    }
+                    else
+                    {
+                        _client.CancelAsync();
+                    }
                 }
             }
-
-            // Only one web client, so it could be that the item is the current
-            // executing item
-            _client.CancelAsync();
         }
 
         /// <summary>
@@ -210,8 +228,11 @@ namespace WP7.Cydemex.Sharing
             }
 
             // The flag is cleared even without a Completed callback, so later items still run.
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -242,8 +263,11 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Clearing the flag before the call lets the next queued item start.
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -253,8 +277,11 @@ namespace WP7.Cydemex.Sharing
         /// <param name="item"></param>
         private static void Add(FacebookWorkItem item)
         {
-            _queue.Add(item);
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _queue.Add(item);
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -280,7 +307,8 @@ namespace WP7.Cydemex.Sharing
         /// <summary>
         /// Main engine of this class. As long as there is a current process, it 
         /// will not try to start another process. When a process is done, the
-        /// next process will be started if the queue isn't empty
+        /// next process will be started if the queue isn't empty. Callers hold
+        /// the lock of _queue
         /// </summary>
         private static void ProcessRequestIfPossible()
         {
@@ -296,10 +324,11 @@ namespace WP7.Cydemex.Sharing
                 }
                 _isProcessingRequest = true;
 
-                // The queue works first in, first out. Once the item is removed here, Cancel can
-                // no longer find it.
+                // The queue works first in, first out. Once the item is removed here, Cancel finds
+                // it only as the running item.
                 FacebookWorkItem item = _queue[0];
                 _queue.RemoveAt(0);
+                _running = new HttpWebRequestData() { Item = item };
 
                 switch (item.TaskType)
                 {
@@ -309,7 +338,7 @@ namespace WP7.Cydemex.Sharing
                         request.Method = "POST";
                         request.ContentType = string.Format("multipart/form-data; boundary={0}", Boundary);
 
-                        var data = new HttpWebRequestData();
+                        var data = _running;
                         data.Request = request;
                         data.Item = item;
 
@@ -458,16 +487,34 @@ namespace WP7.Cydemex.Sharing
             byte[] bytes = CreatePostData(item.PostData, item.MimeType, item.AccessToken, item.Parameters);
 
             // write the data to the existing stream
-            using (Stream stream = data.Request.EndGetRequestStream(ar))
+            try
             {
-                // Write the data to the requeststream
-                stream.Write(bytes, 0, bytes.Length);
-                // The body must be fully written and closed before asking for the response.
-                stream.Close();
-            }
+                using (Stream stream = data.Request.EndGetRequestStream(ar))
+                {
+                    // Write the data to the requeststream
+                    stream.Write(bytes, 0, bytes.Length);
+                    // The body must be fully written and closed before asking for the response.
+                    stream.Close();
+                }
 
-            // Ask server for a respone - passes along the state again to get the information on what to do in the response
-            data.Request.BeginGetResponse(BeginResponse, data);
+                // Ask server for a respone - passes along the state again to get the information on what to do in the response
+                data.Request.BeginGetResponse(BeginResponse, data);
+            }
+            catch (WebException we)
+            {
+                // No connection, so no response will come: the item completes with the error here
+                item.Error = new FacebookException("Server", "An exception occured while sending data. Look at innerexception for details", we);
+                if (item.Completed != null)
+                {
+                    item.Completed(item);
+                }
+
+                lock (_queue)
+                {
+                    _isProcessingRequest = false;
+                    ProcessRequestIfPossible();
+                }
+            }
         }
 
         /// <summary>
@@ -480,8 +527,8 @@ namespace WP7.Cydemex.Sharing
 
             // Prepare to handle the response
             string result = null;
-            // Only WebException and SecurityException are wrapped here. Any other exception leaves
-            // this callback, so Completed never runs and the queue flag stays set.
+            // A WebException, an IOException (the connection broke while the answer was read)
+            // and a SecurityException are wrapped here.
             Exception exception = null;
             try
             {
@@ -506,7 +553,7 @@ namespace WP7.Cydemex.Sharing
                     response.Close();
                 }
             }
-            catch (WebException we)
+            catch (Exception we) when (we is WebException || we is IOException)
             {
                 // Some error occured with trying to communicatate with the server
                 exception = new FacebookException("Server", "An unknown exception occured. Look at innerexception for details", we);
@@ -533,8 +580,11 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Clearing the flag lets the next queued item start.
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
     }
 }

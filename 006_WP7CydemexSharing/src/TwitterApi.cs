@@ -23,9 +23,14 @@ namespace WP7.Cydemex.Sharing
         /// </summary>
         private static bool _isProcessingRequest = false;
         /// <summary>
-        /// Current queue of tasks for the TwitterApi class
+        /// Current queue of tasks for the TwitterApi class; its lock guards it, the flag and the
+        /// running item, since requests complete on other threads
         /// </summary>
         private static List<TwitterWorkItem> _queue = new List<TwitterWorkItem>();
+        /// <summary>
+        /// The item started last, with its upload request (none for Get and Post items)
+        /// </summary>
+        private static HttpWebRequestData _running = new HttpWebRequestData();
         /// <summary>
         /// The webclient handling HttpPost and HttpGet
         /// </summary>
@@ -48,45 +53,58 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Cancels a queued TwitterWorkItem and returns it. Note, only works for
-        /// queued items. Items already being executed will not be cancelled
+        /// Cancels a queued or running TwitterWorkItem and returns it. Note, a running
+        /// item is aborted, and completes with the error that gives
         /// </summary>
         /// <param name="item">Item to cancel</param>
         public static void Cancel(TwitterWorkItem item)
         {
-            // Only items still waiting are found here. An item already taken off the queue by
-            // ProcessRequestIfPossible is never in this list.
-            for (int i = 0; i < _queue.Count; i++)
+            lock (_queue)
             {
-                var queuedItem = _queue[i];
-                if (queuedItem == item)
+                // Only items still waiting are found here. An item already taken off the queue by
+                // ProcessRequestIfPossible is never in this list.
+                for (int i = 0; i < _queue.Count; i++)
                 {
-                    // The item is removed before Completed runs, so a callback that queues new
-                    // work cannot see the cancelled item again.
-                    _queue.RemoveAt(i);
-
-                    // We need to raise the event indicating the items should be "Complete"
-                    if (item.Completed != null)
+                    var queuedItem = _queue[i];
+                    if (queuedItem == item)
                     {
-                        // Save the item result to null
-                        queuedItem.Result = null;
+                        // The item is removed before Completed runs, so a callback that queues new
+                        // work cannot see the cancelled item again.
+                        _queue.RemoveAt(i);
 
-                        // Process items result to TwitterException if needed
-                        ProcessErrorResponse(item);
+                        // We need to raise the event indicating the items should be "Complete"
+                        if (item.Completed != null)
+                        {
+                            // Save the item result to null
+                            queuedItem.Result = null;
 
-                        // Result is null, so ProcessErrorResponse leaves Error as it was. The
-                        // callback gets no result and, unless Error was already set, no error.
-                        item.Completed(item);
+                            // Process items result to TwitterException if needed
+                            ProcessErrorResponse(item);
+
+                            // Result is null, so ProcessErrorResponse leaves Error as it was. The
+                            // callback gets no result and, unless Error was already set, no error.
+                            item.Completed(item);
+                        }
+                        // A match returns here, so the running item is only looked at when the item
+                        // was not queued.
+                        return;
                     }
-                    // A match returns here, so CancelAsync is only reached when the item was not
-                    // queued.
-                    return;
+                }
+
+                // One item runs at a time: an upload on its own request, a Get or Post on the one web
+                // client
+                if (_running.Item == item)
+                {
+                    if (_running.Request != null)
+                    {
+                        _running.Request.Abort();
+                    }
+                    else
+                    {
+                        _client.CancelAsync();
+                    }
                 }
             }
-
-            // Only one web client, so it could be that the item is the current
-            // executing item
-            _client.CancelAsync();
         }
 
         /// <summary>
@@ -176,8 +194,11 @@ namespace WP7.Cydemex.Sharing
 
             // The flag is cleared even when nobody listens for Completed, otherwise the queue
             // would stall for good.
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -204,8 +225,11 @@ namespace WP7.Cydemex.Sharing
                 item.Completed(item);
             }
 
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -215,8 +239,11 @@ namespace WP7.Cydemex.Sharing
         /// <param name="item"></param>
         private static void Add(TwitterWorkItem item)
         {
-            _queue.Add(item);
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _queue.Add(item);
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -241,7 +268,8 @@ namespace WP7.Cydemex.Sharing
         /// <summary>
         /// Main engine of this class. As long as there is a current process, it 
         /// will not try to start another process. When a process is done, the
-        /// next process will be started if the queue isn't empty
+        /// next process will be started if the queue isn't empty. Callers hold
+        /// the lock of _queue
         /// </summary>
         private static void ProcessRequestIfPossible()
         {
@@ -261,6 +289,7 @@ namespace WP7.Cydemex.Sharing
                 // this point Cancel can no longer remove it.
                 TwitterWorkItem item = _queue[0];
                 _queue.RemoveAt(0);
+                _running = new HttpWebRequestData() { Item = item };
 
                 switch (item.TaskType)
                 {
@@ -270,7 +299,7 @@ namespace WP7.Cydemex.Sharing
                         request.Method = "POST";
                         request.ContentType = string.Format("multipart/form-data; boundary={0}", Boundary);
 
-                        var data = new HttpWebRequestData();
+                        var data = _running;
                         data.Request = request;
                         data.Item = item;
 
@@ -364,17 +393,35 @@ namespace WP7.Cydemex.Sharing
             byte[] bytes = CreatePostData(item.PostData, item.MimeType, item.Parameters);
 
             // write the data to the existing stream
-            using (Stream stream = data.Request.EndGetRequestStream(ar))
+            try
             {
-                // Write the data to the requeststream
-                stream.Write(bytes, 0, bytes.Length);
-                // The body must be fully written and the stream closed before BeginGetResponse, or
-                // the request is not sent.
-                stream.Close();
-            }
+                using (Stream stream = data.Request.EndGetRequestStream(ar))
+                {
+                    // Write the data to the requeststream
+                    stream.Write(bytes, 0, bytes.Length);
+                    // The body must be fully written and the stream closed before BeginGetResponse, or
+                    // the request is not sent.
+                    stream.Close();
+                }
 
-            // Ask server for a respone - passes along the state again to get the information on what to do in the response
-            data.Request.BeginGetResponse(BeginResponse, data);
+                // Ask server for a respone - passes along the state again to get the information on what to do in the response
+                data.Request.BeginGetResponse(BeginResponse, data);
+            }
+            catch (Exception e)
+            {
+                // No connection, so no response will come: the item completes with the error here
+                item.Error = e;
+                if (item.Completed != null)
+                {
+                    item.Completed(item);
+                }
+
+                lock (_queue)
+                {
+                    _isProcessingRequest = false;
+                    ProcessRequestIfPossible();
+                }
+            }
         }
 
         /// <summary>
@@ -435,8 +482,11 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Whatever happened above, the flag is cleared and the next queued upload starts.
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
     }
 }
