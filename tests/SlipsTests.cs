@@ -70,7 +70,7 @@ namespace WP7.Cydemex.Tests
         public void SaturationMatricesReadEachPixelsOwnChannels()
         {
             // Red weighs the same in green and blue, so a change of red alone moves both alike.
-            WriteableBitmap bitmap = Filled(2, 1, 128);
+            WriteableBitmap bitmap = new WriteableBitmap(2, 1);
             bitmap.Pixels[0] = unchecked((int)0xFF008080);
             bitmap.Pixels[1] = unchecked((int)0xFFFF8080);
             int[] velvia = new Velvia(bitmap.Clone()).Apply().Pixels;
@@ -95,7 +95,7 @@ namespace WP7.Cydemex.Tests
         [Fact]
         public void CutoutKeepsADarkColourItSampled()
         {
-            WriteableBitmap bitmap = Filled(50, 50, 0);
+            WriteableBitmap bitmap = new WriteableBitmap(50, 50);
             for (int i = 0; i < bitmap.Pixels.Length; ++i)
             {
                 bitmap.Pixels[i] = i < 1250 ? unchecked((int)0xFFC80000) : unchecked((int)0xFF3C0A0A);
