@@ -13,13 +13,13 @@ namespace WP7.Cydemex.Sharing
         public string AuthToken { get; private set; }
 
         /// <summary>
-        /// Default constructor, that initializes the accessToken
+        /// Default constructor, that initializes the authToken
         /// </summary>
-        /// <param name="accessToken">Access token in use by Flickr</param>
-        public FlickrConnectedEventArgs(string accessToken)
+        /// <param name="authToken">Auth token in use by Flickr</param>
+        public FlickrConnectedEventArgs(string authToken)
         {
             // The token is set once here and is read-only afterwards.
-            AuthToken = accessToken;
+            AuthToken = authToken;
         }
     }
 }
