@@ -553,10 +553,10 @@ namespace WP7.Cydemex.Sharing
                     response.Close();
                 }
             }
-            catch (Exception we) when (we is WebException || we is IOException)
+            catch (Exception e) when (e is WebException || e is IOException)
             {
                 // Some error occured with trying to communicatate with the server
-                exception = new FacebookException("Server", "An unknown exception occured. Look at innerexception for details", we);
+                exception = new FacebookException("Server", "An unknown exception occured. Look at innerexception for details", e);
             }
             catch (SecurityException se)
             {
