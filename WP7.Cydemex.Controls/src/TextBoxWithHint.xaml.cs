@@ -33,55 +33,55 @@ namespace WP7.Cydemex.Controls
         /// </summary>
         private static void OnHeaderPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
-            if (obj != null)
+            var control = d as TextBoxWithHint;
+            if (control != null)
             {
-                obj.HeaderControl.Text = obj.Header;
+                control.HeaderControl.Text = control.Header;
             }
         }
         private static void OnHintPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
-            if (obj != null)
+            var control = d as TextBoxWithHint;
+            if (control != null)
             {
                 // The hint collapses for both null and empty strings. Because the markup starts it
                 // collapsed, it stays hidden until a non-empty hint is set.
-                obj.HintControl.Visibility = string.IsNullOrEmpty(obj.Hint) ? Visibility.Collapsed : Visibility.Visible;
-                obj.HintControl.Text = obj.Hint;
+                control.HintControl.Visibility = string.IsNullOrEmpty(control.Hint) ? Visibility.Collapsed : Visibility.Visible;
+                control.HintControl.Text = control.Hint;
             }
         }
         private static void OnTextHeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
-            if (obj != null)
+            var control = d as TextBoxWithHint;
+            if (control != null)
             {
-                var height = obj.TextHeight;
-                obj.TextControl.Height = height;
+                var height = control.TextHeight;
+                control.TextControl.Height = height;
             }
         }
         private static void OnTextWrappingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
+            var control = d as TextBoxWithHint;
 
-            if (obj != null)
+            if (control != null)
             {
-                obj.TextControl.TextWrapping = obj.TextWrapping;
+                control.TextControl.TextWrapping = control.TextWrapping;
             }
         }
         private static void OnMaxLengthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
-            if (obj != null)
+            var control = d as TextBoxWithHint;
+            if (control != null)
             {
-                obj.TextControl.MaxLength = obj.MaxLength;
+                control.TextControl.MaxLength = control.MaxLength;
             }
         }
         private static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = d as TextBoxWithHint;
-            if (obj != null)
+            var control = d as TextBoxWithHint;
+            if (control != null)
             {
-                obj.TextControl.Text = obj.Text;
+                control.TextControl.Text = control.Text;
             }
         }
         #endregion
