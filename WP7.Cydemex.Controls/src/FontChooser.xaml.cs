@@ -29,9 +29,9 @@ namespace WP7.Cydemex.Controls
             {
                 if (FontList.SelectedItem != null)
                 {
-                    FontRecord fr = (FontRecord)FontList.SelectedItem;
+                    FontRecord fontRecord = (FontRecord)FontList.SelectedItem;
 
-                    return fr.FontFamily;
+                    return fontRecord.FontFamily;
                 }
 
                 // With nothing selected, the getter falls back to PortableUserInterface instead of
@@ -62,9 +62,9 @@ namespace WP7.Cydemex.Controls
             // reports the fallback font.
             if (SelectedFontChanged != null)
             {
-                EventArgs<FontFamily> ev = new EventArgs<FontFamily>();
-                ev.DataObject = SelectedFontFamily;
-                SelectedFontChanged(this, ev);
+                EventArgs<FontFamily> args = new EventArgs<FontFamily>();
+                args.DataObject = SelectedFontFamily;
+                SelectedFontChanged(this, args);
             }
         }
     }
