@@ -409,14 +409,12 @@ namespace WP7.Cydemex.Controls
 
         private CheckBox InstantiateNewCheckBox()
         {
-            var checkBox = new CheckBox();
-            return checkBox;
+            return new CheckBox();
         }
 
         private ColorPalette InstantiateNewColorPalette()
         {
-            var colorSelector = new ColorPalette();
-            return colorSelector;
+            return new ColorPalette();
         }
 
         private TextBox InstantiateNewTextBox()

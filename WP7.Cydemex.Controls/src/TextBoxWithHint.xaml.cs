@@ -55,8 +55,7 @@ namespace WP7.Cydemex.Controls
             var control = d as TextBoxWithHint;
             if (control != null)
             {
-                var height = control.TextHeight;
-                control.TextControl.Height = height;
+                control.TextControl.Height = control.TextHeight;
             }
         }
         private static void OnTextWrappingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
