@@ -91,13 +91,13 @@ namespace WP7.Cydemex.Imaging
 
             if (constrainProportions)
             {
-                scaleX = scaleY = Math.Min((double)maxWidth / (double)originalWidth,
-                                           (double)maxHeight / (double)originalHeight);
+                scaleX = scaleY = Math.Min((double)maxWidth / originalWidth,
+                                           (double)maxHeight / originalHeight);
             }
             else
             {
-                scaleX = (double)maxWidth / (double)originalWidth;
-                scaleY = (double)maxHeight / (double)originalHeight;
+                scaleX = (double)maxWidth / originalWidth;
+                scaleY = (double)maxHeight / originalHeight;
             }
 
             int newWidth = !constrainProportions ? maxWidth : MathHelper.Round(originalWidth * scaleX);
@@ -138,7 +138,7 @@ namespace WP7.Cydemex.Imaging
             RotateTransform transform = new RotateTransform();
             transform.CenterX = originalHeight / 2.0;
             transform.CenterY = originalHeight / 2.0;
-            transform.Angle = 90.0f;
+            transform.Angle = 90.0;
 
             WriteableBitmap result = new WriteableBitmap(originalHeight, originalWidth);
             result.Render(imageControl, transform);
@@ -164,7 +164,7 @@ namespace WP7.Cydemex.Imaging
             RotateTransform transform = new RotateTransform();
             transform.CenterX = originalWidth / 2.0;
             transform.CenterY = originalWidth / 2.0;
-            transform.Angle = -90.0f;
+            transform.Angle = -90.0;
 
             WriteableBitmap result = new WriteableBitmap(originalHeight, originalWidth);
             result.Render(imageControl, transform);
@@ -312,7 +312,7 @@ namespace WP7.Cydemex.Imaging
             // swapped back afterwards.
             bool flip = width < height;
             double aspect = flip ? ((double)width / height) : ((double)height / width);
-            double targetAspect = ((double)aspecH / (double)aspecW);
+            double targetAspect = ((double)aspecH / aspecW);
             double currentW = (flip) ? height : width,
                    currentH = (flip) ? width : height;
 

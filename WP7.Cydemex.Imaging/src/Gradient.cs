@@ -33,7 +33,7 @@ namespace WP7.Cydemex.Imaging
             {
                 // The new stop is placed by its own offset, so it may end up at a different index.
                 _stops.RemoveAt(index);
-                CreateOrUpdate((GradientStop)value);
+                CreateOrUpdate(value);
             }
         }
 

@@ -334,10 +334,10 @@ namespace WP7.Cydemex.Imaging
                 // The weights add up to 1024, so the shifted value always fits in a byte.
                 intensity = (byte)(((b * 117) + (g * 601) + (r * 306)) >> 10);
 
-                ++_info[(int)r].R;
-                ++_info[(int)g].G;
-                ++_info[(int)b].B;
-                ++_info[(int)intensity].Y;
+                ++_info[r].R;
+                ++_info[g].G;
+                ++_info[b].B;
+                ++_info[intensity].Y;
             }
         }
         #endregion

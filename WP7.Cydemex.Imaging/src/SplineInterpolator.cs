@@ -124,12 +124,10 @@ namespace WP7.Cydemex.Imaging
         private IList<double> GetSortedKeys()
         {
             List<double> keyList = new List<double>();
-            double key;
 
             foreach (double k in _points.Keys)
             {
-                key = (double)k;
-                keyList.Add(key);
+                keyList.Add(k);
             }
 
             return keyList.OrderBy(k => k).ToList();
