@@ -19,20 +19,20 @@ namespace WP7.Cydemex.Imaging
             WriteableBitmap result = new WriteableBitmap(width, height);
             Random random = new Random(seed);
             int[] pixels = result.Pixels;
-            // x is the flat index across rows, always equal to y * width + xx.
-            int x = 0;
+            // index is the flat index across rows, always equal to y * width + x.
+            int index = 0;
 
             for (int y = 0; y < height; ++y)
             {
-                for (int xx = 0; xx < width; ++xx, ++x)
+                for (int x = 0; x < width; ++x, ++index)
                 {
                     try
                     {
-                        pixels[x] = random.Next(0, int.MaxValue);
+                        pixels[index] = random.Next(0, int.MaxValue);
                     }
                     catch (Exception)
                     {
-                        pixels[x] = 0;
+                        pixels[index] = 0;
                     }
                 }
             }
@@ -56,17 +56,17 @@ namespace WP7.Cydemex.Imaging
             int[] resultPixels = result.Pixels;
             int resultWidth = width,
                 resultHeight = height;
-            int r = 0;
-            int p0;
+            int resultIndex = 0;
+            int patternIndex;
 
             for (int y = 0; y < resultHeight; ++y)
             {
                 for (int x = 0; x < resultWidth; ++x)
                 {
-                    p0 = PixelOps.GetPixelPosition(patternWidth, patternHeight, x % patternWidth, y % patternHeight);
-                    resultPixels[r] = patternPixels[p0];
+                    patternIndex = PixelOps.GetPixelPosition(patternWidth, patternHeight, x % patternWidth, y % patternHeight);
+                    resultPixels[resultIndex] = patternPixels[patternIndex];
 
-                    ++r;
+                    ++resultIndex;
                 }
             }
 
@@ -277,33 +277,33 @@ namespace WP7.Cydemex.Imaging
                 return new Rect(0, 0, width, height);
             }
 
-            int aspecW = 0,
-                aspecH = 0;
+            int ratioWidth = 0,
+                ratioHeight = 0;
 
             switch (aspectRatioOption)
             {
                 case AspectsRatios.OneOne:
                     {
-                        aspecW = 1;
-                        aspecH = 1;
+                        ratioWidth = 1;
+                        ratioHeight = 1;
                         break;
                     }
                 case AspectsRatios.FourThree:
                     {
-                        aspecW = 4;
-                        aspecH = 3;
+                        ratioWidth = 4;
+                        ratioHeight = 3;
                         break;
                     }
                 case AspectsRatios.ThreeTwo:
                     {
-                        aspecW = 3;
-                        aspecH = 2;
+                        ratioWidth = 3;
+                        ratioHeight = 2;
                         break;
                     }
                 case AspectsRatios.SixteenNine:
                     {
-                        aspecW = 16;
-                        aspecH = 9;
+                        ratioWidth = 16;
+                        ratioHeight = 9;
                         break;
                     }
             }
@@ -312,7 +312,7 @@ namespace WP7.Cydemex.Imaging
             // swapped back afterwards.
             bool flip = width < height;
             double aspect = flip ? ((double)width / height) : ((double)height / width);
-            double targetAspect = ((double)aspecH / aspecW);
+            double targetAspect = ((double)ratioHeight / ratioWidth);
             double currentW = (flip) ? height : width,
                    currentH = (flip) ? width : height;
 
@@ -401,8 +401,8 @@ namespace WP7.Cydemex.Imaging
                 // Every UTF-8 byte counts as one level, so a non-ASCII character takes up several
                 // levels.
                 byte[] dictionary = Encoding.UTF8.GetBytes(alphabet);
-                int position;
-                byte a, rr, g, b;
+                int pixel;
+                byte a, r, g, b;
                 double intensity;
                 // For example, 8 characters give step 32, so intensity 100 maps to index 3. The
                 // maximum of 255 maps to 7, so the index always stays below the alphabet length.
@@ -418,17 +418,17 @@ namespace WP7.Cydemex.Imaging
 
                     for (int x = 0; x < charsPerLine; ++x)
                     {
-                        position = pixels[PixelOps.GetPixelPosition(width, height, (int)(x * charWidth), (int)(y * charHeight))];
+                        pixel = pixels[PixelOps.GetPixelPosition(width, height, (int)(x * charWidth), (int)(y * charHeight))];
 
-                        a = (byte)(position >> 24);
-                        rr = (byte)(position >> 16);
-                        g = (byte)(position >> 8);
-                        b = (byte)position;
+                        a = (byte)(pixel >> 24);
+                        r = (byte)(pixel >> 16);
+                        g = (byte)(pixel >> 8);
+                        b = (byte)pixel;
 
                         // The weights 306 + 601 + 117 add up to 1024, so >> 10 gives a weighted
                         // average in 0–255. Multiplying by alpha / 255 makes transparent pixels
                         // dark.
-                        intensity = (((rr * 306) + (g * 601) + (b * 117)) >> 10) * a / 255.0;
+                        intensity = (((r * 306) + (g * 601) + (b * 117)) >> 10) * a / 255.0;
 
                         buffer[k] = dictionary[(int)(intensity / step)];
 
