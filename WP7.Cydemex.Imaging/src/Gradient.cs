@@ -83,11 +83,11 @@ namespace WP7.Cydemex.Imaging
         /// </summary>
         private void CreateOrUpdate(GradientStop stop)
         {
-            foreach (GradientStop stopp in _stops)
+            foreach (GradientStop existing in _stops)
             {
-                if (stopp.Offset == stop.Offset)
+                if (existing.Offset == stop.Offset)
                 {
-                    _stops.Remove(stopp);
+                    _stops.Remove(existing);
                     break;
                 }
             }

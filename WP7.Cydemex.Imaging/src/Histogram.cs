@@ -130,7 +130,7 @@ namespace WP7.Cydemex.Imaging
         public int GetMedian(Channel channel)
         {
             int total = Count(channel);
-            int k = 0;
+            int runningCount = 0;
             int result = -1;
             int i = 0;
 
@@ -141,20 +141,20 @@ namespace WP7.Cydemex.Imaging
                 switch (channel)
                 {
                     case Channel.Red:
-                        k += info.R;
+                        runningCount += info.R;
                         break;
                     case Channel.Green:
-                        k += info.G;
+                        runningCount += info.G;
                         break;
                     case Channel.Blue:
-                        k += info.B;
+                        runningCount += info.B;
                         break;
                     case Channel.Intensity:
-                        k += info.Y;
+                        runningCount += info.Y;
                         break;
                 }
 
-                if (k * 2 > total)
+                if (runningCount * 2 > total)
                 {
                     result = i;
 
@@ -172,7 +172,7 @@ namespace WP7.Cydemex.Imaging
         {
             int total = Count(channel);
             double mean = GetMean(channel);
-            double stdDev = 0;
+            double sumOfSquares = 0;
 
             if (total == 0)
             {
@@ -186,21 +186,21 @@ namespace WP7.Cydemex.Imaging
                 switch (channel)
                 {
                     case Channel.Red:
-                        stdDev += (i - mean) * (i - mean) * info.R;
+                        sumOfSquares += (i - mean) * (i - mean) * info.R;
                         break;
                     case Channel.Green:
-                        stdDev += (i - mean) * (i - mean) * info.G;
+                        sumOfSquares += (i - mean) * (i - mean) * info.G;
                         break;
                     case Channel.Blue:
-                        stdDev += (i - mean) * (i - mean) * info.B;
+                        sumOfSquares += (i - mean) * (i - mean) * info.B;
                         break;
                     case Channel.Intensity:
-                        stdDev += (i - mean) * (i - mean) * info.Y;
+                        sumOfSquares += (i - mean) * (i - mean) * info.Y;
                         break;
                 }
             }
 
-            return Math.Sqrt(stdDev / total);
+            return Math.Sqrt(sumOfSquares / total);
         }
 
         public int GetUpperBound(Channel channel)
@@ -217,7 +217,7 @@ namespace WP7.Cydemex.Imaging
         public int GetUpperBound(Channel channel, double thresholdPercentage)
         {
             int i = 255;
-            int k = 0;
+            int runningCount = 0;
             int threshold = (int)(Count(channel) * thresholdPercentage / 100.0);
 
             for (; i > 0; --i)
@@ -227,20 +227,20 @@ namespace WP7.Cydemex.Imaging
                 switch (channel)
                 {
                     case Channel.Red:
-                        k += info.R;
+                        runningCount += info.R;
                         break;
                     case Channel.Green:
-                        k += info.G;
+                        runningCount += info.G;
                         break;
                     case Channel.Blue:
-                        k += info.B;
+                        runningCount += info.B;
                         break;
                     case Channel.Intensity:
-                        k += info.Y;
+                        runningCount += info.Y;
                         break;
                 }
 
-                if (k > threshold)
+                if (runningCount > threshold)
                 {
                     break;
                 }
@@ -261,7 +261,7 @@ namespace WP7.Cydemex.Imaging
         public int GetLowerBound(Channel channel, double thresholdPercentage)
         {
             int i = 0;
-            int k = 0;
+            int runningCount = 0;
             int threshold = (int)(Count(channel) * thresholdPercentage / 100.0);
 
             for (; i < 255; ++i)
@@ -271,20 +271,20 @@ namespace WP7.Cydemex.Imaging
                 switch (channel)
                 {
                     case Channel.Red:
-                        k += info.R;
+                        runningCount += info.R;
                         break;
                     case Channel.Green:
-                        k += info.G;
+                        runningCount += info.G;
                         break;
                     case Channel.Blue:
-                        k += info.B;
+                        runningCount += info.B;
                         break;
                     case Channel.Intensity:
-                        k += info.Y;
+                        runningCount += info.Y;
                         break;
                 }
 
-                if (k > threshold)
+                if (runningCount > threshold)
                 {
                     break;
                 }

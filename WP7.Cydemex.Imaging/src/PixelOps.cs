@@ -58,12 +58,12 @@ namespace WP7.Cydemex.Imaging
             xRatio = x - iniX;
             xOpposite = 1 - xRatio;
 
-            int posAux1 = iniY * width;
-            int posAux2 = nextY * width;
-            Pixel ul = pixels[posAux1 + iniX];
-            Pixel ur = pixels[posAux1 + nextX];
-            Pixel bl = pixels[posAux2 + iniX];
-            Pixel br = pixels[posAux2 + nextX];
+            int rowStart = iniY * width;
+            int nextRowStart = nextY * width;
+            Pixel ul = pixels[rowStart + iniX];
+            Pixel ur = pixels[rowStart + nextX];
+            Pixel bl = pixels[nextRowStart + iniX];
+            Pixel br = pixels[nextRowStart + nextX];
 
             // The weights add up to 1, so each channel stays within 0–255 before the cast
             // truncates it.
@@ -117,14 +117,14 @@ namespace WP7.Cydemex.Imaging
         public static Pixel[] CopyPixels(int[] pixels)
         {
             int totalPixels = pixels.Length;
-            Pixel[] sample = new Pixel[totalPixels];
+            Pixel[] copy = new Pixel[totalPixels];
 
             for (int i = 0; i < totalPixels; ++i)
             {
-                sample[i] = pixels[i];
+                copy[i] = pixels[i];
             }
 
-            return sample;
+            return copy;
         }
     }
 }

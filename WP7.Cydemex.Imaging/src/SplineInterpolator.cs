@@ -105,9 +105,9 @@ namespace WP7.Cydemex.Imaging
 
                 _y2[i] = (ratio - 1.0) / sig;
 
-                double temp = ((_points[keys[i + 1]] - _points[keys[i]]) / (keys[i + 1] - keys[i])) - ((_points[keys[i]] - _points[keys[i - 1]]) / (keys[i] - keys[i - 1]));
+                double slopeChange = ((_points[keys[i + 1]] - _points[keys[i]]) / (keys[i + 1] - keys[i])) - ((_points[keys[i]] - _points[keys[i - 1]]) / (keys[i] - keys[i - 1]));
 
-                u[i] = (6.0 * temp / dxx - ratio * u[i - 1]) / sig;
+                u[i] = (6.0 * slopeChange / dxx - ratio * u[i - 1]) / sig;
             }
 
             _y2[n - 1] = 0;
