@@ -16,10 +16,10 @@ namespace System.Windows
         /// <summary>
         /// Call GetValue safely
         /// </summary>
-        /// <param name="obj">The DependencyObject</param>
+        /// <param name="dependencyObject">The DependencyObject</param>
         /// <param name="property">The DependencyProperty</param>
         /// <returns>The property value if the method execution succeded or null otherwise.</returns>
-        public static object GetValueSafe(this DependencyObject obj, DependencyProperty property)
+        public static object GetValueSafe(this DependencyObject dependencyObject, DependencyProperty property)
         {
             object value = null;
 
@@ -27,20 +27,20 @@ namespace System.Windows
             {
                 // Off the UI thread GetValue throws, so the read is passed to the Dispatcher and
                 // waited on for up to DISPATCHER_TIMEOUT milliseconds.
-                value = obj.GetValue(property);
+                value = dependencyObject.GetValue(property);
             }
             catch (Exception)
             {
-                ManualResetEvent ev = new ManualResetEvent(false);
+                ManualResetEvent done = new ManualResetEvent(false);
 
-                obj.Dispatcher.BeginInvoke(() =>
+                dependencyObject.Dispatcher.BeginInvoke(() =>
                 {
-                    value = obj.GetValue(property);
-                    ev.Set();
+                    value = dependencyObject.GetValue(property);
+                    done.Set();
                 });
 
                 // If the wait times out, value is still null and null is returned.
-                ev.WaitOne(DISPATCHER_TIMEOUT);
+                done.WaitOne(DISPATCHER_TIMEOUT);
             }
 
             return value;
@@ -48,29 +48,29 @@ namespace System.Windows
         /// <summary>
         /// Call SetValue safely
         /// </summary>
-        /// <param name="obj">The DependencyObject</param>
+        /// <param name="dependencyObject">The DependencyObject</param>
         /// <param name="property">The DependencyProperty</param>
         /// <param name="value">The value to set</param>
-        public static void SetValueSafe(this DependencyObject obj, DependencyProperty property, object value)
+        public static void SetValueSafe(this DependencyObject dependencyObject, DependencyProperty property, object value)
         {
             try
             {
                 // The fallback below runs only if the direct call throws.
-                obj.SetValue(property, value);
+                dependencyObject.SetValue(property, value);
             }
             catch (Exception)
             {
-                ManualResetEvent ev = new ManualResetEvent(false);
+                ManualResetEvent done = new ManualResetEvent(false);
 
-                obj.Dispatcher.BeginInvoke(() =>
+                dependencyObject.Dispatcher.BeginInvoke(() =>
                 {
-                    obj.SetValue(property, value);
-                    ev.Set();
+                    dependencyObject.SetValue(property, value);
+                    done.Set();
                 });
 
                 // Returns after at most DISPATCHER_TIMEOUT milliseconds, whether or not the value
                 // has been set by then.
-                ev.WaitOne(DISPATCHER_TIMEOUT);
+                done.WaitOne(DISPATCHER_TIMEOUT);
             }
         }
     }
