@@ -105,9 +105,9 @@ namespace WP7.Cydemex.Imaging
 
                 _y2[i] = (ratio - 1.0) / sig;
 
-                double temp = ((_points[keys[i + 1]] - _points[keys[i]]) / (keys[i + 1] - keys[i])) - ((_points[keys[i]] - _points[keys[i - 1]]) / (keys[i] - keys[i - 1]));
+                double slopeChange = ((_points[keys[i + 1]] - _points[keys[i]]) / (keys[i + 1] - keys[i])) - ((_points[keys[i]] - _points[keys[i - 1]]) / (keys[i] - keys[i - 1]));
 
-                u[i] = (6.0 * temp / dxx - ratio * u[i - 1]) / sig;
+                u[i] = (6.0 * slopeChange / dxx - ratio * u[i - 1]) / sig;
             }
 
             _y2[n - 1] = 0;
@@ -124,12 +124,10 @@ namespace WP7.Cydemex.Imaging
         private IList<double> GetSortedKeys()
         {
             List<double> keyList = new List<double>();
-            double key;
 
             foreach (double k in _points.Keys)
             {
-                key = (double)k;
-                keyList.Add(key);
+                keyList.Add(k);
             }
 
             return keyList.OrderBy(k => k).ToList();
