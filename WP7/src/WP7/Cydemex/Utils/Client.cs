@@ -10,8 +10,8 @@ namespace WP7.Cydemex.Utils
         /// </summary>
         public static string GetVersion()
         {
-            Assembly application = Application.Current != null ? Application.Current.GetType().Assembly : Assembly.GetExecutingAssembly();
-            return application.GetName().Version.ToString();
+            Assembly assembly = Application.Current != null ? Application.Current.GetType().Assembly : Assembly.GetExecutingAssembly();
+            return assembly.GetName().Version.ToString();
         }
     }
 }

@@ -144,34 +144,34 @@ namespace WP7.Cydemex.Utils
         private bool FontExists(FontFamily fontFamily)
         {
             //Create a TextBlock, set the font, set some text
-            var tb = new TextBlock();
-            tb.FontFamily = fontFamily;
-            tb.FontSize = 10;
-            tb.Text = "cydemex";
+            var textBlock = new TextBlock();
+            textBlock.FontFamily = fontFamily;
+            textBlock.FontSize = 10;
+            textBlock.Text = "cydemex";
             // Layout must be done before rendering, or the bitmap may capture an unmeasured block.
-            tb.UpdateLayout();
+            textBlock.UpdateLayout();
 
-            var tb2 = new TextBlock();
+            var fallbackTextBlock = new TextBlock();
             // Reference rendering uses the fallback font at the same size and text, so any
             // difference comes from the font itself.
-            tb2.FontFamily = new FontFamily("Portable User Interface");
-            tb2.FontSize = 10;
-            tb2.Text = "cydemex";
-            tb2.UpdateLayout();
+            fallbackTextBlock.FontFamily = new FontFamily("Portable User Interface");
+            fallbackTextBlock.FontSize = 10;
+            fallbackTextBlock.Text = "cydemex";
+            fallbackTextBlock.UpdateLayout();
 
             //Create a writeableBitmap and render the newly created TextBlock to it
-            WriteableBitmap writeableBitmap = new WriteableBitmap(tb, null);
+            WriteableBitmap writeableBitmap = new WriteableBitmap(textBlock, null);
 
-            WriteableBitmap bitmap2 = new WriteableBitmap(tb2, null);
+            WriteableBitmap fallbackBitmap = new WriteableBitmap(fallbackTextBlock, null);
 
             //Compare the results of the WriteableBitmap with the generic font that is
             //provided.  If they are the same, it means the font does not exist (as 
             //we aren't rendering that given font as significantly different than the default
 
-            bool exists = !IsIdentical(writeableBitmap, bitmap2);
+            bool exists = !IsIdentical(writeableBitmap, fallbackBitmap);
 
             // Frees both bitmaps right away, since this check can make many short-lived bitmaps.
-            System.GCHelper.Collect(new object[] { writeableBitmap, bitmap2 });
+            System.GCHelper.Collect(new object[] { writeableBitmap, fallbackBitmap });
 
             return exists;
         }
@@ -195,16 +195,16 @@ namespace WP7.Cydemex.Utils
             }
             else
             {
-                int[] p1 = bitmap.Pixels;
-                int[] p2 = compareBitmap.Pixels;
+                int[] pixels = bitmap.Pixels;
+                int[] comparePixels = compareBitmap.Pixels;
 
-                //note, p1 and p2 should be same length, as we did the PixelSize check above
-                int len = p1.Length;
+                //note, pixels and comparePixels should be same length, as we did the PixelSize check above
+                int len = pixels.Length;
 
                 for(int i = 0; i < len; i++)
                 {
                     // Stops at the first differing pixel; identical bitmaps need a full scan.
-                    if (p1[i] != p2[i])
+                    if (pixels[i] != comparePixels[i])
                     {
                         identical = false;
                         break;

@@ -39,23 +39,23 @@ namespace WP7.Cydemex.Utils {
     /// <param name="defaultValue">The initial value to use if the key does not exist</param>
     /// <returns>The value or the default value</returns>
     public T GetValue<T>(string key, T defaultValue) {
-      T rv = defaultValue;
+      T value = defaultValue;
       if (!String.IsNullOrEmpty(key)) {
         // If the stored value is of another type, the cast throws; that is swallowed and the
         // default is returned, leaving the stored value as it is.
         try {
-          object o = GetValue(key);
-          if (o != null) {
-            rv = (T) o;
+          object storedValue = GetValue(key);
+          if (storedValue != null) {
+            value = (T) storedValue;
           } else {
             // A key holding null reads the same as a missing key, so it is replaced with the
             // default here.
-            SetValue(key, rv);
+            SetValue(key, value);
           }
         }
         catch (Exception) { }
       }
-      return rv;
+      return value;
     }
 
     /// <summary>
