@@ -90,7 +90,7 @@ namespace WP7.Cydemex.Tests
 
             chooser.SelectedFontFamily = new FontFamily("No Such Font");
 
-            Assert.Same(FontLogics.Instances.PortableUserInterface, chooser.SelectedFontFamily);
+            Assert.Same(FontLogics.Instance.PortableUserInterface, chooser.SelectedFontFamily);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace WP7.Cydemex.Controls
         public FontChooser()
         {
             InitializeComponent();
-            DataContext = FontLogics.Instances.Fonts;
+            DataContext = FontLogics.Instance.Fonts;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -36,7 +36,7 @@ namespace WP7.Cydemex.Controls
 
                 // With nothing selected, the getter falls back to PortableUserInterface instead of
                 // returning null.
-                return FontLogics.Instances.PortableUserInterface;
+                return FontLogics.Instance.PortableUserInterface;
             }
             set
             {
@@ -46,10 +46,10 @@ namespace WP7.Cydemex.Controls
                     // Families are compared by their string form, so two distinct FontFamily
                     // instances naming the same font still match. Single throws if more than one
                     // record shares that name.
-                    if (FontLogics.Instances.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Count() > 0)
-                        FontList.SelectedItem = FontLogics.Instances.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Single();
+                    if (FontLogics.Instance.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Count() > 0)
+                        FontList.SelectedItem = FontLogics.Instance.Fonts.Where(f => f.FontFamily.ToString() == value.ToString()).Single();
                     else
-                        FontList.SelectedItem = FontLogics.Instances.Fonts.Single(f => f.FontFamily == FontLogics.Instances.PortableUserInterface);
+                        FontList.SelectedItem = FontLogics.Instance.Fonts.Single(f => f.FontFamily == FontLogics.Instance.PortableUserInterface);
                 }
             }
         }

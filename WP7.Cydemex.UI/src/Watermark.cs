@@ -28,7 +28,7 @@ namespace WP7.Cydemex.UI
             EnableOnShare = false;
             Text = string.Empty;
 
-            FontFamilyName = FontLogics.Instances.PortableUserInterface.Source;
+            FontFamilyName = FontLogics.Instance.PortableUserInterface.Source;
             // Text height is a share of the bitmap's shorter side, so the watermark scales with
             // photo size.
             FontSizeInPercent = 10;

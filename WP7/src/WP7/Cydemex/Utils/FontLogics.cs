@@ -37,7 +37,7 @@ namespace WP7.Cydemex.Utils
 
         private static FontLogics _instance;
 
-        public static FontLogics Instances
+        public static FontLogics Instance
         {
             get
             {
