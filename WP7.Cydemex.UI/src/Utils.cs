@@ -91,26 +91,26 @@ namespace WP7.Cydemex.UI
                             // Thumbnail tags and the tags written below are removed first, so each
                             // re-added tag appears only once.
                             if (property.Tag.ToString().Contains("Thumbnail") ||
-                                (int)property.Tag == 100305 ||
-                                (int)property.Tag == 100315 ||
-                                (int)property.Tag == 240962 ||
-                                (int)property.Tag == 240963 ||
-                                (int)property.Tag == 100274)
+                                property.Tag == ExifTag.Software ||
+                                property.Tag == ExifTag.Artist ||
+                                property.Tag == ExifTag.PixelXDimension ||
+                                property.Tag == ExifTag.PixelYDimension ||
+                                property.Tag == ExifTag.Orientation)
                             {
                                 exif.Properties.Remove(property.Tag);
                             }
                         }
 
                         exif.Thumbnail = null;
-                        exif.Properties.Add((ExifTag)100305, new ExifAscii((ExifTag)100305, "Cydemex Photo Editor"));
+                        exif.Properties.Add(ExifTag.Software, new ExifAscii(ExifTag.Software, "Cydemex Photo Editor"));
 
                         if (!string.IsNullOrEmpty(AppSettings.Current.ArtistName))
                         {
-                            exif.Properties.Add((ExifTag)100315, new ExifAscii((ExifTag)100315, AppSettings.Current.ArtistName));
+                            exif.Properties.Add(ExifTag.Artist, new ExifAscii(ExifTag.Artist, AppSettings.Current.ArtistName));
                         }
 
-                        exif.Properties.Add((ExifTag)240962, new ExifUInt((ExifTag)240962, Convert.ToUInt32(bitmap.PixelWidth)));
-                        exif.Properties.Add((ExifTag)240963, new ExifUInt((ExifTag)240963, Convert.ToUInt32(bitmap.PixelHeight)));
+                        exif.Properties.Add(ExifTag.PixelXDimension, new ExifUInt(ExifTag.PixelXDimension, Convert.ToUInt32(bitmap.PixelWidth)));
+                        exif.Properties.Add(ExifTag.PixelYDimension, new ExifUInt(ExifTag.PixelYDimension, Convert.ToUInt32(bitmap.PixelHeight)));
 
                         // If anything in this block throws, imageStream is still the plain JPEG,
                         // so the image is saved without metadata rather than not at all.
