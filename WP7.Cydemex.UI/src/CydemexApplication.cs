@@ -106,9 +106,7 @@ namespace WP7.Cydemex.UI
                 // The action runs only on success. On error or cancel it is never called.
                 if (!args.Cancelled && args.Error == null)
                 {
-                    Changelog changelog;
-                    changelog = Changelog.Load(args.Result);
-                    action(changelog);
+                    action(Changelog.Load(args.Result));
                 }
             };
 

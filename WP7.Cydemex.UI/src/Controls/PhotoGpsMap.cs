@@ -253,14 +253,14 @@ namespace WP7.Cydemex.UI.Controls
                     double min_d = (int)(lat * 60);
                     lat = lat - (min_d / 60);
 
-                    double sec_d = (double)(lat * 3600);
+                    double sec_d = lat * 3600;
                     lat = lat - (sec_d / 3600);
 
                     // Degrees and minutes are whole numbers over 1; only the seconds keep a
                     // fractional part.
                     MathEx.UFraction32 d = new MathEx.UFraction32((uint)deg_d, 1);
                     MathEx.UFraction32 m = new MathEx.UFraction32((uint)min_d, 1);
-                    MathEx.UFraction32 s = new MathEx.UFraction32((double)sec_d);
+                    MathEx.UFraction32 s = new MathEx.UFraction32(sec_d);
 
                     exifFile.Properties.Add(
                         ExifLibrary.ExifTag.GPSLatitude, 
@@ -284,7 +284,7 @@ namespace WP7.Cydemex.UI.Controls
                     min_d = (int)(lon * 60);
                     lon = lon - (min_d / 60);
 
-                    sec_d = (double)(lon * 3600);
+                    sec_d = lon * 3600;
                     lon = lon - (sec_d / 3600);
 
                     d = new MathEx.UFraction32((uint)deg_d, 1);
