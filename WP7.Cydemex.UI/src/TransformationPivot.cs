@@ -31,12 +31,12 @@ namespace WP7.Cydemex.UI
             var ordered = from t in _transformations
                           orderby t.Title
                           select t;
-            var col = new Collection<Transformation>();
+            var transformations = new Collection<Transformation>();
             foreach (Transformation t in ordered)
             {
-                col.Add(t);
+                transformations.Add(t);
             }
-            _transformations = col;
+            _transformations = transformations;
         }
     }
 }

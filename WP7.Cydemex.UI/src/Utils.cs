@@ -57,12 +57,12 @@ namespace WP7.Cydemex.UI
         /// </summary>
         public static byte[] ReadStream(Stream stream)
         {
-            var writeable = new byte[stream.Length];
+            var bytes = new byte[stream.Length];
             stream.Seek(0, SeekOrigin.Begin);
-            stream.Read(writeable, 0, (int)stream.Length);
+            stream.Read(bytes, 0, (int)stream.Length);
             stream.Seek(0, SeekOrigin.Begin);
 
-            return writeable;
+            return bytes;
         }
 
         #region SaveBitmap

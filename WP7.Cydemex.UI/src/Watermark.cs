@@ -109,21 +109,21 @@ namespace WP7.Cydemex.UI
 
                 tb.Opacity = Opacity / 100.0;
 
-                var p = new TranslateTransform();
+                var offset = new TranslateTransform();
 
                 switch (VerticalAlignment)
                 {
                     case VerticalAlignment.Top:
                         // Keeps a margin of 2% of the height from the top and bottom edges.
-                        p.Y = bitmap.PixelHeight * 2 / 100.0; // skip top
+                        offset.Y = bitmap.PixelHeight * 2 / 100.0; // skip top
                         break;
                     case VerticalAlignment.Center:
                         // ActualHeight is read from a TextBlock that is not in the visual tree and
                         // has not been measured.
-                        p.Y = bitmap.PixelHeight / 2.0 - tb.ActualHeight / 2;
+                        offset.Y = bitmap.PixelHeight / 2.0 - tb.ActualHeight / 2;
                         break;
                     case VerticalAlignment.Bottom:
-                        p.Y = bitmap.PixelHeight - tb.ActualHeight - bitmap.PixelHeight * 2 /100.0; // skip bottom
+                        offset.Y = bitmap.PixelHeight - tb.ActualHeight - bitmap.PixelHeight * 2 /100.0; // skip bottom
                         break;
                     // Stretch leaves the offset at 0, placing the text at that edge.
                     case VerticalAlignment.Stretch:
@@ -135,13 +135,13 @@ namespace WP7.Cydemex.UI
                 {
                     case HorizontalAlignment.Left:
                         // Horizontal margin is 3% of the width from the left and right edges.
-                        p.X = bitmap.PixelWidth * 3 / 100.0; // skip left;
+                        offset.X = bitmap.PixelWidth * 3 / 100.0; // skip left;
                         break;
                     case HorizontalAlignment.Center:
-                        p.X = bitmap.PixelWidth / 2.0 - tb.ActualWidth / 2;
+                        offset.X = bitmap.PixelWidth / 2.0 - tb.ActualWidth / 2;
                         break;
                     case HorizontalAlignment.Right:
-                        p.X = bitmap.PixelWidth - tb.ActualWidth - bitmap.PixelWidth * 3 / 100.0; // skip right;
+                        offset.X = bitmap.PixelWidth - tb.ActualWidth - bitmap.PixelWidth * 3 / 100.0; // skip right;
                         break;
                     case HorizontalAlignment.Stretch:
                     default:
@@ -150,7 +150,7 @@ namespace WP7.Cydemex.UI
                 }
                 // Render only queues the element; Invalidate is what commits it to the pixel
                 // buffer.
-                bitmap.Render(tb, p);
+                bitmap.Render(tb, offset);
                 bitmap.Invalidate();
             }
         }

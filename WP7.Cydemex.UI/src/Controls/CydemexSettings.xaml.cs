@@ -281,12 +281,12 @@ namespace WP7.Cydemex.UI.Controls
             var horizontalAlignment = this.HorizontalAlignmentList.ItemsSource as Dictionary<HorizontalAlignment, string>;
             try
             {
-                var selecteHorizontalAlignment = watermark.HorizontalAlignment;
+                var selectedHorizontalAlignment = watermark.HorizontalAlignment;
                 int selectedIndex = 0;
                 int index = 0;
                 foreach (var key in horizontalAlignment.Keys)
                 {
-                    if (key.Equals(selecteHorizontalAlignment))
+                    if (key.Equals(selectedHorizontalAlignment))
                     {
                         selectedIndex = index;
                         break;

@@ -431,9 +431,9 @@ namespace WP7.Cydemex.UI.Controls
                 geocodeRequest.Query = QueryText.Text;
 
                 // Create the geocode service client
-                var binGeocodeService = new GeocodeServiceClient();
+                var geocodeService = new GeocodeServiceClient();
 
-                binGeocodeService.GeocodeCompleted += (obj, args) =>
+                geocodeService.GeocodeCompleted += (obj, args) =>
                     {
                         try
                         {
@@ -457,7 +457,7 @@ namespace WP7.Cydemex.UI.Controls
                     };
 
                 //Make the geocode request.
-                binGeocodeService.GeocodeAsync(geocodeRequest);
+                geocodeService.GeocodeAsync(geocodeRequest);
             }
             catch (Exception)
             {

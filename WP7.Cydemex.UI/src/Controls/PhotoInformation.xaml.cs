@@ -263,22 +263,22 @@ namespace WP7.Cydemex.UI.Controls
         /// </summary>
         void LoadHistogramGraph(Histogram histogram)
         {
-            var min = 0.0;
+            var max = 0.0;
             var height = this.HistogramImage.Height;
             var histogramToDraw = new WriteableBitmap(256, (int)height);
             var histogramPixels = histogramToDraw.Pixels;
 
             // Draw
             for (int i = 0; i < 256; i++)
-                min = Math.Max(min, histogram[i].Y);
+                max = Math.Max(max, histogram[i].Y);
             // The tallest bin of the Y series, after square root, sets the full height; e.g. a
             // peak of 10000 gives 100, so a bin of 2500 fills half. An all-zero Y series makes
             // this 0 and the division yields no bars.
-            min = Math.Sqrt(min);
+            max = Math.Sqrt(max);
 
             for (int x = 0; x < 256; x++)
             {
-                var h = (int)(height * Math.Sqrt(histogram[x].R) / min);
+                var h = (int)(height * Math.Sqrt(histogram[x].R) / max);
                 // The channel intensity rises from 128 to 255 across x, and channels are OR-ed so
                 // overlapping bars blend.
                 var color = unchecked((int)0xff000000 | (128 + x / 2) << 16);
@@ -288,7 +288,7 @@ namespace WP7.Cydemex.UI.Controls
 
             for (int x = 0; x < 256; x++)
             {
-                var h = (int)(height * Math.Sqrt(histogram[x].G) / min);
+                var h = (int)(height * Math.Sqrt(histogram[x].G) / max);
                 var color = unchecked((int)0xff000000 | (128 + x / 2) << 8);
                 for (int y = 0; y < h; y++)
                     histogramPixels[PixelOps.GetSafePixelPosition(256, (int)height, x, (int)height - y - 1)] |= color;
@@ -296,7 +296,7 @@ namespace WP7.Cydemex.UI.Controls
 
             for (int x = 0; x < 256; x++)
             {
-                var h = (int)(height * Math.Sqrt(histogram[x].B) / min);
+                var h = (int)(height * Math.Sqrt(histogram[x].B) / max);
                 var color = unchecked((int)0xff000000 | (128 + x / 2));
                 for (int y = 0; y < h; y++)
                     histogramPixels[PixelOps.GetSafePixelPosition(256, (int)height, x, (int)height - y - 1)] |= color;

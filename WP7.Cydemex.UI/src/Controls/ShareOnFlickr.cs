@@ -43,7 +43,7 @@ namespace WP7.Cydemex.UI.Controls
 		/// </summary>
 		private void UploadButton_Click(object sender, RoutedEventArgs e)
 		{
-			WriteableBitmap tempWB = null;
+			WriteableBitmap resizedBitmap = null;
 
 			try
 			{
@@ -58,28 +58,28 @@ namespace WP7.Cydemex.UI.Controls
 
 				// Each side is capped on its own at 800; for example 3264x2448 asks for 800x800,
 				// and the final size comes from PixelWidth and PixelHeight read back afterwards.
-				tempWB = CydemexApplication.Instance.Bitmap.AdjustBitmapSize(
+				resizedBitmap = CydemexApplication.Instance.Bitmap.AdjustBitmapSize(
 						Math.Min(width, 800),
 						Math.Min(height, 800),
 						true);
 
-				width = tempWB.PixelWidth;
-				height = tempWB.PixelHeight;
+				width = resizedBitmap.PixelWidth;
+				height = resizedBitmap.PixelHeight;
 
 				// The saving and uploading are queued on the dispatcher, so this method returns
-				// before tempWB is used. The finally block below therefore collects it before that
-				// queued work runs.
+				// before resizedBitmap is used. The finally block below therefore collects it before
+				// that queued work runs.
 				Dispatcher.BeginInvoke(() =>
 				{
 					if (AppSettings.Current.Watermark.EnableOnShare)
 					{
 						CydemexApplication.Instance.UserHistorySteps.Add("AddWatermark");
-						AppSettings.Current.Watermark.Render(tempWB);
+						AppSettings.Current.Watermark.Render(resizedBitmap);
 						AnalyticsHelper.Instance.Track("Image", "AddWatermark");
 					}
 
 					Utils.SaveBitmap(
-					tempWB,
+					resizedBitmap,
 					CydemexApplication.Instance.ExifData,
 					AppSettings.Current.JpegQuality,
 					(stream, fileName) =>
@@ -119,10 +119,10 @@ namespace WP7.Cydemex.UI.Controls
 										// longer appears.
 										if (AppSettings.Current.ActionAfterSave == ActionAfterSave.NotDefined)
 										{
-											var result2 = MessageBox.Show(Strings.ShareOnFlickrAfterSaveMsg, Strings.AppTitle, MessageBoxButton.OKCancel);
+											var answer = MessageBox.Show(Strings.ShareOnFlickrAfterSaveMsg, Strings.AppTitle, MessageBoxButton.OKCancel);
 											// With OKCancel only OK can confirm; Yes is also
 											// accepted.
-											if (result2 == MessageBoxResult.Yes || result2 == MessageBoxResult.OK)
+											if (answer == MessageBoxResult.Yes || answer == MessageBoxResult.OK)
 												AppSettings.Current.ActionAfterSave = ActionAfterSave.ShareOnFlickr;
 											else
 												AppSettings.Current.ActionAfterSave = ActionAfterSave.None;
@@ -146,7 +146,7 @@ namespace WP7.Cydemex.UI.Controls
 			}
 			finally
 			{
-				GCHelper.Collect(tempWB);
+				GCHelper.Collect(resizedBitmap);
 			}
 		}
 
