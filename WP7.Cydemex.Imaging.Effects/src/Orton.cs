@@ -94,9 +94,9 @@ namespace WP7.Cydemex.Imaging.Effects
             int originalPixel, blurredPixel;
             byte originalR, originalG, originalB, blurredR, blurredG, blurredB;
             // Cancelling stops between rows, and rows not yet reached stay blurred.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     originalPixel = originalPixels[pixelPosition];
                     originalR = (byte)(originalPixel >> 16);
@@ -121,7 +121,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
                 // Only multiples of 5 are reported. For 400 rows, row 100 gives 100 × 20 / 400 +
                 // 80 = 85.
-                int overallProgress = (int)((height + 1) * 20 / (double)sourceHeight + 80);
+                int overallProgress = (int)((y + 1) * 20 / (double)sourceHeight + 80);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

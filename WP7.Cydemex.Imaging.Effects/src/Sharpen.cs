@@ -74,9 +74,9 @@ namespace WP7.Cydemex.Imaging.Effects
             byte sourceR, sourceG, sourceB, newR, newG, newB, tempPixelR, tempPixelG, tempPixelB;
             int valueR, valueG, valueB;
             // Cancellation is checked per row, and rows below keep their original values.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     pixelOriginal = originalPixels[pixelPosition];
                     sourceR = (byte)(pixelOriginal >> 16);
@@ -94,12 +94,12 @@ namespace WP7.Cydemex.Imaging.Effects
                     // centre, black neighbours), hence the clamp to a byte below.
                     for (int offsetY = -1; offsetY <= 1; offsetY++)
                     {
-                        int sampleY = height + offsetY;
+                        int sampleY = y + offsetY;
                         for (int offsetX = -1; offsetX <= 1; offsetX++)
                         {
                             // Samples past the border go through GetSafePixelPosition, so edge
                             // pixels still subtract nine samples.
-                            int sampleX = width + offsetX;
+                            int sampleX = x + offsetX;
 
                             // get the pixel value
                             tempPosition = PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, sampleX, sampleY);
@@ -126,7 +126,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
 
                 // Progress is sent only when the whole percent is a multiple of 5.
-                int overallProgress = (int)((height + 1) * 100 / (double)sourceHeight);
+                int overallProgress = (int)((y + 1) * 100 / (double)sourceHeight);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

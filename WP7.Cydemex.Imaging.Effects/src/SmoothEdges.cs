@@ -151,9 +151,9 @@ namespace WP7.Cydemex.Imaging.Effects
             int deltaX, deltaY, delta;
             // Cancellation is checked once per row. Rows not yet reached stay as the blurred
             // grayscale image.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     px = originalPixels[pixelPosition];
                     originalR = (byte)(px >> 16);
@@ -167,10 +167,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     // Neighbour positions past the image edge go through GetSafePixelPosition
                     // instead of indexing the array directly. A negative offset from the angle
                     // samples to the left or above.
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width + _offsetX, height)];
+                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x + _offsetX, y)];
                     pointXR = (byte)pz;
 
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width, height + _offsetY)];
+                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x, y + _offsetY)];
                     pointYR = (byte)pz;
 
                     deltaX = (pointR - pointXR) * (pointR - pointXR);
@@ -190,7 +190,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
                 // Progress is sent only when the whole percent is a multiple of 5, so many rows
                 // repeat one value. With 1000 rows, rows 500 to 533 all report 85.
-                int overallProgress = (int)((height + 1) * 30 / (double)sourceHeight + 70);
+                int overallProgress = (int)((y + 1) * 30 / (double)sourceHeight + 70);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

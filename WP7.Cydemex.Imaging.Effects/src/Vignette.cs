@@ -167,18 +167,18 @@ namespace WP7.Cydemex.Imaging.Effects
             byte sourceR, sourceG, sourceB;
             double deltaX, deltaY, distance, delta;
             // Cancellation is checked per row, and rows below stay as they were.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
                 // The vertical distance depends only on the row, so it is computed once per row.
-                deltaY = (_centerY - height) * _scaleY;
-                for (int width = 0; width < sourceWidth; width++)
+                deltaY = (_centerY - y) * _scaleY;
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     pixel = sourcePixels[pixelPosition];
                     sourceR = (byte)(pixel >> 16);
                     sourceG = (byte)(pixel >> 8);
                     sourceB = (byte)pixel;
 
-                    deltaX = (_centerX - width) * _scaleX;
+                    deltaX = (_centerX - x) * _scaleX;
                     distance = MathHelper.Distance(deltaX, deltaY);
                     if (distance > _radius)
                     {
@@ -200,7 +200,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
 
                 // Progress covers the full 0 to 100 here and is sent only on multiples of 5.
-                int overallProgress = (int)((height + 1) * 100 / (double)sourceHeight);
+                int overallProgress = (int)((y + 1) * 100 / (double)sourceHeight);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);
