@@ -85,7 +85,7 @@ namespace WP7.Cydemex.Imaging.Effects
             WriteableBitmap source = this.Source;
             int[] sourcePixels = source.Pixels;
             int width = source.PixelWidth, height = source.PixelHeight;
-            int posOld = 0;
+            int progress = 0;
             // Holds the original colours, because the blur and grayscale steps below overwrite the
             // source pixels.
             var copy = (int[])sourcePixels.Clone();
@@ -129,10 +129,10 @@ namespace WP7.Cydemex.Imaging.Effects
                             sourcePixels[pos] = unchecked((int)0xff000000) | (R << 16) | (G << 8) | B;
                             pos++;
                         }
-                        posOld = (int)((y + 1) * 30.0 / height + 70.0);
-                        if (posOld % 5 == 0)
+                        progress = (int)((y + 1) * 30.0 / height + 70.0);
+                        if (progress % 5 == 0)
                         {
-                            this.UpdateProgress(posOld);
+                            this.UpdateProgress(progress);
                         }
                     }
                 }

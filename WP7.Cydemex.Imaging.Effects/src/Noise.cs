@@ -80,7 +80,7 @@ namespace WP7.Cydemex.Imaging.Effects
             // The generator is seeded, so the same Seed on a picture of the same size reproduces
             // the same pattern.
             var rand = new Random(this.Seed);
-            int posOld = 0;
+            int progress = 0;
             int pos = 0;
             int argb;
             byte srcr, srcg, srcb;
@@ -106,17 +106,17 @@ namespace WP7.Cydemex.Imaging.Effects
                     dst[pos] = unchecked((int)0xff000000) | (srcr << 16) | (srcg << 8) | srcb;
                     pos++;
                 }
-                posOld = (int)((y + 1) * 100.0 / height);
-                if (posOld % 5 == 0)
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0)
                 {
-                    this.UpdateProgress(posOld);
+                    this.UpdateProgress(progress);
                 }
             }
         }
         private void AddColoredNoise(int[] dst, int width, int height, double amount)
         {
             var rand = new Random(this.Seed);
-            int posOld = 0;
+            int progress = 0;
             int pos = 0;
             int argb;
             byte srcr, srcg, srcb;
@@ -137,17 +137,17 @@ namespace WP7.Cydemex.Imaging.Effects
                     dst[pos] = unchecked((int)0xff000000) | (srcr << 16) | (srcg << 8) | srcb;
                     pos++;
                 }
-                posOld = (int)((y + 1) * 100.0 / height);
-                if (posOld % 5 == 0)
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0)
                 {
-                    this.UpdateProgress(posOld);
+                    this.UpdateProgress(progress);
                 }
             }
         }
         private void AddSaltAndPepperNoise(int[] dst, int width, int height, double amount)
         {
             var rand = new Random(this.Seed);
-            int posOld = 0;
+            int progress = 0;
             int pos = 0;
             int argb;
             byte srcr, srcg, srcb;
@@ -185,10 +185,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     dst[pos] = unchecked((int)0xff000000) | (srcr << 16) | (srcg << 8) | srcb;
                     pos++;
                 }
-                posOld = (int)((y + 1) * 100.0 / height);
-                if (posOld % 5 == 0)
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0)
                 {
-                    this.UpdateProgress(posOld);
+                    this.UpdateProgress(progress);
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace WP7.Cydemex.Imaging.Effects
             WriteableBitmap source = this.Source;
             int[] sourcePixels = source.Pixels;
             int width = source.PixelWidth, height = source.PixelHeight;
-            int posOld = 0;
+            int progress = 0;
             // The unblurred pixels are kept here because BoxBlur below overwrites the source
             // pixels in place, and the loop needs both versions.
             var copy = (int[])sourcePixels.Clone();
@@ -105,10 +105,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     }
                     // Progress is sent only when the value lands on a multiple of 5. The same
                     // value can repeat over several consecutive rows.
-                    posOld = (int)((y + 1) * 20.0 / height + 80.0);
-                    if (posOld % 5 == 0)
+                    progress = (int)((y + 1) * 20.0 / height + 80.0);
+                    if (progress % 5 == 0)
                     {
-                        this.UpdateProgress(posOld);
+                        this.UpdateProgress(progress);
                     }
                 }
                 GCHelper.Collect(copy);
