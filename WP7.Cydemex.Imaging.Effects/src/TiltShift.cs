@@ -130,10 +130,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
             //local data
             var pixels = bitmap.Pixels;
-            int pim0w = bitmap.PixelWidth;
-            int pim0h = bitmap.PixelHeight;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
 
-            int i;
+            int progress;
             int x, y, p;
             int cr, cg, cb, r, g, b;
             double off;
@@ -151,26 +151,26 @@ namespace WP7.Cydemex.Imaging.Effects
             blur.Apply();
 
             p = 0;
-            for (y = 0; y < pim0h && !Cancelled; ++y)
+            for (y = 0; y < height && !Cancelled; ++y)
             {
                 // Vertical distance of this row from the band centre. It is the same for every
                 // pixel in the row.
                 off = Math.Abs(_centerY - y);
 
                 x = 0;
-                while (x < pim0w)
+                while (x < width)
                 {
                     //local pixels
-                    cr = srcPixels[p];
-                    b = (byte)(cr >> 16);
-                    g = (byte)(cr >> 8);
-                    r = (byte)cr;
+                    cb = srcPixels[p];
+                    r = (byte)(cb >> 16);
+                    g = (byte)(cb >> 8);
+                    b = (byte)cb;
 
                     //global pixels
-                    cr = pixels[p];
-                    cb = (byte)(cr >> 16);
-                    cg = (byte)(cr >> 8);
-                    cr = (byte)cr;
+                    cb = pixels[p];
+                    cr = (byte)(cb >> 16);
+                    cg = (byte)(cb >> 8);
+                    cb = (byte)cb;
 
                     //compute
                     if(off > _radius)
@@ -180,28 +180,28 @@ namespace WP7.Cydemex.Imaging.Effects
                         // quotient is positive infinity rather than an exception.
                         var dist = MathHelper.Clamp((off - _radius) / _smoothness, 0, 1);
                         // Moves from the sharp value toward the blurred one.
-                        b = (byte)MathHelper.Lerp(b, cb, dist);
-                        g = (byte)MathHelper.Lerp(g, cg, dist);
                         r = (byte)MathHelper.Lerp(r, cr, dist);
+                        g = (byte)MathHelper.Lerp(g, cg, dist);
+                        b = (byte)MathHelper.Lerp(b, cb, dist);
                     }
 
                     // The matrix runs on every pixel, inside the sharp band as well.
-                    cb = MathHelper.ClampToByte(b * _rr + g * _rg + r * _rb);
-                    cg = MathHelper.ClampToByte(b * _gr + g * _gg + r * _gb);
-                    cr = MathHelper.ClampToByte(b * _br + g * _bg + r * _bb);
+                    cr = MathHelper.ClampToByte(r * _rr + g * _rg + b * _rb);
+                    cg = MathHelper.ClampToByte(r * _gr + g * _gg + b * _gb);
+                    cb = MathHelper.ClampToByte(r * _br + g * _bg + b * _bb);
 
                     //store result
-                    pixels[p] = unchecked((int)0xff000000 | (cb << 16) | (cg << 8) | (cr));
+                    pixels[p] = unchecked((int)0xff000000 | (cr << 16) | (cg << 8) | (cb));
 
                     ++x;
                     ++p;
                 }
 
                 //update progress
-                i = (int)(((y + 1) * 20.0) / pim0h + 80.0);
-                if ((i % 5) == 0)
+                progress = (int)(((y + 1) * 20.0) / height + 80.0);
+                if ((progress % 5) == 0)
                 {
-                    UpdateProgress(i);
+                    UpdateProgress(progress);
                 }
             }
 
