@@ -110,17 +110,17 @@ namespace WP7.Cydemex.Imaging.Effects
                             byte R = (byte)(argbOld >> 16), G = (byte)(argbOld >> 8), B = (byte)argbOld;
 
                             // Only the low (blue) byte of the smoothed grey image is read.
-                            byte BelvitraBYTE = (byte)sourcePixels[pos];
+                            byte pointR = (byte)sourcePixels[pos];
                             // Neighbours can fall past any edge because offsets may be negative,
                             // so their positions go through GetSafePixelPosition rather than pos
                             // plus an offset.
-                            byte BelvitraRBYTE = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x + _offsetX, y)];
-                            byte BelvitraBBYTE = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x, y + _offsetY)];
+                            byte pointXR = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x + _offsetX, y)];
+                            byte pointYR = (byte)grey[PixelOps.GetSafePixelPosition(width, height, x, y + _offsetY)];
 
-                            int BelvitraB = (BelvitraBYTE - BelvitraRBYTE) * (BelvitraBYTE - BelvitraRBYTE);
-                            int BelvitraA = (BelvitraBYTE - BelvitraBBYTE) * (BelvitraBYTE - BelvitraBBYTE);
+                            int deltaX = (pointR - pointXR) * (pointR - pointXR);
+                            int deltaY = (pointR - pointYR) * (pointR - pointYR);
 
-                            byte value = _lut[(int)System.Math.Sqrt(BelvitraB + BelvitraA)];
+                            byte value = _lut[(int)System.Math.Sqrt(deltaX + deltaY)];
 
                             R = _blendMode[R, value];
                             G = _blendMode[G, value];

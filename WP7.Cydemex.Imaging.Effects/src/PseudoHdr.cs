@@ -200,7 +200,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     byte r0, g0, b0;
                     double sR, sG, sB;
                     double cB;
-                    double s, d;
+                    double s, rFinal;
                     double sA, sAvg;
                     double m;
                     // With the fixed tonal ranges, sRange is 0.3 * (1 - 0.2) = 0.24 and hRange is
@@ -210,14 +210,14 @@ namespace WP7.Cydemex.Imaging.Effects
                     // Remaps compression from 1.5..3.0 to about 0.83..1.33, e.g. (1.5 + 1) / 3 =
                     // 0.833.
                     _compression = (_compression + 1.0) / 3.0;
-                    double maxSourceFactor, maxFactor;
-                    double maxResult;
+                    double rValue, gValue;
+                    double bValue;
                     double rTest;
                     double rMod, rInv, rFactor;
                     double rModSat, gModSat, bModSat;
                     double rModInvMod;
                     double rResult, gResult, bResult;
-                    double discard;
+                    double difference;
                     // Cancellation is checked once per row. A cancelled run leaves the rows after
                     // it blurred but not toned.
                     for (int y = 0; y < height && !Cancelled; y++)
@@ -265,19 +265,19 @@ namespace WP7.Cydemex.Imaging.Effects
                             // them: 0 keeps the offset, 1 keeps the scaling. The result is the
                             // shadow-adjusted channel.
                             rModSat = r0 + cB * (rMod - 1);
-                            discard = (r0 * rMod) - rModSat;
-                            maxSourceFactor = rModSat + discard * _sSaturation;
-                            rResult = maxSourceFactor;
+                            difference = (r0 * rMod) - rModSat;
+                            rValue = rModSat + difference * _sSaturation;
+                            rResult = rValue;
 
                             gModSat = g0 + cB * (rMod - 1);
-                            discard = (g0 * rMod) - gModSat;
-                            maxFactor = gModSat + discard * _sSaturation;
-                            gResult = maxFactor;
+                            difference = (g0 * rMod) - gModSat;
+                            gValue = gModSat + difference * _sSaturation;
+                            gResult = gValue;
 
                             bModSat = b0 + cB * (rMod - 1);
-                            discard = (b0 * rMod) - bModSat;
-                            maxResult = bModSat + discard * _sSaturation;
-                            bResult = maxResult;
+                            difference = (b0 * rMod) - bModSat;
+                            bValue = bModSat + difference * _sSaturation;
+                            bResult = bValue;
 
                             rInv = 255.0 - cB;
                             // The highlight weight mirrors the shadow weight on 255 - m. It is
@@ -290,25 +290,25 @@ namespace WP7.Cydemex.Imaging.Effects
                             // shadow factor, so the shadow pass must run first.
                             rModInvMod = (rInv * rMod) - rInv;
                             rModSat = cB - (cB - rResult) * _hSaturation * rFactor * s;
-                            discard = rModInvMod + cB - rModSat;
-                            maxSourceFactor = 1.0 - (discard / rModSat);
+                            difference = rModInvMod + cB - rModSat;
+                            rValue = 1.0 - (difference / rModSat);
 
                             gModSat = cB - (cB - gResult) * _hSaturation * rFactor * s;
-                            discard = rModInvMod + cB - gModSat;
-                            maxFactor = 1.0 - (discard / gModSat);
+                            difference = rModInvMod + cB - gModSat;
+                            gValue = 1.0 - (difference / gModSat);
 
                             bModSat = cB - (cB - bResult) * _hSaturation * rFactor * s;
-                            discard = rModInvMod + cB - bModSat;
-                            maxResult = 1.0 - (discard / bModSat);
+                            difference = rModInvMod + cB - bModSat;
+                            bValue = 1.0 - (difference / bModSat);
 
                             // Each shadow-adjusted channel gets its highlight factor. Red is held
-                            // in d.
-                            d = rResult * maxSourceFactor;
-                            gResult = gResult * maxFactor;
-                            bResult = bResult * maxResult;
+                            // in rFinal.
+                            rFinal = rResult * rValue;
+                            gResult = gResult * gValue;
+                            bResult = bResult * bValue;
 
                             // Final clamping step.
-                            r = MathHelper.ClampToByte(d);
+                            r = MathHelper.ClampToByte(rFinal);
                             g = MathHelper.ClampToByte(gResult);
                             b = MathHelper.ClampToByte(bResult);
 

@@ -64,10 +64,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap wb = Source;
-            int[] dst = wb.Pixels;
-            int w = wb.PixelWidth;
-            int h = wb.PixelHeight;
+            WriteableBitmap bitmap = Source;
+            int[] dst = bitmap.Pixels;
+            int w = bitmap.PixelWidth;
+            int h = bitmap.PixelHeight;
 
             int progress = 0;
             int[] gradient = null;
@@ -77,19 +77,19 @@ namespace WP7.Cydemex.Imaging.Effects
                     // The canvas and the render into a WriteableBitmap need the UI thread.
                     // gradient is filled inside this delegate and read by the loop below, so the
                     // delegate must have finished when CrossThreadContext returns.
-                    Canvas c = new Canvas();
+                    Canvas canvas = new Canvas();
                     // Sizing the canvas to w × h makes gradient[i] line up with dst[i]. Any other
                     // size breaks the shared index.
-                    c.Width = w;
-                    c.Height = h;
-                    c.Background = GetRainbowGradient();
-                    WriteableBitmap b = new WriteableBitmap(c, null);
-                    Hsl hsl = new Hsl(b);
+                    canvas.Width = w;
+                    canvas.Height = h;
+                    canvas.Background = GetRainbowGradient();
+                    WriteableBitmap rainbow = new WriteableBitmap(canvas, null);
+                    Hsl hsl = new Hsl(rainbow);
                     // Hue -180..180 shifts only the gradient, never the photo.
                     hsl.Hue = Hue;
-                    b = hsl.Apply();
-                    gradient = (int[])b.Pixels.Clone();
-                    GCHelper.Collect(b, c, hsl.Source, hsl);
+                    rainbow = hsl.Apply();
+                    gradient = (int[])rainbow.Pixels.Clone();
+                    GCHelper.Collect(rainbow, canvas, hsl.Source, hsl);
                 });
             // Building the gradient counts as 0..70, and the blend loop fills 70..100.
             UpdateProgress(70);
@@ -100,21 +100,21 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (int x = 0; x < w; x++)
                 {
                     int color = dst[i];
-                    byte ac = (byte)(color >> 16);
-                    byte dc = (byte)(color >>  8);
-                    byte bc = (byte)(color);
+                    byte r = (byte)(color >> 16);
+                    byte g = (byte)(color >>  8);
+                    byte b = (byte)(color);
 
-                    int color1 = gradient[i];
-                    byte ac1 = (byte)(color1 >> 16);
-                    byte dc1 = (byte)(color1 >> 8);
-                    byte bc1 = (byte)(color1);
+                    int gradientColor = gradient[i];
+                    byte gradientR = (byte)(gradientColor >> 16);
+                    byte gradientG = (byte)(gradientColor >> 8);
+                    byte gradientB = (byte)(gradientColor);
 
                     // The photo goes in the first index and the gradient in the second.
-                    ac = _blendMode[ac, ac1];
-                    dc = _blendMode[dc, dc1];
-                    bc = _blendMode[bc, bc1];
+                    r = _blendMode[r, gradientR];
+                    g = _blendMode[g, gradientG];
+                    b = _blendMode[b, gradientB];
 
-                    dst[i] = unchecked((int)0xFF000000) | (ac << 16) | (dc << 8) | (bc);
+                    dst[i] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | (b);
                     i++;
                 }
 

@@ -100,11 +100,11 @@ namespace WP7.Cydemex.Imaging.Effects
             // Lightness -20..20 gives an offset of -51..51 and a scale of 0.9..1. At 20, min is
             // 0.9, so level 127 maps to about 127 + 51 × 0.9 ≈ 173. At -20, max is 0.9, so 127
             // maps to about 127 - 51 / 0.9 ≈ 70. At 0 the table is the identity.
-            double blightness = Lightness / 100 * 255;
+            double brightness = Lightness / 100 * 255;
             double cfactor = -(Lightness / 2) / 100;
             // Warmth 0..20 raises red and lowers blue by up to 20%. At the default 10, level 200
             // becomes red 220 and blue 180, and green is unchanged.
-            double endomorphic = Warmth / 100;
+            double warmth = Warmth / 100;
             double min = 1;
             double max = 1;
             if (cfactor < 0)
@@ -113,34 +113,34 @@ namespace WP7.Cydemex.Imaging.Effects
                 max = 1 - cfactor;
             _bcLut = new byte[256];
             for (int i = 0; i < 256; i++)
-                _bcLut[i] = MathHelper.ClampToByte(((i - 127 + blightness) * min) / max + 127);
+                _bcLut[i] = MathHelper.ClampToByte(((i - 127 + brightness) * min) / max + 127);
             _lutR = new byte[256];
             _lutG = new byte[256];
             _lutB = new byte[256];
             for (int i = 0; i < 256; i++)
             {
-                _lutR[i] = MathHelper.ClampToByte(i * (1 + endomorphic));
+                _lutR[i] = MathHelper.ClampToByte(i * (1 + warmth));
                 _lutG[i] = (byte)i;
-                _lutB[i] = MathHelper.ClampToByte(i * (1 - endomorphic));
+                _lutB[i] = MathHelper.ClampToByte(i * (1 - warmth));
             }
         }
 
         protected override void Execute()
         {
-            WriteableBitmap wb = Source;
-            int[] p = wb.Pixels;
-            int w = wb.PixelWidth;
-            int h = wb.PixelHeight;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int w = bitmap.PixelWidth;
+            int h = bitmap.PixelHeight;
             int progress = 0;
 
             // кэшируем исходное изображение
-            int[] c = (int[])p.Clone();
+            int[] original = (int[])pixels.Clone();
             UpdateProgress(1);
 
-            // The blur writes into this same bitmap, so c is the only unblurred copy and must be
-            // taken before Apply. The blur reports into the 1..80 band and the loop below fills
-            // 80..100.
-            BoxBlur filter = new BoxBlur(this, wb, 1, 80);
+            // The blur writes into this same bitmap, so original is the only unblurred copy and
+            // must be taken before Apply. The blur reports into the 1..80 band and the loop below
+            // fills 80..100.
+            BoxBlur filter = new BoxBlur(this, bitmap, 1, 80);
             // Softness 0..10 gives a radius of 0..20. The default 5 gives 10.
             int radius = MathHelper.Round(Softness * 2);
             filter.Radius = radius;
@@ -151,35 +151,35 @@ namespace WP7.Cydemex.Imaging.Effects
             {
                 for (int x = 0; x < w; x++)
                 {
-                    int color1 = c[i];
-                    byte ac1 = (byte)(color1 >> 16);
-                    byte dc1 = (byte)(color1 >> 8);
-                    byte bc1 = (byte)(color1);
+                    int originalColor = original[i];
+                    byte originalR = (byte)(originalColor >> 16);
+                    byte originalG = (byte)(originalColor >> 8);
+                    byte originalB = (byte)(originalColor);
 
-                    int color = p[i];
-                    byte ac = (byte)(color >> 16);
-                    byte dc = (byte)(color >> 8);
-                    byte bc = (byte)(color);
+                    int color = pixels[i];
+                    byte r = (byte)(color >> 16);
+                    byte g = (byte)(color >> 8);
+                    byte b = (byte)(color);
 
                     // grayscale
-                    byte avg = (byte)((bc * 117 + dc * 601 + ac * 306) >> 10);
+                    byte avg = (byte)((b * 117 + g * 601 + r * 306) >> 10);
 
                     // brightness/contrast
-                    byte td = _bcLut[avg];
+                    byte toned = _bcLut[avg];
 
                     // warmth/endomorph
-                    ac = _lutR[td];
-                    dc = _lutG[td];
-                    bc = _lutB[td];
+                    r = _lutR[toned];
+                    g = _lutG[toned];
+                    b = _lutB[toned];
 
                     // The unblurred original goes in the first index and the toned pixel in the
                     // second. Rainbow also puts the photo first.
-                    ac = _blendMode[ac1, ac];
-                    dc = _blendMode[dc1, dc];
-                    bc = _blendMode[bc1, bc];
+                    r = _blendMode[originalR, r];
+                    g = _blendMode[originalG, g];
+                    b = _blendMode[originalB, b];
 
                     // Alpha is always written as 255, so any source transparency is dropped.
-                    p[i] = unchecked((int)0xFF000000) | (ac << 16) | (dc << 8) | (bc);
+                    pixels[i] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | (b);
                     i++;
                 }
                 // Rows map onto 80..100 and the last row gives exactly 100. Only multiples of 5
@@ -188,7 +188,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 if ((progress % 5) == 0)
                     UpdateProgress(progress);
             }
-            GCHelper.Collect(c);
+            GCHelper.Collect(original);
         }
     }
 }
