@@ -95,35 +95,36 @@ namespace WP7.Cydemex.Imaging.Effects
             }
 
             // 像素索引
-            int i, k, j;
+            int index, columnTop, center;
             for (int y = 0; y < height && !this.Cancelled; y += size)
             {
                 for (int x = 0; x < width; x += size)
                 {
-                    // k and i start at the block's top-left pixel, and j is the block center. j
-                    // goes through GetSafePixelPosition for blocks that run past the right or
-                    // bottom edge.
-                    k = i = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x, y);
-                    j = WP7.Cydemex.Imaging.PixelOps.GetSafePixelPosition(width, height, x + size / 2, y + size / 2);
+                    // columnTop and index start at the block's top-left pixel, and center is the
+                    // block center. center goes through GetSafePixelPosition for blocks that run
+                    // past the right or bottom edge.
+                    columnTop = index = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x, y);
+                    center = WP7.Cydemex.Imaging.PixelOps.GetSafePixelPosition(width, height, x + size / 2, y + size / 2);
 
                     // 首像素坐标开始N*N区域马赛克
-                    for (int a = x; a < x + size; a++)
+                    for (int column = x; column < x + size; column++)
                     {
-                        for (int b = y; b < y + size; b++)
+                        for (int row = y; row < y + size; row++)
                         {
-                            // Copying pixels[j] over itself leaves it unchanged, so the center
+                            // Copying pixels[center] over itself leaves it unchanged, so the center
                             // color stays the source for the whole block. Positions outside the
-                            // image are skipped, but i still advances so the column stays aligned.
-                            if (WP7.Cydemex.Imaging.PixelOps.IsPixelInside(width, height, a, b))
+                            // image are skipped, but index still advances so the column stays
+                            // aligned.
+                            if (WP7.Cydemex.Imaging.PixelOps.IsPixelInside(width, height, column, row))
                             {
                                 // 用N*N区域中间的像素颜色覆盖周围的颜色
-                                pixels[i] = pixels[j];
+                                pixels[index] = pixels[center];
                             }
-                            // i steps down one row per b.
-                            i += width;
+                            // index steps down one pixel row per row of the block.
+                            index += width;
                         }
                         // This moves to the top pixel of the next column in the block.
-                        i = k = k + 1;
+                        index = columnTop = columnTop + 1;
                     }
                 }
                 // Because y steps by size, only rows whose percentage lands on a multiple of 5

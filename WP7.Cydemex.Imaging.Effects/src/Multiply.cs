@@ -71,34 +71,34 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap a = Source;
-            int[] _pixels = a.Pixels;
-            int _width = a.PixelWidth;
-            int _height = a.PixelHeight;
-            int _progress = 0;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
+            int progress = 0;
 
-            int x = 0;
-            for (int y = 0; y < _height && !Cancelled; y++)
+            int index = 0;
+            for (int y = 0; y < height && !Cancelled; y++)
             {
-                for (int i = 0; i < _width; i++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel componentas    
-                    int _p = _pixels[x];
-                    byte r = (byte)(_p >> 16);
-                    byte g = (byte)(_p >> 8);
-                    byte b = (byte)_p;
+                    int pixel = pixels[index];
+                    byte r = (byte)(pixel >> 16);
+                    byte g = (byte)(pixel >> 8);
+                    byte b = (byte)pixel;
 
                     r = _lut[r];
                     g = _lut[g];
                     b = _lut[b];
 
                     // Alpha is always written as fully opaque, whatever the source alpha was.
-                    _pixels[x] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | (b));
-                    x++;
+                    pixels[index] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | (b));
+                    index++;
                 }
 
-                _progress = (int)((y + 1) * 100.0 / _height);
-                if (_progress % 5 == 0) UpdateProgress(_progress);
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0) UpdateProgress(progress);
             }
         }
 

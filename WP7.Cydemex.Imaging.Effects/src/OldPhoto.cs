@@ -88,7 +88,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int width = src.PixelWidth;
             int height = src.PixelHeight;
 
-            int x = 0;
+            int index = 0;
             int[] texturePixels = null;
 
             // BitmapImage and WriteableBitmap have to be created on the UI thread, so texture
@@ -103,7 +103,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
                     //read bitmap
                     WriteableBitmap original = new WriteableBitmap(bmp);
-                    WriteableBitmap temp = original;
+                    WriteableBitmap turned = original;
 
                     //determine if we need to rotate
                     double originalRatio = ((double)original.PixelWidth / (double)original.PixelHeight);
@@ -113,16 +113,16 @@ namespace WP7.Cydemex.Imaging.Effects
                     if ((originalRatio > 1 && sourceRatio < 1) || (originalRatio < 1 && sourceRatio > 1))
                     {
                         //we have to rotate
-                        temp = BitmapOps.RotateBitmap90CW(original);
+                        turned = BitmapOps.RotateBitmap90CW(original);
                     }
 
                     //make it of same size as source image
-                    var _temp = BitmapOps.AdjustBitmapSize(temp, width, height, false);
-                    GCHelper.Collect(original, temp, bmp);
+                    var resized = BitmapOps.AdjustBitmapSize(turned, width, height, false);
+                    GCHelper.Collect(original, turned, bmp);
 
                     //get pixels to apply to paletted image
-                    texturePixels = (int[])_temp.Pixels.Clone();
-                    GCHelper.Collect(_temp);
+                    texturePixels = (int[])resized.Pixels.Clone();
+                    GCHelper.Collect(resized);
 
                     // A size mismatch would overrun the per-pixel loop, so it throws here and the
                     // fallback below runs instead.
@@ -150,29 +150,29 @@ namespace WP7.Cydemex.Imaging.Effects
             for (int y = 0; y < height && !Cancelled; y++)
             {
                 double ny = (_centerY - y) * _scaleY;
-                for (int ax = 0; ax < width; ax++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel components of the image
-                    int _p1 = dst[x];
-                    byte r1 = (byte)(_p1 >> 16);
-                    byte g1 = (byte)(_p1 >> 8);
-                    byte b1 = (byte)_p1;
+                    int pixel = dst[index];
+                    byte r1 = (byte)(pixel >> 16);
+                    byte g1 = (byte)(pixel >> 8);
+                    byte b1 = (byte)pixel;
 
                     //get pixel components of the texture
-                    int _p2 = texturePixels[x];
-                    byte r2 = (byte)(_p2 >> 16);
-                    byte g2 = (byte)(_p2 >> 8);
-                    byte b2 = (byte)_p2;
+                    int texturePixel = texturePixels[index];
+                    byte r2 = (byte)(texturePixel >> 16);
+                    byte g2 = (byte)(texturePixel >> 8);
+                    byte b2 = (byte)texturePixel;
 
                     //apply a sepia-tone effect on the image
-                    byte y1 = (byte)((117 * b1 + 601 * g1 + 306 * r1) >> 10);
+                    byte luma = (byte)((117 * b1 + 601 * g1 + 306 * r1) >> 10);
 
-                    r1 = _lutR[y1];
-                    g1 = _lutG[y1];
-                    b1 = _lutB[y1];
+                    r1 = _lutR[luma];
+                    g1 = _lutG[luma];
+                    b1 = _lutB[luma];
                     
                     //mirage vignette
-                    double nx = (_centerX - ax) * _scaleX;
+                    double nx = (_centerX - x) * _scaleX;
                     double distance = MathHelper.Distance(nx, ny);
 
                     if (distance > _radius)
@@ -191,8 +191,8 @@ namespace WP7.Cydemex.Imaging.Effects
                     b1 = _blendMode[b1, b2];
 
                     //write result back
-                    dst[x] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
-                    x++; 
+                    dst[index] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
+                    index++; 
                 }
 
                 // Rows map onto progress 20..100, after the texture stage's 20. Only multiples of

@@ -77,10 +77,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap wb = Source;
-            int[] a = wb.Pixels;
-            int w = wb.PixelWidth;
-            int h = wb.PixelHeight;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int w = bitmap.PixelWidth;
+            int h = bitmap.PixelHeight;
 
             int progress = 0;
             // Strength 0 leaves the image untouched and reports no progress.
@@ -88,12 +88,12 @@ namespace WP7.Cydemex.Imaging.Effects
                 return;
 
             // Reading from the copy keeps pixels that were already moved from being moved again.
-            int[] copy = (int[])a.Clone();
+            int[] copy = (int[])pixels.Clone();
             double cx = (Center.X + 0.5) * w;
             double cy = (Center.Y + 0.5) * h;
             double radius = Math.Min(w, h) / 2d;
             double amount = Strength / 100;
-            int i = 0;
+            int index = 0;
 
             for (int y = 0; y < h && !Cancelled; y++)
             {
@@ -110,10 +110,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     if (d < radius && d > 0)
                     {
                         double scale = Math.Pow(Math.Sin(Math.PI / 2 * d / radius), -amount);
-                        a[i] = copy[PixelOps.GetSafePixelPosition(w, h, (int)Math.Round(cx + dx * scale), (int)Math.Round(cy + dy * scale))];
+                        pixels[index] = copy[PixelOps.GetSafePixelPosition(w, h, (int)Math.Round(cx + dx * scale), (int)Math.Round(cy + dy * scale))];
                     }
 
-                    i++;
+                    index++;
                 }
 
                 progress = (int)((y + 1) * 100 / h);

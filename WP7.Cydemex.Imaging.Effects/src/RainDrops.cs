@@ -191,27 +191,27 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap wb = Source;
-            _dst = wb.Pixels;
+            WriteableBitmap bitmap = Source;
+            _dst = bitmap.Pixels;
 
             int progress = 0;
             // _copy receives each drop's lens image, which is then averaged back into _dst, so
             // both arrays cover the whole bitmap with the same indexing.
             _copy = (int[])_dst.Clone();
-            Random r = new Random(Seed);
+            Random random = new Random(Seed);
 
             for (int i = 0; i < _amount; i++)
             {
                 int count = 0;
                 bool created;
-                int x, y, z;
+                int x, y, dropSize;
                 do
                 {
                     // Next(n) excludes n, so centres fall in 0.._width-2 and 0.._height-2.
-                    x = r.Next(_width - 1);
-                    y = r.Next(_height - 1);
-                    z = r.Next(_minDropSize, _maxDropSize);
-                    created = CreateRainDrop(x, y, z);
+                    x = random.Next(_width - 1);
+                    y = random.Next(_height - 1);
+                    dropSize = random.Next(_minDropSize, _maxDropSize);
+                    created = CreateRainDrop(x, y, dropSize);
                     count++;
                 }
                 while (!created && count < 10000);

@@ -88,22 +88,22 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap a = Source;
-            int[] _pixels = a.Pixels;
-            int _width = a.PixelWidth;
-            int _height = a.PixelHeight;
-            int _progress = 0;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
+            int progress = 0;
 
-            int x = 0;
-            for (int y = 0; y < _height && !Cancelled; y++)
+            int index = 0;
+            for (int y = 0; y < height && !Cancelled; y++)
             {
-                for (int i = 0; i < _width; i++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel components
-                    int _p = _pixels[x];
-                    byte r = (byte)(_p >> 16);
-                    byte g = (byte)(_p >> 8);
-                    byte b = (byte)_p;
+                    int pixel = pixels[index];
+                    byte r = (byte)(pixel >> 16);
+                    byte g = (byte)(pixel >> 8);
+                    byte b = (byte)pixel;
 
                     // Results outside 0..255 are clamped. For example, red (200, 0, 0) at the
                     // default gives 300 and clamps to 255. Green and blue take the pixel's own red
@@ -114,12 +114,12 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = MathHelper.ClampToByte(_brgain * r0 + _bggain * g0 + _bbgain * b);
 
                     //write result back
-                    _pixels[x] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
-                    x++;
+                    pixels[index] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
+                    index++;
                 }
 
-                _progress = (int)((y + 1) * 100.0 / _height);
-                if (_progress % 5 == 0) UpdateProgress(_progress);
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0) UpdateProgress(progress);
             }
         }
 
