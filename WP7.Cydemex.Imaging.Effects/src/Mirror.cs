@@ -186,7 +186,7 @@ namespace WP7.Cydemex.Imaging.Effects
 			int sourceIndex, targetIndex;
 			int left, right, top, bottom;
 			bool flipX = Horizontal;
-			bool flipy = Vertical;
+			bool flipY = Vertical;
 
 			if (flipX)
 			{
@@ -215,7 +215,7 @@ namespace WP7.Cydemex.Imaging.Effects
 			}
 			// This runs after the horizontal pass, so with both on, the bottom half receives the
 			// already mirrored top rows and all four quadrants match.
-			if (flipy)
+			if (flipY)
 			{
 				left = 0;
 				top = height / 2;

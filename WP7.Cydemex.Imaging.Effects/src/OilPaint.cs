@@ -162,7 +162,7 @@ namespace WP7.Cydemex.Imaging.Effects
             for (int y = 0; y < height && !this.Cancelled; y++)
             {
                 // The histograms are rebuilt for every row because the window slides only along x.
-                var intesityCount = new int[256];
+                var intensityCount = new int[256];
                 var totalRed = new int[256];
                 var totalGreen = new int[256];
                 var totalBlue = new int[256];
@@ -181,7 +181,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             // Only the low byte of the gray clone is taken as the intensity.
                             var curIntensity = this._intensityTable[(byte)gray[pos]];
 
-                            intesityCount[curIntensity]++;
+                            intensityCount[curIntensity]++;
 
                             var curPixel = source[pos];
                             var curPixelRed = (byte)(curPixel >> 16);
@@ -201,10 +201,10 @@ namespace WP7.Cydemex.Imaging.Effects
                 var max = 0;
                 for (int i = 0; i < this._size; i++)
                 {
-                    if (intesityCount[i] > max)
+                    if (intensityCount[i] > max)
                     {
                         maxIndex = i;
-                        max = intesityCount[i];
+                        max = intensityCount[i];
                     }
                 }
 
@@ -225,7 +225,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             var pos = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x + this._brushSize, y + i);
                             var curIntensity = this._intensityTable[(byte)gray[pos]];
 
-                            intesityCount[curIntensity] += 1;
+                            intensityCount[curIntensity] += 1;
 
                             var curPixel = source[pos];
                             var curPixelRed = (byte)(curPixel >> 16);
@@ -241,7 +241,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             var pos = WP7.Cydemex.Imaging.PixelOps.GetPixelPosition(width, height, x - this._brushSize - 1, y + i);
                             var curIntensity = this._intensityTable[(byte)gray[pos]];
 
-                            intesityCount[curIntensity] -= 1;
+                            intensityCount[curIntensity] -= 1;
 
                             var curPixel = source[pos];
                             var curPixelRed = (byte)(curPixel >> 16);
@@ -257,10 +257,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     max = 0;
                     for (int i = 0; i < this._size; i++)
                     {
-                        if (intesityCount[i] > max)
+                        if (intensityCount[i] > max)
                         {
                             maxIndex = i;
-                            max = intesityCount[i];
+                            max = intensityCount[i];
                         }
                     }
 

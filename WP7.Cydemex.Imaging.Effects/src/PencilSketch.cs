@@ -91,9 +91,9 @@ namespace WP7.Cydemex.Imaging.Effects
                         // The weights 306, 601 and 117 add up to 1024, so the >> 10 gives a
                         // weighted mean from 0 to 255 without a division.
                         byte Y = (byte)((117 * srcAB + 601 * srcAG + 306 * srcAR) >> 10);
-                        byte mode = (byte)((117 * srcRB + 601 * srcRG + 306 * srcRR) >> 10);
+                        byte invertedLuma = (byte)((117 * srcRB + 601 * srcRG + 306 * srcRR) >> 10);
 
-                        var blend = _blendMode[Y, mode];
+                        var blend = _blendMode[Y, invertedLuma];
                         srcAR = blend;
                         srcAG = blend;
                         srcAB = blend;

@@ -136,7 +136,7 @@ namespace WP7.Cydemex.Imaging.Effects
             double var22 = colorMatrix[2, 2];
                 
             int progress = 0;
-            int col = 0;
+            int index = 0;
 
             // Cancellation is checked once per row, before the row starts. Finished rows stay
             // recoloured in place, so a cancelled run leaves the top of the image changed and the
@@ -145,9 +145,10 @@ namespace WP7.Cydemex.Imaging.Effects
             {
                 for (int x = 0; x < w; x++)
                 {
-                    // col walks the flat pixel array straight across row ends. The loop therefore
-                    // relies on Pixels holding exactly w * h entries in row order with no padding.
-                    int argb = pixels[col];
+                    // index walks the flat pixel array straight across row ends. The loop
+                    // therefore relies on Pixels holding exactly w * h entries in row order with
+                    // no padding.
+                    int argb = pixels[index];
 
                     // Each cast to byte keeps only the low eight bits of the shifted value, so the
                     // alpha in the top byte is never read.
@@ -176,9 +177,9 @@ namespace WP7.Cydemex.Imaging.Effects
                     // The alpha byte is always written as 0xff, so any transparency in the source
                     // is lost. unchecked is needed because 0xff000000 does not fit in an int as a
                     // constant.
-                    pixels[col] = unchecked((int)0xff000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xff000000) | (r << 16) | (g << 8) | b;
 
-                    col++;
+                    index++;
                 }
 
                 // Progress is the share of finished rows, truncated, and is reported only on exact
@@ -197,8 +198,8 @@ namespace WP7.Cydemex.Imaging.Effects
         {
             // The ApplyLut calls form a chain in call order. Tone curves generally do not commute,
             // so reordering or dropping a call changes the look.
-            var lut1 = new Lut();
-            lut1.ApplyLut(
+            var lut = new Lut();
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(21, 20),
@@ -206,7 +207,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 212)
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -227,13 +228,13 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(143, 140),
                     new Point(255, 212),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
                     new Point(241, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -255,7 +256,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
             // These four calls repeat the four above them exactly. The repeat is part of the
             // chain, so removing it changes the result.
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(21, 20),
@@ -263,7 +264,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 212)
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -284,13 +285,13 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(143, 140),
                     new Point(255, 212),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
                     new Point(241, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -310,7 +311,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 205),
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(43, 3),
@@ -329,14 +330,14 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(130, 121),
                     new Point(240, 167),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(20, 0),
                     new Point(114, 152),
                     new Point(255, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(11, 32),
@@ -356,14 +357,14 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(212, 231),
                 })));
             // This curve and the three-channel call after it repeat the pair just above.
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(20, 0),
                     new Point(114, 152),
                     new Point(255, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(11, 32),
@@ -382,14 +383,14 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(136, 121),
                     new Point(212, 231),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
                     new Point(115, 116),
                     new Point(255, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(33, 0),
@@ -408,13 +409,13 @@ namespace WP7.Cydemex.Imaging.Effects
                 })));
 
             // The saturation step runs after all the curves, with a factor of 0.32.
-            ProcessWithPsychoLut(lut1, -68);
+            ProcessWithPsychoLut(lut, -68);
         }
 
         private void ProcessPsychoSchizo()
         {
-            var lut1 = new Lut();
-            lut1.ApplyLut(
+            var lut = new Lut();
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 97),
@@ -433,7 +434,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(0, 0),
                     new Point(178, 162),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(61, 50),
@@ -452,7 +453,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(188, 190),
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -473,14 +474,14 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(139, 126),
                     new Point(255, 226)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(30, 29),
                     new Point(141, 114),
                     new Point(255, 255),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -503,19 +504,19 @@ namespace WP7.Cydemex.Imaging.Effects
                 })));
 
             // An offset of 0 leaves saturation unchanged and skips the matrix step.
-            ProcessWithPsychoLut(lut1, 0);
+            ProcessWithPsychoLut(lut, 0);
         }
 
         private void ProcessPsychoDippy()
         {
-            var lut1 = new Lut();
-            lut1.ApplyLut(
+            var lut = new Lut();
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(14, 0),
                     new Point(255, 255),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -536,7 +537,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 255)
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -559,13 +560,13 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 254)
                 })));
             // The first two curves of this mode are applied again here.
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(14, 0),
                     new Point(255, 255),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -588,7 +589,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
             // These four calls are the same group that Berserk applies twice. Each copy is
             // separate, so editing one leaves the others unchanged.
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(21, 20),
@@ -596,7 +597,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(255, 212)
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -617,13 +618,13 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(143, 140),
                     new Point(255, 212),
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
                     new Point(241, 255)
                 })));
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -644,7 +645,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 })));
 
             // This is the same curve as the second call in Schizo.
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(61, 50),
@@ -663,7 +664,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     new Point(188, 190),
                 })));
 
-            lut1.ApplyLut(
+            lut.ApplyLut(
                 Lut.CreateFromRgbCurves(new List<Point>(new[]
                 {
                     new Point(0, 0),
@@ -673,7 +674,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 })));
 
             // The saturation step runs after all the curves, with a factor of 0.41.
-            ProcessWithPsychoLut(lut1, -59);
+            ProcessWithPsychoLut(lut, -59);
         }
 
         /// <summary>

@@ -76,13 +76,13 @@ namespace WP7.Cydemex.Imaging.Effects
 					ProcessRetroLovely ();
 					break;
 				case RetroMode.Reddish:
-					ProcessRetroRedish ();
+					ProcessRetroReddish ();
 					break;
 				case RetroMode.Greenish:
 					ProcessRetroGreenish ();
 					break;
 				case RetroMode.Bluish:
-					ProcessRetroBlueish ();
+					ProcessRetroBluish ();
 					break;
 				case RetroMode.Burned:
 					ProcessRetroBurned ();
@@ -156,25 +156,25 @@ namespace WP7.Cydemex.Imaging.Effects
 			//Create overlay color:
 			var overlay = new Color { A = 255, R = 255, G = 247, B = 153 };
 
-			int total = 0;
+			int i = 0;
 			double t, tr, tg, tb;
 
 			#region Overlay soft light mode
 
-			for (total = 0; total < 256; total++) {
-				t = total / 255.0;
+			for (i = 0; i < 256; i++) {
+				t = i / 255.0;
 				tr = overlay.R / 255.0;
 				tg = overlay.G / 255.0;
 				tb = overlay.B / 255.0;
 
 				if (t < 0.5) {
-					mainLut.R [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (2.0 * t * tr + t * t * (1.0 - 2.0 * tr))), 0.66);
-					mainLut.G [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (2.0 * t * tg + t * t * (1.0 - 2.0 * tg))), 0.66);
-					mainLut.B [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (2.0 * t * tb + t * t * (1.0 - 2.0 * tb))), 0.66);
+					mainLut.R [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (2.0 * t * tr + t * t * (1.0 - 2.0 * tr))), 0.66);
+					mainLut.G [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (2.0 * t * tg + t * t * (1.0 - 2.0 * tg))), 0.66);
+					mainLut.B [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (2.0 * t * tb + t * t * (1.0 - 2.0 * tb))), 0.66);
 				} else {
-					mainLut.R [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tr - 1.0) + 2.0 * t * (1.0 - tr))), 0.66);
-					mainLut.G [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tg - 1.0) + 2.0 * t * (1.0 - tg))), 0.66);
-					mainLut.B [total] = (byte)MathHelper.Lerp (total, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tb - 1.0) + 2.0 * t * (1.0 - tb))), 0.66);
+					mainLut.R [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tr - 1.0) + 2.0 * t * (1.0 - tr))), 0.66);
+					mainLut.G [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tg - 1.0) + 2.0 * t * (1.0 - tg))), 0.66);
+					mainLut.B [i] = (byte)MathHelper.Lerp (i, MathHelper.ClampToByte (255.0 * (System.Math.Sqrt (t) * (2.0 * tb - 1.0) + 2.0 * t * (1.0 - tb))), 0.66);
 				}
 			}
 
@@ -185,10 +185,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
 			#region Darken Mode
 
-			for (total = 0; total < 256; total++) {
-				mainLut.R [total] = MathHelper.ClampToByte (mainLut.R [total] + darkenSaturationColor.R - ((mainLut.R [total] * darkenSaturationColor.R) >> 7));
-				mainLut.G [total] = MathHelper.ClampToByte (mainLut.G [total] + darkenSaturationColor.G - ((mainLut.G [total] * darkenSaturationColor.G) >> 7));
-				mainLut.B [total] = MathHelper.ClampToByte (mainLut.B [total] + darkenSaturationColor.B - ((mainLut.B [total] * darkenSaturationColor.B) >> 7));
+			for (i = 0; i < 256; i++) {
+				mainLut.R [i] = MathHelper.ClampToByte (mainLut.R [i] + darkenSaturationColor.R - ((mainLut.R [i] * darkenSaturationColor.R) >> 7));
+				mainLut.G [i] = MathHelper.ClampToByte (mainLut.G [i] + darkenSaturationColor.G - ((mainLut.G [i] * darkenSaturationColor.G) >> 7));
+				mainLut.B [i] = MathHelper.ClampToByte (mainLut.B [i] + darkenSaturationColor.B - ((mainLut.B [i] * darkenSaturationColor.B) >> 7));
 			}
 
 			#endregion
@@ -199,12 +199,12 @@ namespace WP7.Cydemex.Imaging.Effects
 
 			#region Contrast and Constant
 
-			for (total = 0; total < 256; total++) {
-				tr = (mainLut.R [total] - 127.0) * (contrast + 1.0) + 127.0;
-				tg = (mainLut.G [total] - 127.0) * (contrastCast + 1.0) + 127.0;
+			for (i = 0; i < 256; i++) {
+				tr = (mainLut.R [i] - 127.0) * (contrast + 1.0) + 127.0;
+				tg = (mainLut.G [i] - 127.0) * (contrastCast + 1.0) + 127.0;
 
-				mainLut.R [total] = MathHelper.ClampToByte (tr);
-				mainLut.G [total] = MathHelper.ClampToByte (tg);
+				mainLut.R [i] = MathHelper.ClampToByte (tr);
+				mainLut.G [i] = MathHelper.ClampToByte (tg);
 			}
 
 			#endregion
@@ -216,7 +216,7 @@ namespace WP7.Cydemex.Imaging.Effects
 		/// <summary>
 		/// Processes bitmap into "Reddish" mode.
 		/// </summary>
-		private void ProcessRetroRedish ()
+		private void ProcessRetroReddish ()
 		{
 			var curveR = new List<Point>();
 			curveR.Add(new Point(0, 58));
@@ -270,7 +270,7 @@ namespace WP7.Cydemex.Imaging.Effects
 		/// <summary>
 		/// Processes bitmap into "Bluish" mode.
 		/// </summary>
-		private void ProcessRetroBlueish()
+		private void ProcessRetroBluish()
 		{
 			var curveR = new List<Point>();
 			curveR.Add(new Point(43, 3));

@@ -156,40 +156,40 @@ namespace WP7.Cydemex.Imaging.Effects
             gaussianBlur.Apply();
 
             /* compose "blurred" image and unsharp mask image using the difference blend mode */
-            int index2 = 0;
+            int index = 0;
             int pixel;
             byte r, g, b;
             byte r2, g2, b2;
             byte intensity;
-            byte blendMode;
+            byte offset;
 
             for (int y = 0; y < height && !this.Cancelled; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
                     /* calculate intensity weighted difference */
-                    pixel = pixelsBase[index2];
+                    pixel = pixelsBase[index];
                     r = (byte)(pixel >> 16);
                     g = (byte)(pixel >> 8);
                     b = (byte)pixel;
-                    pixel = pixels[index2];
+                    pixel = pixels[index];
                     r2 = (byte)(pixel >> 16);
                     g2 = (byte)(pixel >> 8);
                     b2 = (byte)pixel;
                     // This is fixed-point luma: the weights add up to 1024, so the shift by 10
                     // yields 0..255 and the byte cast never truncates.
                     intensity = (byte)((117 * b + 601 * g + 306 * r) >> 10);
-                    blendMode = this._blendMode[intensity, (byte)((117 * b2 + 601 * g2 + 306 * r2) >> 10)];
+                    offset = this._blendMode[intensity, (byte)((117 * b2 + 601 * g2 + 306 * r2) >> 10)];
 
                     /* assign new color */
-                    r = MathHelper.ClampToByte(r + blendMode);
-                    g = MathHelper.ClampToByte(g + blendMode);
-                    b = MathHelper.ClampToByte(b + blendMode);
+                    r = MathHelper.ClampToByte(r + offset);
+                    g = MathHelper.ClampToByte(g + offset);
+                    b = MathHelper.ClampToByte(b + offset);
                     // The same offset is added to all three channels. Alpha is always written as
                     // 255.
-                    pixels[index2] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 
-                    index2++;
+                    index++;
                 }
                 // Rows map onto 80..100, following the blur's share of the progress.
                 progress = (int)(((y + 1) * 20d) / height + 80);

@@ -158,7 +158,7 @@ namespace WP7.Cydemex.Imaging.Effects
             // Samples come from this copy because the loop overwrites pixels as it goes. Reading
             // the live array would feed already blurred pixels into later ones.
             int[] pixelsBase = (int[])pixels.Clone();
-            int index2 = 0;
+            int index = 0;
             int offset, pixel;
             byte r, g, b;
             int rSum, gSum, bSum;
@@ -202,9 +202,9 @@ namespace WP7.Cydemex.Imaging.Effects
                     g = (byte)(gSum / this._totalScales);
                     b = (byte)(bSum / this._totalScales);
                     // Alpha is always written as 255.
-                    pixels[index2] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 
-                    index2++;
+                    index++;
                 }
                 progress = (((y + 1) * 100) / height);
                 if (progress % 5 == 0)
