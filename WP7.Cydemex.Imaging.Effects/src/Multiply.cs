@@ -65,7 +65,7 @@ namespace WP7.Cydemex.Imaging.Effects
             var multiplier = Multiplier / 100;
             for (int i = 0; i < 256; i++)
             {
-                _lut[i] = MathHelper.ClampToByte((double)i * multiplier);
+                _lut[i] = MathHelper.ClampToByte(i * multiplier);
             }
         }
 

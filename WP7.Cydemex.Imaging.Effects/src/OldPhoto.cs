@@ -68,8 +68,8 @@ namespace WP7.Cydemex.Imaging.Effects
             double vignette = 0.0;
             // The shorter axis is scaled up so the vignette falls off evenly across the frame. For
             // 800x600 this gives _scaleX = 1 and _scaleY = 800/600, about 1.33.
-            _scaleX = Math.Max((((double)SourceHeight) / (double)SourceWidth), 1.0);
-            _scaleY = Math.Max((((double)SourceWidth) / (double)SourceHeight), 1.0);
+            _scaleX = Math.Max((((double)SourceHeight) / SourceWidth), 1.0);
+            _scaleY = Math.Max((((double)SourceWidth) / SourceHeight), 1.0);
             _centerX = 0.5 * SourceWidth;
             _centerY = 0.5 * SourceHeight;
             _maxRadius = Math.Max(SourceWidth, SourceHeight);
@@ -106,8 +106,8 @@ namespace WP7.Cydemex.Imaging.Effects
                     WriteableBitmap turned = original;
 
                     //determine if we need to rotate
-                    double originalRatio = ((double)original.PixelWidth / (double)original.PixelHeight);
-                    double sourceRatio = (double)width / (double)height;
+                    double originalRatio = ((double)original.PixelWidth / original.PixelHeight);
+                    double sourceRatio = (double)width / height;
                     // Turns the texture when its orientation differs from the photo, so the resize
                     // below distorts it less.
                     if ((originalRatio > 1 && sourceRatio < 1) || (originalRatio < 1 && sourceRatio > 1))

@@ -67,7 +67,7 @@ namespace WP7.Cydemex.Imaging.Effects
         
         public override int Apply(byte r, byte g, byte b, int area, int[] hr, int[] hg, int[] hb)
         {
-            double intensity = (0.114 * (double)b + 0.587 * (double)g + 0.299 * (double)r) / 0xff;
+            double intensity = (0.114 * b + 0.587 * g + 0.299 * r) / 0xff;
             // The weight is full at black and falls to a quarter at white. For example, intensity
             // 1 gives 0.25 * _strength.
             double blurStrength = _strength * (1 - 0.75 * intensity);

@@ -129,7 +129,7 @@ namespace WP7.Cydemex.Imaging.Effects
 					r = tableR [r];
 					g = tableG [g];
 					b = tableB [b];
-					pixels [i] = (((int)0xFF) << 24) | ((int)r << 16) | ((int)g << 8) | (int)b;
+					pixels [i] = (0xFF << 24) | (r << 16) | (g << 8) | b;
 					i++;
 				}
 
