@@ -154,8 +154,7 @@ namespace WP7.Cydemex.Imaging.Effects
             });
 
             // 灰度效果
-            var gs = new Grayscale(this, grayBitmap, 0, 10);
-            gs.Apply();
+            new Grayscale(this, grayBitmap, 0, 10).Apply();
 
             var gray = grayBitmap.Pixels;
             var index = 0;

@@ -94,7 +94,7 @@ namespace WP7.Cydemex.Imaging.Effects
             // BitmapImage and WriteableBitmap have to be created on the UI thread, so texture
             // loading runs through CrossThreadContext. It hands back its result through the
             // captured texturePixels.
-            Action[] uiAction = {
+            Action loadTexture =
                 () => {
                     //load paper texture
                     BitmapImage bmp = new BitmapImage();
@@ -130,19 +130,18 @@ namespace WP7.Cydemex.Imaging.Effects
                         throw new InvalidOperationException();
 
                     UpdateProgress(20);
-                } };
+                };
 
             try
             {
-                CrossThreadContext(uiAction[0]);
+                CrossThreadContext(loadTexture);
             }
             catch (Exception)
             {
                 // If the texture cannot be prepared for any reason, Sepia runs on the source
                 // within progress 0..20. A copy of its output then serves as the texture, so the
                 // overlay blends the image with itself.
-                Sepia master = new Sepia(this, src, 0, 20);
-                master.Apply();
+                new Sepia(this, src, 0, 20).Apply();
                 texturePixels = (int[])src.Pixels.Clone();
             }
 

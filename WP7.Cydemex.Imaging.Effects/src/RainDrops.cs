@@ -295,7 +295,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int i, j, x, y, zmax, c, r, g, b, ro, n, t, xt, yt;
             double dist, distNorm, angle, distCalc;
             double factor; 
-            int dst, copy;
+            int copy;
             int red, green, blue;
             int size = dropSize/2;
 
@@ -445,7 +445,6 @@ namespace WP7.Cydemex.Imaging.Effects
                             continue;
 
                         t = PixelOps.GetPixelPosition(_width, _height, xt, yt);
-                        dst = _dst[t];
                         red = MathHelper.ClampToByte(r/n);
                         green = MathHelper.ClampToByte(g/n);
                         blue = MathHelper.ClampToByte(b/n);

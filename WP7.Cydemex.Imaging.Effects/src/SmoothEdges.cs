@@ -139,8 +139,7 @@ namespace WP7.Cydemex.Imaging.Effects
             blurEffect.Apply();
           
             // grayscale
-            Grayscale grayscaleEffect = new Grayscale(this, source, 60, 70);
-            grayscaleEffect.Apply();
+            new Grayscale(this, source, 60, 70).Apply();
             // Neighbours are read from a copy: at angles past 90° they lie in pixels already written.
             int[] grey = (int[])sourcePixels.Clone();
 

@@ -149,11 +149,10 @@ namespace WP7.Cydemex.Imaging.Effects
             // The blur runs on the same bitmap, so afterwards pixels holds the blurred image and
             // pixelsBase the original. The clone above must therefore come first. The radius is
             // rounded to a whole number, and the blur's progress fills 1..80.
-            GaussianBlur gaussianBlur = new GaussianBlur(this, bitmap, 1, 80)
+            new GaussianBlur(this, bitmap, 1, 80)
             {
                 Radius = MathHelper.Round(this.Radius)
-            };
-            gaussianBlur.Apply();
+            }.Apply();
 
             /* compose "blurred" image and unsharp mask image using the difference blend mode */
             int index = 0;

@@ -218,8 +218,7 @@ namespace WP7.Cydemex.Imaging.Effects
             gb.Apply();
 
             // 灰度效果
-            var gs = new Grayscale(this, bitmap, 60, 70);
-            gs.Apply();
+            new Grayscale(this, bitmap, 60, 70).Apply();
 
             // 像素索引
             var index = 0;
