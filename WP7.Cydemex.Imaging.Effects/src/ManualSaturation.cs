@@ -136,15 +136,15 @@ namespace WP7.Cydemex.Imaging.Effects
 		/// </summary>
 		protected override void Initialize()
 		{
-			var value = new ColorMatrix();
+			var matrix = new ColorMatrix();
 			// Amounts become factors: -100 gives 0, 0 gives 1 (no change) and 100 gives 2.
-			value.SetSaturationRgb((AmountR + 100) / 100, (AmountG + 100) / 100, (AmountB + 100) / 100, ColorMatrix.Order.AppendPre);
+			matrix.SetSaturationRgb((AmountR + 100) / 100, (AmountG + 100) / 100, (AmountB + 100) / 100, ColorMatrix.Order.AppendPre);
 
 			// The first index is read as the input channel and the second as the output. Output
-			// red is value[0,0] * r + value[1,0] * g + value[2,0] * b.
-			_rr = value[0, 0]; _rg = value[1, 0]; _rb = value[2, 0];
-			_gr = value[0, 1]; _gg = value[1, 1]; _gb = value[2, 1];
-			_br = value[0, 2]; _bg = value[1, 2]; _bb = value[2, 2];
+			// red is matrix[0,0] * r + matrix[1,0] * g + matrix[2,0] * b.
+			_rr = matrix[0, 0]; _rg = matrix[1, 0]; _rb = matrix[2, 0];
+			_gr = matrix[0, 1]; _gg = matrix[1, 1]; _gb = matrix[2, 1];
+			_br = matrix[0, 2]; _bg = matrix[1, 2]; _bb = matrix[2, 2];
 		}
 
 		/// <summary>

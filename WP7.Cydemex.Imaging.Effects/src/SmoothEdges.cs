@@ -145,7 +145,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
             // edge detection
             int pixelPosition = 0;
-            int px, py, pz;
+            int originalPixel, greyPixel, neighbourPixel;
             byte originalR, originalG, originalB, pointR, pointXR, pointYR;
             int deltaX, deltaY, delta;
             // Cancellation is checked once per row. Rows not yet reached stay as the blurred
@@ -154,23 +154,23 @@ namespace WP7.Cydemex.Imaging.Effects
             {
                 for (int x = 0; x < sourceWidth; x++)
                 {
-                    px = originalPixels[pixelPosition];
-                    originalR = (byte)(px >> 16);
-                    originalG = (byte)(px >> 8);
-                    originalB = (byte)px;
+                    originalPixel = originalPixels[pixelPosition];
+                    originalR = (byte)(originalPixel >> 16);
+                    originalG = (byte)(originalPixel >> 8);
+                    originalB = (byte)originalPixel;
 
-                    py = sourcePixels[pixelPosition];
+                    greyPixel = sourcePixels[pixelPosition];
                     // Only the lowest (blue) byte of the blurred grayscale pixel is compared.
-                    pointR = (byte)py;
+                    pointR = (byte)greyPixel;
 
                     // Neighbour positions past the image edge go through GetSafePixelPosition
                     // instead of indexing the array directly. A negative offset from the angle
                     // samples to the left or above.
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x + _offsetX, y)];
-                    pointXR = (byte)pz;
+                    neighbourPixel = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x + _offsetX, y)];
+                    pointXR = (byte)neighbourPixel;
 
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x, y + _offsetY)];
-                    pointYR = (byte)pz;
+                    neighbourPixel = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x, y + _offsetY)];
+                    pointYR = (byte)neighbourPixel;
 
                     deltaX = (pointR - pointXR) * (pointR - pointXR);
                     deltaY = (pointR - pointYR) * (pointR - pointYR);

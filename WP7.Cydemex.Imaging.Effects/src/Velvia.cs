@@ -70,20 +70,20 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Initialize()
         {
-            // Value 0..100 maps angle to 0.25..0.75. Each row adds up to 1 + angle - 2 * angle / 2
-            // = 1, so greys pass through unchanged. The default 50 gives 1.5 on the diagonal and
-            // -0.25 elsewhere.
-            double angle = (Value / 100) / 2 + 0.25;
-            double coeff = -angle / 2.0;
-            _rrgain = 1 + angle;
+            // Value 0..100 maps amount to 0.25..0.75. Each row adds up to
+            // 1 + amount - 2 * amount / 2 = 1, so greys pass through unchanged. The default 50
+            // gives 1.5 on the diagonal and -0.25 elsewhere.
+            double amount = (Value / 100) / 2 + 0.25;
+            double coeff = -amount / 2.0;
+            _rrgain = 1 + amount;
             _rggain = coeff; 
             _rbgain = coeff;
             _grgain = coeff; 
-            _gggain = 1 + angle; 
+            _gggain = 1 + amount; 
             _gbgain = coeff;
             _brgain = coeff; 
             _bggain = coeff; 
-            _bbgain = 1 + angle; 
+            _bbgain = 1 + amount; 
         }
 
         protected override void Execute()
