@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using WP7.Cydemex.Imaging;
-#if WPF
 using System.Windows.Media.Imaging;
-#else
-using System.Windows.Media.Imaging;
-#endif
 using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects
