@@ -68,8 +68,8 @@ namespace WP7.Cydemex.Imaging.Effects
             double vignette = 0.0;
             // The shorter axis is scaled up so the vignette falls off evenly across the frame. For
             // 800x600 this gives _scaleX = 1 and _scaleY = 800/600, about 1.33.
-            _scaleX = Math.Max((((double)SourceHeight) / (double)SourceWidth), 1.0);
-            _scaleY = Math.Max((((double)SourceWidth) / (double)SourceHeight), 1.0);
+            _scaleX = Math.Max((((double)SourceHeight) / SourceWidth), 1.0);
+            _scaleY = Math.Max((((double)SourceWidth) / SourceHeight), 1.0);
             _centerX = 0.5 * SourceWidth;
             _centerY = 0.5 * SourceHeight;
             _maxRadius = Math.Max(SourceWidth, SourceHeight);
@@ -88,13 +88,13 @@ namespace WP7.Cydemex.Imaging.Effects
             int width = src.PixelWidth;
             int height = src.PixelHeight;
 
-            int x = 0;
+            int index = 0;
             int[] texturePixels = null;
 
             // BitmapImage and WriteableBitmap have to be created on the UI thread, so texture
             // loading runs through CrossThreadContext. It hands back its result through the
             // captured texturePixels.
-            Action[] uiAction = {
+            Action loadTexture =
                 () => {
                     //load paper texture
                     BitmapImage bmp = new BitmapImage();
@@ -103,26 +103,26 @@ namespace WP7.Cydemex.Imaging.Effects
 
                     //read bitmap
                     WriteableBitmap original = new WriteableBitmap(bmp);
-                    WriteableBitmap temp = original;
+                    WriteableBitmap turned = original;
 
                     //determine if we need to rotate
-                    double originalRatio = ((double)original.PixelWidth / (double)original.PixelHeight);
-                    double sourceRatio = (double)width / (double)height;
+                    double originalRatio = ((double)original.PixelWidth / original.PixelHeight);
+                    double sourceRatio = (double)width / height;
                     // Turns the texture when its orientation differs from the photo, so the resize
                     // below distorts it less.
                     if ((originalRatio > 1 && sourceRatio < 1) || (originalRatio < 1 && sourceRatio > 1))
                     {
                         //we have to rotate
-                        temp = BitmapOps.RotateBitmap90CW(original);
+                        turned = BitmapOps.RotateBitmap90CW(original);
                     }
 
                     //make it of same size as source image
-                    var _temp = BitmapOps.AdjustBitmapSize(temp, width, height, false);
-                    GCHelper.Collect(original, temp, bmp);
+                    var resized = BitmapOps.AdjustBitmapSize(turned, width, height, false);
+                    GCHelper.Collect(original, turned, bmp);
 
                     //get pixels to apply to paletted image
-                    texturePixels = (int[])_temp.Pixels.Clone();
-                    GCHelper.Collect(_temp);
+                    texturePixels = (int[])resized.Pixels.Clone();
+                    GCHelper.Collect(resized);
 
                     // A size mismatch would overrun the per-pixel loop, so it throws here and the
                     // fallback below runs instead.
@@ -130,19 +130,18 @@ namespace WP7.Cydemex.Imaging.Effects
                         throw new InvalidOperationException();
 
                     UpdateProgress(20);
-                } };
+                };
 
             try
             {
-                CrossThreadContext(uiAction[0]);
+                CrossThreadContext(loadTexture);
             }
             catch (Exception)
             {
                 // If the texture cannot be prepared for any reason, Sepia runs on the source
                 // within progress 0..20. A copy of its output then serves as the texture, so the
                 // overlay blends the image with itself.
-                Sepia master = new Sepia(this, src, 0, 20);
-                master.Apply();
+                new Sepia(this, src, 0, 20).Apply();
                 texturePixels = (int[])src.Pixels.Clone();
             }
 
@@ -150,29 +149,29 @@ namespace WP7.Cydemex.Imaging.Effects
             for (int y = 0; y < height && !Cancelled; y++)
             {
                 double ny = (_centerY - y) * _scaleY;
-                for (int ax = 0; ax < width; ax++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel components of the image
-                    int _p1 = dst[x];
-                    byte r1 = (byte)(_p1 >> 16);
-                    byte g1 = (byte)(_p1 >> 8);
-                    byte b1 = (byte)_p1;
+                    int pixel = dst[index];
+                    byte r1 = (byte)(pixel >> 16);
+                    byte g1 = (byte)(pixel >> 8);
+                    byte b1 = (byte)pixel;
 
                     //get pixel components of the texture
-                    int _p2 = texturePixels[x];
-                    byte r2 = (byte)(_p2 >> 16);
-                    byte g2 = (byte)(_p2 >> 8);
-                    byte b2 = (byte)_p2;
+                    int texturePixel = texturePixels[index];
+                    byte r2 = (byte)(texturePixel >> 16);
+                    byte g2 = (byte)(texturePixel >> 8);
+                    byte b2 = (byte)texturePixel;
 
                     //apply a sepia-tone effect on the image
-                    byte y1 = (byte)((117 * b1 + 601 * g1 + 306 * r1) >> 10);
+                    byte luma = (byte)((117 * b1 + 601 * g1 + 306 * r1) >> 10);
 
-                    r1 = _lutR[y1];
-                    g1 = _lutG[y1];
-                    b1 = _lutB[y1];
+                    r1 = _lutR[luma];
+                    g1 = _lutG[luma];
+                    b1 = _lutB[luma];
                     
                     //mirage vignette
-                    double nx = (_centerX - ax) * _scaleX;
+                    double nx = (_centerX - x) * _scaleX;
                     double distance = MathHelper.Distance(nx, ny);
 
                     if (distance > _radius)
@@ -191,8 +190,8 @@ namespace WP7.Cydemex.Imaging.Effects
                     b1 = _blendMode[b1, b2];
 
                     //write result back
-                    dst[x] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
-                    x++; 
+                    dst[index] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
+                    index++; 
                 }
 
                 // Rows map onto progress 20..100, after the texture stage's 20. Only multiples of

@@ -62,7 +62,7 @@ namespace WP7.Cydemex.Imaging.Effects
             WriteableBitmap source = this.Source;
             int[] sourcePixels = source.Pixels;
             int width = source.PixelWidth, height = source.PixelHeight;
-            int posOld = 0;
+            int progress = 0;
             // The unblurred pixels are kept here because BoxBlur below overwrites the source
             // pixels in place, and the loop needs both versions.
             var copy = (int[])sourcePixels.Clone();
@@ -91,9 +91,9 @@ namespace WP7.Cydemex.Imaging.Effects
                         // The weights 306, 601 and 117 add up to 1024, so the >> 10 gives a
                         // weighted mean from 0 to 255 without a division.
                         byte Y = (byte)((117 * srcAB + 601 * srcAG + 306 * srcAR) >> 10);
-                        byte mode = (byte)((117 * srcRB + 601 * srcRG + 306 * srcRR) >> 10);
+                        byte invertedLuma = (byte)((117 * srcRB + 601 * srcRG + 306 * srcRR) >> 10);
 
-                        var blend = _blendMode[Y, mode];
+                        var blend = _blendMode[Y, invertedLuma];
                         srcAR = blend;
                         srcAG = blend;
                         srcAB = blend;
@@ -105,10 +105,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     }
                     // Progress is sent only when the value lands on a multiple of 5. The same
                     // value can repeat over several consecutive rows.
-                    posOld = (int)((y + 1) * 20.0 / height + 80.0);
-                    if (posOld % 5 == 0)
+                    progress = (int)((y + 1) * 20.0 / height + 80.0);
+                    if (progress % 5 == 0)
                     {
-                        this.UpdateProgress(posOld);
+                        this.UpdateProgress(progress);
                     }
                 }
                 GCHelper.Collect(copy);

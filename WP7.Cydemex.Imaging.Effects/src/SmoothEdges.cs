@@ -139,39 +139,38 @@ namespace WP7.Cydemex.Imaging.Effects
             blurEffect.Apply();
           
             // grayscale
-            Grayscale grayscaleEffect = new Grayscale(this, source, 60, 70);
-            grayscaleEffect.Apply();
+            new Grayscale(this, source, 60, 70).Apply();
             // Neighbours are read from a copy: at angles past 90° they lie in pixels already written.
             int[] grey = (int[])sourcePixels.Clone();
 
             // edge detection
             int pixelPosition = 0;
-            int px, py, pz;
+            int originalPixel, greyPixel, neighbourPixel;
             byte originalR, originalG, originalB, pointR, pointXR, pointYR;
             int deltaX, deltaY, delta;
             // Cancellation is checked once per row. Rows not yet reached stay as the blurred
             // grayscale image.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
-                    px = originalPixels[pixelPosition];
-                    originalR = (byte)(px >> 16);
-                    originalG = (byte)(px >> 8);
-                    originalB = (byte)px;
+                    originalPixel = originalPixels[pixelPosition];
+                    originalR = (byte)(originalPixel >> 16);
+                    originalG = (byte)(originalPixel >> 8);
+                    originalB = (byte)originalPixel;
 
-                    py = sourcePixels[pixelPosition];
+                    greyPixel = sourcePixels[pixelPosition];
                     // Only the lowest (blue) byte of the blurred grayscale pixel is compared.
-                    pointR = (byte)py;
+                    pointR = (byte)greyPixel;
 
                     // Neighbour positions past the image edge go through GetSafePixelPosition
                     // instead of indexing the array directly. A negative offset from the angle
                     // samples to the left or above.
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width + _offsetX, height)];
-                    pointXR = (byte)pz;
+                    neighbourPixel = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x + _offsetX, y)];
+                    pointXR = (byte)neighbourPixel;
 
-                    pz = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, width, height + _offsetY)];
-                    pointYR = (byte)pz;
+                    neighbourPixel = grey[PixelOps.GetSafePixelPosition(sourceWidth, sourceHeight, x, y + _offsetY)];
+                    pointYR = (byte)neighbourPixel;
 
                     deltaX = (pointR - pointXR) * (pointR - pointXR);
                     deltaY = (pointR - pointYR) * (pointR - pointYR);
@@ -190,7 +189,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
                 // Progress is sent only when the whole percent is a multiple of 5, so many rows
                 // repeat one value. With 1000 rows, rows 500 to 533 all report 85.
-                int overallProgress = (int)((height + 1) * 30 / (double)sourceHeight + 70);
+                int overallProgress = (int)((y + 1) * 30 / (double)sourceHeight + 70);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

@@ -70,40 +70,40 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Initialize()
         {
-            // Value 0..100 maps angle to 0.25..0.75. Each row adds up to 1 + angle - 2 * angle / 2
-            // = 1, so greys pass through unchanged. The default 50 gives 1.5 on the diagonal and
-            // -0.25 elsewhere.
-            double angle = (Value / 100) / 2 + 0.25;
-            double coeff = -angle / 2.0;
-            _rrgain = 1 + angle;
+            // Value 0..100 maps amount to 0.25..0.75. Each row adds up to
+            // 1 + amount - 2 * amount / 2 = 1, so greys pass through unchanged. The default 50
+            // gives 1.5 on the diagonal and -0.25 elsewhere.
+            double amount = (Value / 100) / 2 + 0.25;
+            double coeff = -amount / 2.0;
+            _rrgain = 1 + amount;
             _rggain = coeff; 
             _rbgain = coeff;
             _grgain = coeff; 
-            _gggain = 1 + angle; 
+            _gggain = 1 + amount; 
             _gbgain = coeff;
             _brgain = coeff; 
             _bggain = coeff; 
-            _bbgain = 1 + angle; 
+            _bbgain = 1 + amount; 
         }
 
         protected override void Execute()
         {
-            WriteableBitmap a = Source;
-            int[] _pixels = a.Pixels;
-            int _width = a.PixelWidth;
-            int _height = a.PixelHeight;
-            int _progress = 0;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
+            int progress = 0;
 
-            int x = 0;
-            for (int y = 0; y < _height && !Cancelled; y++)
+            int index = 0;
+            for (int y = 0; y < height && !Cancelled; y++)
             {
-                for (int i = 0; i < _width; i++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel components
-                    int _p = _pixels[x];
-                    byte r = (byte)(_p >> 16);
-                    byte g = (byte)(_p >> 8);
-                    byte b = (byte)_p;
+                    int pixel = pixels[index];
+                    byte r = (byte)(pixel >> 16);
+                    byte g = (byte)(pixel >> 8);
+                    byte b = (byte)pixel;
 
                     // Results outside 0..255 are clamped. For example, red (200, 0, 0) at the
                     // default gives 300 and clamps to 255. Green and blue take the pixel's own red
@@ -114,12 +114,12 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = MathHelper.ClampToByte(_brgain * r0 + _bggain * g0 + _bbgain * b);
 
                     //write result back
-                    _pixels[x] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
-                    x++;
+                    pixels[index] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
+                    index++;
                 }
 
-                _progress = (int)((y + 1) * 100.0 / _height);
-                if (_progress % 5 == 0) UpdateProgress(_progress);
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0) UpdateProgress(progress);
             }
         }
 
