@@ -92,9 +92,9 @@ namespace WP7.Cydemex.Imaging.Effects
             byte originalR, originalG, originalB, newR, newG, newB, originalLuminance;
             double luminancePercentage;
             // Pixels are changed in place, so cancelling leaves the later rows untouched.
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     pixel = sourcePixels[pixelPosition];
                     originalR = (byte)(pixel >> 16);
@@ -124,7 +124,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     pixelPosition++;
                 }
                 // Progress runs from 80 to 100 across the rows and is sent only on multiples of 5.
-                int overallProgress = (int)((height + 1) * 20 / (double)sourceHeight + 80);
+                int overallProgress = (int)((y + 1) * 20 / (double)sourceHeight + 80);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

@@ -114,17 +114,17 @@ namespace WP7.Cydemex.Imaging.Effects
                 {
                 	p = pixels[i];
                     // Bits 16..23 go through _lutR, bits 8..15 through _lutG, and bits 0..7
-                    // through _lutB, whatever the local names say.
-                    byte b = (byte)(p >> 16);
+                    // through _lutB.
+                    byte r = (byte)(p >> 16);
                     byte g = (byte)(p >> 8);
-                    byte a = (byte)p;
+                    byte b = (byte)p;
 
-                    b = _lutR[b];
+                    r = _lutR[r];
                     g = _lutG[g];
-                    a = _lutB[a];
+                    b = _lutB[b];
 
                     // Alpha is always written as 0xff, whatever the input alpha was.
-                    pixels[i] = unchecked((int)0xff000000 | (b << 16) | (g << 8) | (a));
+                    pixels[i] = unchecked((int)0xff000000 | (r << 16) | (g << 8) | (b));
                 }
 
                 //update progress

@@ -66,7 +66,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int progress = 0;
 
             int p;
-            byte g;
+            byte level;
             
             int x, y;
             int i = 0;
@@ -76,20 +76,20 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (x = 0; x < width; ++x, ++i)
                 {
                     p = pixels[i];
-                    byte b = (byte)(p >> 16);
-                    byte r = (byte)(p >> 8);
-                    byte a = (byte)(p);
+                    byte r = (byte)(p >> 16);
+                    byte g = (byte)(p >> 8);
+                    byte b = (byte)(p);
 
                     // Only bits 16..23 drive the lookup, so the other two channels have no effect
                     // on the output.
-                    g = b;
+                    level = r;
 
                     // _lutR fills bits 16..23, _lutG bits 8..15, and _lutB bits 0..7.
-                    b = _lutR[g];
-                    r = _lutG[g];
-                    a = _lutB[g];
+                    r = _lutR[level];
+                    g = _lutG[level];
+                    b = _lutB[level];
 
-                    pixels[i] = unchecked((int)0xff000000 | (b << 16) | (r << 8) | (a));
+                    pixels[i] = unchecked((int)0xff000000 | (r << 16) | (g << 8) | (b));
                 }
 
                 //update progress

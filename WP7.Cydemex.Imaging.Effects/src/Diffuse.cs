@@ -86,7 +86,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int[] copy = (int[])a.Clone();
             int i = 0;
             int pos;
-            int xpos, ypos;
+            int offsetY, offsetX;
 
             double atoms = Intensity / 100;
             // This is the maximum offset. On 800 × 600 at the default Intensity 5, 600 × 0.05 / 2
@@ -101,9 +101,9 @@ namespace WP7.Cydemex.Imaging.Effects
                 {
                     // There are two draws per pixel in row order. Changing the order or number of
                     // draws changes the pattern a seed produces.
-                    ypos = r.Next(-ivalue, ivalue);
-                    xpos = r.Next(-ivalue, ivalue);
-                    pos = PixelOps.GetSafePixelPosition(w, h, x + ypos, y + xpos);
+                    offsetX = r.Next(-ivalue, ivalue);
+                    offsetY = r.Next(-ivalue, ivalue);
+                    pos = PixelOps.GetSafePixelPosition(w, h, x + offsetX, y + offsetY);
                     a[i] = copy[pos];
                     i++;
                 }

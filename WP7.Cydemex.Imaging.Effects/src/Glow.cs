@@ -110,7 +110,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
 			#region Create Source Bitmap
 
-			int[] blurBmp = (int[])pixels.Clone ();
+			int[] sourceBmp = (int[])pixels.Clone ();
 
 			#endregion
 
@@ -124,15 +124,15 @@ namespace WP7.Cydemex.Imaging.Effects
 			#region Main loop
 
 			int i = 0;
-			int gray, bGray;
+			int gray, sourcePixel;
 			byte bR, bG, bB, R, G, B;
 			double tr;
 			for (int y = 0; y < height && !Cancelled; y++) {
 				for (int x = 0; x < width; x++) {
-					bGray = blurBmp [i];
-					bR = (byte)(bGray >> 16);
-					bG = (byte)(bGray >> 8);
-					bB = (byte)(bGray);
+					sourcePixel = sourceBmp [i];
+					bR = (byte)(sourcePixel >> 16);
+					bG = (byte)(sourcePixel >> 8);
+					bB = (byte)(sourcePixel);
 
 					gray = pixels [i];
 					R = (byte)(gray >> 16);
@@ -162,8 +162,8 @@ namespace WP7.Cydemex.Imaging.Effects
 					UpdateProgress (progress);
 			}
 
-			//release blurBmp:
-			GCHelper.Collect(blurBmp);
+			//release sourceBmp:
+			GCHelper.Collect(sourceBmp);
 
 			#endregion
 		}

@@ -133,9 +133,9 @@ namespace WP7.Cydemex.Imaging.Effects
 
             int pixel;
             byte sourceR, sourceG, sourceB;
-            for (int height = 0; height < sourceHeight && !Cancelled; height++)
+            for (int y = 0; y < sourceHeight && !Cancelled; y++)
             {
-                for (int width = 0; width < sourceWidth; width++)
+                for (int x = 0; x < sourceWidth; x++)
                 {
                     pixel = sourcePixels[pixelPosition];
                     sourceR = (byte)(pixel >> 16);
@@ -154,7 +154,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
 
                 // Progress is sent only when the whole percent is a multiple of 5.
-                int overallProgress = (int)((height + 1) * 100 / (double)sourceHeight);
+                int overallProgress = (int)((y + 1) * 100 / (double)sourceHeight);
                 if (overallProgress % 5 == 0)
                 {
                     UpdateProgress(overallProgress);

@@ -292,7 +292,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     clonePixels = p_clone;
 
                     int clonePixel;
-                    byte rBlur, gBlur, bBlur, rResult, gResult, bResult;
+                    byte rClone, gClone, bClone, rSource, gSource, bSource;
                     int sourcePixel;
                     double luminanceClone, luminanceSource, diff;
                     for (int y = 0; y < height && !Cancelled; y++)
@@ -300,19 +300,19 @@ namespace WP7.Cydemex.Imaging.Effects
                         for (int x = 0; x < width; x++)
                         {
                             clonePixel = clonePixels[index];
-                            rBlur = (byte)(clonePixel >> 16);
-                            gBlur = (byte)(clonePixel >> 8);
-                            bBlur = (byte)(clonePixel);
+                            rClone = (byte)(clonePixel >> 16);
+                            gClone = (byte)(clonePixel >> 8);
+                            bClone = (byte)(clonePixel);
 
                             sourcePixel = sourcePixels[index];
-                            rResult = (byte)(sourcePixel >> 16);
-                            gResult = (byte)(sourcePixel >> 8);
-                            bResult = (byte)(sourcePixel);
+                            rSource = (byte)(sourcePixel >> 16);
+                            gSource = (byte)(sourcePixel >> 8);
+                            bSource = (byte)(sourcePixel);
 
                             // Calculate Luminance for Clone Pixel
-                            luminanceClone = ((double)rBlur + (double)gBlur + bBlur) / 3;
+                            luminanceClone = ((double)rClone + (double)gClone + bClone) / 3;
                             // Calculate Luminance for Source Pixel
-                            luminanceSource = ((double)rResult + (double)gResult + bResult) / 3;
+                            luminanceSource = ((double)rSource + (double)gSource + bSource) / 3;
 
                             // Positive when the unblurred pixel is brighter than its surroundings,
                             // so the push below raises it further.
@@ -332,7 +332,7 @@ namespace WP7.Cydemex.Imaging.Effects
                                 smoothMask = (_smoothness - 5) * 5;
 
                             // Find Highlight Region
-                            double rgbMax = Math.Max(rBlur, Math.Max(gBlur, bBlur));
+                            double rgbMax = Math.Max(rClone, Math.Max(gClone, bClone));
                             // Highlight fade with smoothness at centre: weight 1 while the
                             // brightest channel is up to 205. It then falls linearly, e.g. 230
                             // gives 0.502 and 255 gives 0.002. smoothMask moves the fade down by
@@ -351,7 +351,7 @@ namespace WP7.Cydemex.Imaging.Effects
                             double rgbDiffFinal = rgbDiffflag + rgbDiffBlurFix + rgbDiffProper;
 
                             // Find Shadow Region
-                            double rgbMin = Math.Min(rBlur, Math.Min(gBlur, bBlur));
+                            double rgbMin = Math.Min(rClone, Math.Min(gClone, bClone));
                             // Shadow fade, the mirror image: weight 1 once the darkest channel
                             // reaches smoothMask + 50. Below that it falls, e.g. 25 gives 0.502
                             // and 0 gives 0.002 at centre smoothness.
@@ -372,12 +372,12 @@ namespace WP7.Cydemex.Imaging.Effects
                             double vividness = diff * _amount * rgbDiffFinal * rgbDiffProper3 * mask;
                             // The push is shared in proportion to each channel's part of the
                             // luminance: red 100 at luminance 50 with vividness 10 gains 20.
-                            rBlur = MathHelper.ClampToByte(rBlur + (vividness * rBlur / luminanceClone));
-                            gBlur = MathHelper.ClampToByte(gBlur + (vividness * gBlur / luminanceClone));
-                            bBlur = MathHelper.ClampToByte(bBlur + (vividness * bBlur / luminanceClone));
+                            rClone = MathHelper.ClampToByte(rClone + (vividness * rClone / luminanceClone));
+                            gClone = MathHelper.ClampToByte(gClone + (vividness * gClone / luminanceClone));
+                            bClone = MathHelper.ClampToByte(bClone + (vividness * bClone / luminanceClone));
 
                             // Write Destination color
-                            sourcePixels[index] = (255 << 24) | (rBlur << 16) | (gBlur << 8) | bBlur;
+                            sourcePixels[index] = (255 << 24) | (rClone << 16) | (gClone << 8) | bClone;
 
                             index++;
                         }
