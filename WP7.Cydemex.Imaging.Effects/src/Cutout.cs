@@ -75,19 +75,19 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap a = Source;
-            int[] _pixels = a.Pixels;
-            int _width = a.PixelWidth;
-            int _height = a.PixelHeight;
-            int _progress = 0;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
+            int progress = 0;
 
             //median filter does cutout of all pixels
-            Median m = new Median(this, a, 0, 60);
-            m.Amount = Details;
-            m.Apply();
+            Median median = new Median(this, bitmap, 0, 60);
+            median.Amount = Details;
+            median.Apply();
 
             //we need pixels to be adjusted by current palette
-            int x = 0;
+            int index = 0;
 
             // Each group holds up to range - 1 colours. The match tolerance is step, which is 255
             // / Levels rounded. For example, Levels 4 gives range 8 and step 64, and Levels 2
@@ -95,39 +95,39 @@ namespace WP7.Cydemex.Imaging.Effects
             int range = (Levels * 2);
             int step = MathHelper.Round(255.0 / (range / 2));
 
-            byte[] _smallestR = new byte[range];
-            byte[] _smallestG = new byte[range];
-            byte[] _smallestB = new byte[range];
+            byte[] reddishR = new byte[range];
+            byte[] reddishG = new byte[range];
+            byte[] reddishB = new byte[range];
 
-            byte[] _mediumR = new byte[range];
-            byte[] _mediumG = new byte[range];
-            byte[] _mediumB = new byte[range];
+            byte[] greenishR = new byte[range];
+            byte[] greenishG = new byte[range];
+            byte[] greenishB = new byte[range];
 
 
-            byte[] _hugestR = new byte[range];
-            byte[] _hugestG = new byte[range];
-            byte[] _hugestB = new byte[range];
+            byte[] bluishR = new byte[range];
+            byte[] bluishG = new byte[range];
+            byte[] bluishB = new byte[range];
 
-            int[] _totalSmallest = new int[range];
-            int[] _totalMedium = new int[range];
-            int[] _totalHuge = new int[range];
+            int[] reddishTotals = new int[range];
+            int[] greenishTotals = new int[range];
+            int[] bluishTotals = new int[range];
 
             //finding colors
-            int _ss = 0;
-            int _mm = 0;
-            int _hh = 0;
+            int reddishCount = 0;
+            int greenishCount = 0;
+            int bluishCount = 0;
 
             //we sample a grid of about 25 by 25 pixels to get colours
-            int stepY = Math.Max(1, _height / 25);
-            int stepX = Math.Max(1, _width / 25);
-            for (int y = 0; y < _height; y += stepY)
+            int stepY = Math.Max(1, height / 25);
+            int stepX = Math.Max(1, width / 25);
+            for (int y = 0; y < height; y += stepY)
             {
-                for (int i = 0; i < _width; i += stepX)
+                for (int x = 0; x < width; x += stepX)
                 {
-                    x = PixelOps.GetPixelPosition(_width, _height, i, y);
+                    index = PixelOps.GetPixelPosition(width, height, x, y);
 
                     //get pixel componentes
-                    int pixel = _pixels[x];
+                    int pixel = pixels[index];
 
                     //separate pixel components
                     byte r = (byte)(pixel >> 16);
@@ -138,118 +138,118 @@ namespace WP7.Cydemex.Imaging.Effects
                     //find biggest
                     if (r > g && r > b)
                     {
-                        if (_ss == 0)
+                        if (reddishCount == 0)
                         {
-                            _smallestR[_ss] = r;
-                            _smallestG[_ss] = g;
-                            _smallestB[_ss] = b;
-                            _totalSmallest[_ss]++;
-                            _ss++;
+                            reddishR[reddishCount] = r;
+                            reddishG[reddishCount] = g;
+                            reddishB[reddishCount] = b;
+                            reddishTotals[reddishCount]++;
+                            reddishCount++;
 
                         }
                         else
                         {
-                            bool _inserted = false;
+                            bool inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci < _ss; ci++)
+                            for (int ci = 0; ci < reddishCount; ci++)
                             {
                                 // Matches when all three channels lie within step of the stored
                                 // colour, bounds included.
-                                if (IsInsideColorRange(_smallestR[ci], _smallestG[ci], _smallestB[ci], r, g, b, step))
+                                if (IsInsideColorRange(reddishR[ci], reddishG[ci], reddishB[ci], r, g, b, step))
                                 {
-                                    _totalSmallest[_ss]++;
-                                    _inserted = true;
+                                    reddishTotals[reddishCount]++;
+                                    inserted = true;
                                     break;
                                 }
                             }
 
                             //if not found, insert the color that is a 
                             //new sampling in a new position in the database
-                            if (!_inserted && _ss < range - 1)
+                            if (!inserted && reddishCount < range - 1)
                             {
-                                _smallestR[_ss] = r;
-                                _smallestG[_ss] = g;
-                                _smallestB[_ss] = b;
-                                _totalSmallest[_ss]++;
-                                _ss++;
+                                reddishR[reddishCount] = r;
+                                reddishG[reddishCount] = g;
+                                reddishB[reddishCount] = b;
+                                reddishTotals[reddishCount]++;
+                                reddishCount++;
                             }
                         }
                     }
                     else if (g > r && g > b)
                     {
-                        if (_mm == 0)
+                        if (greenishCount == 0)
                         {
-                            _mediumR[_mm] = r;
-                            _mediumG[_mm] = g;
-                            _mediumB[_mm] = b;
-                            _totalMedium[_mm]++;
-                            _mm++;
+                            greenishR[greenishCount] = r;
+                            greenishG[greenishCount] = g;
+                            greenishB[greenishCount] = b;
+                            greenishTotals[greenishCount]++;
+                            greenishCount++;
 
                         }
                         else
                         {
-                            bool _inserted = false;
+                            bool inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci < _mm; ci++)
+                            for (int ci = 0; ci < greenishCount; ci++)
                             {
-                                if (IsInsideColorRange(_mediumR[ci], _mediumG[ci], _mediumB[ci], r, g, b, step))
+                                if (IsInsideColorRange(greenishR[ci], greenishG[ci], greenishB[ci], r, g, b, step))
                                 {
-                                    _totalMedium[_mm]++;
-                                    _inserted = true;
+                                    greenishTotals[greenishCount]++;
+                                    inserted = true;
                                     break;
                                 }
                             }
 
                             //if not found, insert the color that is a 
                             //new sampling in a new position in the database
-                            if (!_inserted && _mm < range - 1)
+                            if (!inserted && greenishCount < range - 1)
                             {
-                                _mediumR[_mm] = r;
-                                _mediumG[_mm] = g;
-                                _mediumB[_mm] = b;
-                                _totalMedium[_mm]++;
-                                _mm++;
+                                greenishR[greenishCount] = r;
+                                greenishG[greenishCount] = g;
+                                greenishB[greenishCount] = b;
+                                greenishTotals[greenishCount]++;
+                                greenishCount++;
                             }
                         }
 
                     }
                     else if (b > r && b > g)
                     {
-                        if (_hh == 0)
+                        if (bluishCount == 0)
                         {
-                            _hugestR[_hh] = r;
-                            _hugestG[_hh] = g;
-                            _hugestB[_hh] = b;
-                            _totalHuge[_hh]++;
-                            _hh++;
+                            bluishR[bluishCount] = r;
+                            bluishG[bluishCount] = g;
+                            bluishB[bluishCount] = b;
+                            bluishTotals[bluishCount]++;
+                            bluishCount++;
 
                         }
                         else
                         {
-                            bool _inserted = false;
+                            bool inserted = false;
 
                             //check if the color is found on the database
-                            for (int ci = 0; ci < _hh; ci++)
+                            for (int ci = 0; ci < bluishCount; ci++)
                             {
-                                if (IsInsideColorRange(_hugestR[ci], _hugestG[ci], _hugestB[ci], r, g, b, step))
+                                if (IsInsideColorRange(bluishR[ci], bluishG[ci], bluishB[ci], r, g, b, step))
                                 {
-                                    _totalHuge[_hh]++;
-                                    _inserted = true;
+                                    bluishTotals[bluishCount]++;
+                                    inserted = true;
                                     break;
                                 }
                             }
 
                             //if not found, insert the color that is a 
                             //new sampling in a new position in the database
-                            if (!_inserted && _hh < range - 1)
+                            if (!inserted && bluishCount < range - 1)
                             {
-                                _hugestR[_hh] = r;
-                                _hugestG[_hh] = g;
-                                _hugestB[_hh] = b;
-                                _totalHuge[_hh]++;
-                                _hh++;
+                                bluishR[bluishCount] = r;
+                                bluishG[bluishCount] = g;
+                                bluishB[bluishCount] = b;
+                                bluishTotals[bluishCount]++;
+                                bluishCount++;
                             }
                         }
                     }
@@ -258,67 +258,67 @@ namespace WP7.Cydemex.Imaging.Effects
             }
 
             //apply palettes
-            x = 0;
-            for (int y = 0; y < _height && !Cancelled; y++)
+            index = 0;
+            for (int y = 0; y < height && !Cancelled; y++)
             {
-                for (int i = 0; i < _width; i++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel componentes
-                    int _p = _pixels[x];
-                    byte r = (byte)(_p >> 16);
-                    byte g = (byte)(_p >> 8);
-                    byte b = (byte)_p;
+                    int pixel = pixels[index];
+                    byte r = (byte)(pixel >> 16);
+                    byte g = (byte)(pixel >> 8);
+                    byte b = (byte)pixel;
 
                     // The first palette entry within step wins. A pixel that matches no entry
                     // keeps its filtered colour.
                     if (r > g && r > b)
                     {
-                        for (int j = 0; j < _ss; j++)
+                        for (int j = 0; j < reddishCount; j++)
                         {
-                            if (IsInsideColorRange(_smallestR[j], _smallestG[j], _smallestB[j], r, g, b, step))
+                            if (IsInsideColorRange(reddishR[j], reddishG[j], reddishB[j], r, g, b, step))
                             {
-                                r = _smallestR[j];
-                                g = _smallestG[j];
-                                b = _smallestB[j];
+                                r = reddishR[j];
+                                g = reddishG[j];
+                                b = reddishB[j];
                                 break;
                             }
                         }
                     }
                     else if (g > r && g > b)
                     {
-                        for (int j = 0; j < _mm; j++)
+                        for (int j = 0; j < greenishCount; j++)
                         {
-                            if (IsInsideColorRange(_mediumR[j], _mediumG[j], _mediumB[j], r, g, b, step))
+                            if (IsInsideColorRange(greenishR[j], greenishG[j], greenishB[j], r, g, b, step))
                             {
-                                r = _mediumR[j];
-                                g = _mediumG[j];
-                                b = _mediumB[j];
+                                r = greenishR[j];
+                                g = greenishG[j];
+                                b = greenishB[j];
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        for (int j = 0; j < _hh; j++)
+                        for (int j = 0; j < bluishCount; j++)
                         {
-                            if (IsInsideColorRange(_hugestR[j], _hugestG[j], _hugestB[j], r, g, b, step))
+                            if (IsInsideColorRange(bluishR[j], bluishG[j], bluishB[j], r, g, b, step))
                             {
-                                r = _hugestR[j];
-                                g = _hugestG[j];
-                                b = _hugestB[j];
+                                r = bluishR[j];
+                                g = bluishG[j];
+                                b = bluishB[j];
                                 break;
                             }
                         }
                     }
 
                     //write result back
-                    _pixels[x] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
-                    x++;
+                    pixels[index] = unchecked((int)0xFF000000 | (r << 16) | (g << 8) | b);
+                    index++;
                 }
 
                 // Rows map onto progress 30..100.
-                _progress = (int)((y + 1) * 70.0 / _height + 30);
-                if (_progress % 5 == 0) UpdateProgress(_progress);
+                progress = (int)((y + 1) * 70.0 / height + 30);
+                if (progress % 5 == 0) UpdateProgress(progress);
             }
         }
 

@@ -100,11 +100,11 @@ namespace WP7.Cydemex.Imaging.Effects
 
         protected override void Execute()
         {
-            WriteableBitmap a = Source;
-            int[] _pixels = a.Pixels;
-            int _width = a.PixelWidth;
-            int _height = a.PixelHeight;
-            int _progress = 0;
+            WriteableBitmap bitmap = Source;
+            int[] pixels = bitmap.Pixels;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
+            int progress = 0;
             int[] gradient = null;
 
             // Canvas rendering has to happen on the UI thread. The blend loop below reads
@@ -113,8 +113,8 @@ namespace WP7.Cydemex.Imaging.Effects
             {
                 //create new render
                 Canvas canvas = new Canvas();
-                canvas.Width = _width;
-                canvas.Height = _height;
+                canvas.Width = width;
+                canvas.Height = height;
                 canvas.Background = GetGradient();
 
                 //fill temporary bitmap with the rendered canvas 
@@ -124,28 +124,28 @@ namespace WP7.Cydemex.Imaging.Effects
             });
 
             //apply saturation
-            var sat = new Hsl(this, a, 0, 70);
+            var sat = new Hsl(this, bitmap, 0, 70);
             sat.Saturation = Saturation - 100;
             sat.Apply();
             GCHelper.Collect(sat.Source,sat);
 
             //apply the gradient
-            int x = 0;
-            for (int y = 0; y < _height && !Cancelled; y++)
+            int index = 0;
+            for (int y = 0; y < height && !Cancelled; y++)
             {
-                for (int i = 0; i < _width; i++)
+                for (int x = 0; x < width; x++)
                 {
                     //get pixel componentes
-                    int _p = _pixels[x];
-                    byte r1 = (byte)(_p >> 16);
-                    byte g1 = (byte)(_p >> 8);
-                    byte b1 = (byte)_p;
+                    int pixel = pixels[index];
+                    byte r1 = (byte)(pixel >> 16);
+                    byte g1 = (byte)(pixel >> 8);
+                    byte b1 = (byte)pixel;
 
                     //get gradient pixel
-                    int g = gradient[x];
-                    byte r2 = (byte)(g >> 16);
-                    byte g2 = (byte)(g >> 8);
-                    byte b2 = (byte)g;
+                    int gradientPixel = gradient[index];
+                    byte r2 = (byte)(gradientPixel >> 16);
+                    byte g2 = (byte)(gradientPixel >> 8);
+                    byte b2 = (byte)gradientPixel;
 
                     //apply blend
                     r1 = _blendMode[r1,r2];
@@ -153,13 +153,13 @@ namespace WP7.Cydemex.Imaging.Effects
                     b1 = _blendMode[b1, b2];
 
                     //write result back
-                    _pixels[x] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
-                    x++;
+                    pixels[index] = unchecked((int)0xFF000000 | (r1 << 16) | (g1 << 8) | (b1));
+                    index++;
                 }
 
                 // Rows map onto progress 70..100, after the Hsl stage.
-                _progress = (int)((y + 1) * 30.0 / _height + 70);
-                if (_progress % 5 == 0) UpdateProgress(_progress);
+                progress = (int)((y + 1) * 30.0 / height + 70);
+                if (progress % 5 == 0) UpdateProgress(progress);
             }
 
             GCHelper.Collect(gradient);
