@@ -154,19 +154,19 @@ namespace WP7.Cydemex.Imaging.Effects
             // filled once this call has finished, and the loop below relies on that.
             CrossThreadContext(() =>
             {
-                var b1 = new BitmapImage();
-                b1.CreateOptions = BitmapCreateOptions.None;
+                var patternImage = new BitmapImage();
+                patternImage.CreateOptions = BitmapCreateOptions.None;
                 // The name must match the embedded resource's full name. GetManifestResourceStream
                 // returns null if it does not.
-                b1.SetSource(GetType().Assembly.GetManifestResourceStream("WP7.Cydemex.Imaging.Effects.Resources.Images.PencilSketchPattern.png"));
+                patternImage.SetSource(GetType().Assembly.GetManifestResourceStream("WP7.Cydemex.Imaging.Effects.Resources.Images.PencilSketchPattern.png"));
 
-                var w = new WriteableBitmap(b1);
-                var l = BitmapOps.GenerateBitmapWithPattern(width, height, w);
+                var pattern = new WriteableBitmap(patternImage);
+                var patternedBitmap = BitmapOps.GenerateBitmapWithPattern(width, height, pattern);
                 // Copied so the pattern stays usable after the bitmaps are released below. The
                 // loop indexes it with p, so it must hold width * height pixels.
-                patternPixels = (int[])l.Pixels.Clone();
+                patternPixels = (int[])patternedBitmap.Pixels.Clone();
 
-                GCHelper.Collect(b1, w, l);
+                GCHelper.Collect(patternImage, pattern, patternedBitmap);
             });
 
             int p = 0;

@@ -217,7 +217,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int progress = 0;
 
             /* modify colors by the given amounts */
-            int index2 = 0;
+            int index = 0;
             int pixel;
             byte r, g, b;
             byte intensity;
@@ -227,7 +227,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (int x = 0; x < width; x++)
                 {
                     /* pre-calculate color components */
-                    pixel = pixels[index2];
+                    pixel = pixels[index];
                     r = (byte)(pixel >> 16);
                     g = (byte)(pixel >> 8);
                     b = (byte)pixel;
@@ -243,9 +243,9 @@ namespace WP7.Cydemex.Imaging.Effects
                     g = MathHelper.ClampToByte(g + this._lutGainG[intensity]);
                     b = MathHelper.ClampToByte(b + this._lutGainB[intensity]);
                     // Alpha is always written as 255.
-                    pixels[index2] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 
-                    index2++;
+                    index++;
                 }
                 // This is the integer percent of rows done, reported only on multiples of 5. The
                 // last row gives 100.

@@ -218,7 +218,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int width = bitmap.PixelWidth;
             int height = bitmap.PixelHeight;
             int progress = 0;
-            int index2 = 0;
+            int index = 0;
             int pixel;
             byte r, g, b;
             double rd, gd, bd;
@@ -232,7 +232,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (int x = 0; x < width; x++)
                 {
                     /* pre-calculate color components */
-                    pixel = pixels[index2];
+                    pixel = pixels[index];
                     // Pixels are packed ARGB. Each byte cast keeps only the low 8 bits of the
                     // shifted value, so the alpha byte is never read.
                     r = (byte)(pixel >> 16);
@@ -285,9 +285,9 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = this._contrastLut[MathHelper.ClampToByte(b * t + v)];
 
                     /* assign new color */
-                    pixels[index2] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 
-                    index2++;
+                    index++;
                 }
                 // This is the integer percent of rows done, reported only on multiples of 5. Short
                 // images skip some steps, and several rows can report the same value. The last row

@@ -75,8 +75,8 @@ namespace WP7.Cydemex.Imaging.Effects
 
             //local data
             var pixels = bitmap.Pixels;
-            int pim0w = bitmap.PixelWidth;
-            int pim0h = bitmap.PixelHeight;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
 
             int x, y, p, inHeight, inWidth;
             int progress = 0;
@@ -89,15 +89,15 @@ namespace WP7.Cydemex.Imaging.Effects
             }
 
             //some variables before to cache
-            inHeight = pim0h - _thickness;
-            inWidth = pim0w - _thickness;
+            inHeight = height - _thickness;
+            inWidth = width - _thickness;
 
             //per pixel for global
             p = 0;
-            for (y = 0; y < pim0h && !Cancelled; ++y)
+            for (y = 0; y < height && !Cancelled; ++y)
             {
                 x = 0;
-                while (x < pim0w)
+                while (x < width)
                 {
                     // Each band is _thickness pixels wide. With 30 px on 800 wide, columns 0..29 and
                     // 770..799 are painted.
@@ -112,7 +112,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
 
                 //update progress
-                progress = (int)(((y + 1) * 100.0) / pim0h);
+                progress = (int)(((y + 1) * 100.0) / height);
                 // Progress is reported only when the percentage is a multiple of 5. A short image
                 // can skip some steps, for example height 3 gives 33, 66 and 100.
                 if ((progress % 5) == 0)

@@ -88,7 +88,7 @@ namespace WP7.Cydemex.Imaging.Effects
 
 			//Calculate point size:
 			var pointSize = (int)System.Math.Ceiling(Size * System.Math.Sqrt (width * width + height * height) / 500);
-			var pointSize2 = pointSize / 2;
+			var halfPointSize = pointSize / 2;
 
 			#region Calculate points
 
@@ -97,9 +97,9 @@ namespace WP7.Cydemex.Imaging.Effects
 			var points = new Point[width / pointSize + 1, height / pointSize + 1];
 			for (y = 0; y < height && !Cancelled; y += pointSize)
 				for (x = 0; x < width; x += pointSize) {
-					var _x = MathHelper.Clamp (x + rand.Next (-pointSize2, pointSize2), 0, width - 1);
-					var _y = MathHelper.Clamp (y + rand.Next (-pointSize2, pointSize2), 0, height - 1);
-					points [x / pointSize, y / pointSize] = new Point (_x, _y);
+					var pointX = MathHelper.Clamp (x + rand.Next (-halfPointSize, halfPointSize), 0, width - 1);
+					var pointY = MathHelper.Clamp (y + rand.Next (-halfPointSize, halfPointSize), 0, height - 1);
+					points [x / pointSize, y / pointSize] = new Point (pointX, pointY);
 				}
 
 			UpdateProgress (30);

@@ -73,7 +73,7 @@ namespace WP7.Cydemex.Imaging.Effects
         protected override void Execute()
         {
             WriteableBitmap wb = Source;
-            int[] a = wb.Pixels;
+            int[] pixels = wb.Pixels;
             int w = wb.PixelWidth;
             int h = wb.PixelHeight;
 
@@ -83,16 +83,16 @@ namespace WP7.Cydemex.Imaging.Effects
                 return;
 
             // Reading from the copy keeps pixels that were already moved from being moved again.
-            int[] copy = (int[])a.Clone();
+            int[] copy = (int[])pixels.Clone();
             int i = 0;
             int pos;
             int offsetY, offsetX;
 
-            double atoms = Intensity / 100;
+            double amount = Intensity / 100;
             // This is the maximum offset. On 800 × 600 at the default Intensity 5, 600 × 0.05 / 2
             // = 15, and Next(-15, 15) yields -15..14. A small image can round this to 0, and then
             // no pixel moves.
-            int ivalue = MathHelper.Round(Math.Min(w, h) * atoms / 2);
+            int maxOffset = MathHelper.Round(Math.Min(w, h) * amount / 2);
             Random r = new Random(Seed);
 
             for (int y = 0; y < h && !Cancelled; y++)
@@ -101,10 +101,10 @@ namespace WP7.Cydemex.Imaging.Effects
                 {
                     // There are two draws per pixel in row order. Changing the order or number of
                     // draws changes the pattern a seed produces.
-                    offsetX = r.Next(-ivalue, ivalue);
-                    offsetY = r.Next(-ivalue, ivalue);
+                    offsetX = r.Next(-maxOffset, maxOffset);
+                    offsetY = r.Next(-maxOffset, maxOffset);
                     pos = PixelOps.GetSafePixelPosition(w, h, x + offsetX, y + offsetY);
-                    a[i] = copy[pos];
+                    pixels[i] = copy[pos];
                     i++;
                 }
 

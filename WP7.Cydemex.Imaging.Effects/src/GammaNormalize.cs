@@ -42,7 +42,7 @@ namespace WP7.Cydemex.Imaging.Effects
             WriteableBitmap source = this.Source;
             int[] sourcePixels = source.Pixels;
             int width = source.PixelWidth, height = source.PixelHeight;
-            int pos = 0, posOld = 0;
+            int pos = 0, progress = 0;
             // Cancellation is checked per row, so a cancelled run leaves the top rows adjusted and
             // the rest untouched.
             for (int y = 0; y < height && !this.Cancelled; y++)
@@ -60,10 +60,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     sourcePixels[pos] = unchecked((int)0xff000000) | (srcR << 16) | (srcG << 8) | srcB;
                     pos++;
                 }
-                posOld = (int)((y + 1) * 100.0 / height);
-                if (posOld % 5 == 0)
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0)
                 {
-                    this.UpdateProgress(posOld);
+                    this.UpdateProgress(progress);
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int width = source.PixelWidth, height = source.PixelHeight;
 
             var rand = new Random(this.Seed);
-            int posOld = 0;
+            int progress = 0;
 
             int pos = 0;
             int argb;
@@ -76,8 +76,8 @@ namespace WP7.Cydemex.Imaging.Effects
             // Balance is limited to ±85, so neither width goes negative. At a limit one width is 0
             // and its branch can never be reached, so there is no division by zero. With the
             // default of 0, luma 40 gives 0.47, luma 128 gives 1 and luma 220 gives 0.41.
-            double reverseBalance = 85.0 + _balance;
-            double reverseReverseBalance = 85.0 - _balance;
+            double fadeInWidth = 85.0 + _balance;
+            double fadeOutWidth = 85.0 - _balance;
             double blend;
 
             for (int y = 0; y < height && !this.Cancelled; y++)
@@ -94,8 +94,8 @@ namespace WP7.Cydemex.Imaging.Effects
 
                     lum = ((117 * srcB + 601 * srcG + 306 * srcR) >> 10);
 
-                    if (lum < reverseBalance) balance = lum / reverseBalance;
-                    else if (lum > 255.0 - reverseReverseBalance) balance = (255.0 - lum) / reverseReverseBalance;
+                    if (lum < fadeInWidth) balance = lum / fadeInWidth;
+                    else if (lum > 255.0 - fadeOutWidth) balance = (255.0 - lum) / fadeOutWidth;
                     else balance = 1.0;
 
                     blend = _amount * balance;
@@ -115,10 +115,10 @@ namespace WP7.Cydemex.Imaging.Effects
                     sourcePixels[pos] = unchecked((int)0xff000000) | (srcr << 16) | (srcg << 8) | srcb;
                     pos++;
                 }
-                posOld = (int)((y + 1) * 100.0 / height);
-                if (posOld % 5 == 0)
+                progress = (int)((y + 1) * 100.0 / height);
+                if (progress % 5 == 0)
                 {
-                    this.UpdateProgress(posOld);
+                    this.UpdateProgress(progress);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace WP7.Cydemex.Imaging.Effects
         protected override void Execute()
         {
             WriteableBitmap wb = Source;
-            int[] p = wb.Pixels;
+            int[] pixels = wb.Pixels;
             int w = wb.PixelWidth;
             int h = wb.PixelHeight;
             int progress = 0;
@@ -39,17 +39,17 @@ namespace WP7.Cydemex.Imaging.Effects
             {
                 for (int x = 0; x < w; x++)
                 {
-                    int color = p[i];
-                    byte ac = (byte)(color >> 16);
-                    byte dc = (byte)(color >>  8);
-                    byte bc = (byte)(color);
+                    int color = pixels[i];
+                    byte r = (byte)(color >> 16);
+                    byte g = (byte)(color >>  8);
+                    byte b = (byte)(color);
                     // The weights 306, 601 and 117 sum to 1024, so the shift by 10 divides exactly
                     // and white (255, 255, 255) stays 255.
-                    byte avg = (byte)((bc*117 + dc*601 + ac*306) >> 10);
-                    ac = avg;
-                    dc = avg;
-                    bc = avg;
-                    p[i] = unchecked((int)0xFF000000) | (ac << 16) | (dc << 8) | (bc);
+                    byte avg = (byte)((b*117 + g*601 + r*306) >> 10);
+                    r = avg;
+                    g = avg;
+                    b = avg;
+                    pixels[i] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | (b);
                     i++;
                 }
                 progress = (int)((y + 1) * 100 / h);

@@ -155,7 +155,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int[] pixels = bitmap.Pixels;
             int width = bitmap.PixelWidth;
             int height = bitmap.PixelHeight;
-            int previewProgress = 0;
+            int progress = 0;
 
             int index = 0;
             int i, ir, ig, ib;
@@ -259,10 +259,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
                 // Progress and cancellation follow the same rule as the flare: reported only at
                 // multiples of 5 percent and checked once per row.
-                previewProgress = (int)((y + 1) * 100d / height);
-                if (previewProgress % 5 == 0)
+                progress = (int)((y + 1) * 100d / height);
+                if (progress % 5 == 0)
                 {
-                    UpdateProgress(previewProgress);
+                    UpdateProgress(progress);
                 }
             }
         }

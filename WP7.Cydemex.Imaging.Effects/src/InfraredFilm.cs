@@ -83,10 +83,10 @@ namespace WP7.Cydemex.Imaging.Effects
 
             //local data
             var pixels = bitmap.Pixels;
-            int pim0w = bitmap.PixelWidth;
-            int pim0h = bitmap.PixelHeight;
+            int width = bitmap.PixelWidth;
+            int height = bitmap.PixelHeight;
 
-            int i;
+            int progress;
             int x, y, p;
             
             UpdateProgress(1);
@@ -110,10 +110,10 @@ namespace WP7.Cydemex.Imaging.Effects
             p = 0;
             // A fixed Seed makes the noise pattern repeat from run to run.
             var random = new Random(Seed);
-            for (y = 0; y < pim0h && !Cancelled; ++y)
+            for (y = 0; y < height && !Cancelled; ++y)
             {
                 x = 0;
-                while (x < pim0w)
+                while (x < width)
                 {
                     //sample copy
                     int pc = srcPixels[p];
@@ -136,12 +136,12 @@ namespace WP7.Cydemex.Imaging.Effects
                 }
 
                 //update progress
-                i = (int)(((y + 1) * 20.0) / pim0h + 80.0);
+                progress = (int)(((y + 1) * 20.0) / height + 80.0);
                 // The rows map onto 80..100 of the progress bar, and only multiples of 5 are
                 // reported.
-                if ((i % 5) == 0)
+                if ((progress % 5) == 0)
                 {
-                    UpdateProgress(i);
+                    UpdateProgress(progress);
                 }
             }
 

@@ -168,16 +168,16 @@ namespace WP7.Cydemex.Imaging.Effects
             vignetteEffect.Apply();
 
             /* insert cropped image */
-            int index2 = 0;
+            int croppedIndex = 0;
             int index;
             int bitmapWidth = this._croppedBitmap.PixelWidth;
             int bitmapHeight = this._croppedBitmap.PixelHeight;
-            int[] otherPixels;
+            int[] croppedPixels;
             // The photo sits 5% of the canvas size from the top-left corner: (33, 39) on a 660 ×
             // 780 canvas. That leaves 141 rows below it for the text.
             int x = width * 5 / 100;
             int y = height * 5 / 100;
-            otherPixels = this._croppedBitmap.Pixels;
+            croppedPixels = this._croppedBitmap.Pixels;
             for (int i = 0; i < bitmapHeight && !this.Cancelled; i++)
             {
                 // Rows are copied one at a time. Each starts at its row's first index and runs for
@@ -186,10 +186,10 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (int j = 0; j < bitmapWidth; j++)
                 {
                     /* assign pixel */
-                    pixels[index] = otherPixels[index2];
+                    pixels[index] = croppedPixels[croppedIndex];
 
                     /* increment indices */
-                    index2++;
+                    croppedIndex++;
                     index++;
                 }
                 progress = (int)(((i + 1) * 50d) / bitmapHeight + 50);

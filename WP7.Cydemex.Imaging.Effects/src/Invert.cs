@@ -58,7 +58,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int width = bitmap.PixelWidth;
             int height = bitmap.PixelHeight;
             int progress = 0;
-            int index2 = 0;
+            int index = 0;
             int pixel;
             byte r, g, b;
 
@@ -67,7 +67,7 @@ namespace WP7.Cydemex.Imaging.Effects
                 for (int x = 0; x < width; x++)
                 {
                     /* pre-calculate color components */
-                    pixel = pixels[index2];
+                    pixel = pixels[index];
                     // Pixels are packed ARGB, and the byte casts keep the low 8 bits of each
                     // shifted value. The alpha byte is dropped here, so the written pixel is
                     // always opaque.
@@ -83,9 +83,9 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = (byte)(255 - b);
 
                     /* assign inverted colors */
-                    pixels[index2] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
+                    pixels[index] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | b;
 
-                    index2++;
+                    index++;
                 }
                 // This is the integer percent of rows, reported only on multiples of 5. The last
                 // row gives 100.

@@ -450,7 +450,7 @@ namespace WP7.Cydemex.Imaging.Effects
             int[] pixels = bitmap.Pixels;
             int width = bitmap.PixelWidth;
             int height = bitmap.PixelHeight;
-            int previewProgress = 0;
+            int progress = 0;
 
             int[] copy = (int[])pixels.Clone();
             int index = 0;
@@ -506,10 +506,10 @@ namespace WP7.Cydemex.Imaging.Effects
                 // than 100 rows the same value is sent for several rows; with fewer, some
                 // multiples are skipped. Cancellation is checked once per row, so a cancelled run
                 // leaves the rows already done modified and the rest untouched.
-                previewProgress = (int)((y + 1) * 100d / height);
-                if (previewProgress % 5 == 0)
+                progress = (int)((y + 1) * 100d / height);
+                if (progress % 5 == 0)
                 {
-                    UpdateProgress(previewProgress);
+                    UpdateProgress(progress);
                 }
             }
 

@@ -104,21 +104,21 @@ namespace WP7.Cydemex.Imaging.Effects
                 // max go to 255. With Minimum 20 and Maximum 80, input 51 maps to 0, 204 to 255
                 // and 128 to about 128. Min above max is not rejected; the divisor is then
                 // negative and the ramp runs from white down to black.
-                double tempValue = MathHelper.Clamp(255 * (i / 255.0 - min) / (max - min), 0, 255);
+                double value = MathHelper.Clamp(255 * (i / 255.0 - min) / (max - min), 0, 255);
 
                 // The exponent is 1/gamma, so gamma 2 lifts 0.25 to 0.5 and a gamma below 1
                 // darkens. Gamma 0 would divide by zero, so the whole table becomes 0 and the
                 // image turns black.
                 if (gamma > 0)
                 {
-                    tempValue = 255 * Math.Pow(MathHelper.Clamp(tempValue / 255, 0, 1), 1 / gamma);
+                    value = 255 * Math.Pow(MathHelper.Clamp(value / 255, 0, 1), 1 / gamma);
                 }
                 else
                 {
-                    tempValue = 0;
+                    value = 0;
                 }
 
-                _lut[i] = MathHelper.ClampToByte(tempValue);
+                _lut[i] = MathHelper.ClampToByte(value);
             }
         }
 
