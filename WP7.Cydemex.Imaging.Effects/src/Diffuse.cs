@@ -108,7 +108,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     i++;
                 }
 
-                progress = (int)((y + 1) * 100 / h);
+                progress = (y + 1) * 100 / h;
                 if ((progress % 5) == 0)
                     UpdateProgress(progress);
             }

@@ -153,7 +153,7 @@ namespace WP7.Cydemex.Imaging.Effects
 					B = _blendMode [bB, B];
 
 					//Assign:
-					pixels [i] = ((int)0xFF << 24) | ((int)(R) << 16) | ((int)(G) << 8) | (int)(B);
+					pixels [i] = (0xFF << 24) | (R << 16) | (G << 8) | B;
 					i++;
 				}
 

@@ -52,7 +52,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     pixels[i] = unchecked((int)0xFF000000) | (r << 16) | (g << 8) | (b);
                     i++;
                 }
-                progress = (int)((y + 1) * 100 / h);
+                progress = (y + 1) * 100 / h;
                 if ((progress % 5) == 0)
                     UpdateProgress(progress);
             }

@@ -200,7 +200,7 @@ namespace WP7.Cydemex.Imaging.Effects
                     b = ib / 255d;
                     // This is an integer luma. The weights 306, 601 and 117 sum to 1024, so the
                     // shift by 10 brings the result back to 0..255.
-                    gray = ((int)(ib * 117 + ig * 601 + ir * 306) >> 10) / 255d;
+                    gray = ((ib * 117 + ig * 601 + ir * 306) >> 10) / 255d;
                     if (colorize)
                     {
                         r = MathHelper.Clamp(gray * sat, 0, 1);

@@ -134,7 +134,7 @@ namespace WP7.Cydemex.Imaging.Effects
 					r = _lutR [r];
 					g = _lutG [g];
 
-					pixels [i] = ((int)0xFF << 24) | ((int)(r) << 16) | ((int)(g) << 8) | (int)(b);
+					pixels [i] = (0xFF << 24) | (r << 16) | (g << 8) | b;
 					i++;
 				}
 
