@@ -12,7 +12,7 @@ namespace WP7.Cydemex.Imaging.Effects
     /// Simulates an instant camera look by adding a vignette, making the image square and adding text to
     /// the bottom.
     /// </summary>
-    [EffectCategoryAttribute(0, true, false)]
+    [EffectCategoryAttribute(EffectCategory.Unknown, true, false)]
     public class InstantCamera : BaseEffect
     {
         /// <summary>
