@@ -1,11 +1,7 @@
 using System;
 using System.Windows;
 using WP7.Cydemex.Imaging;
-#if WPF
 using System.Windows.Media.Imaging;
-#else
-using System.Windows.Media.Imaging;
-#endif
 using WP7.Cydemex.PropertyModel;
 
 namespace WP7.Cydemex.Imaging.Effects
