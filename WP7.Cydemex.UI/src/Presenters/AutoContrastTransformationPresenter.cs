@@ -16,9 +16,7 @@ namespace WP7.Cydemex.UI.Presenters
     
     protected override BaseEffect GetCydemexEffect()
     {
-      var autoContrastEffect = new AutoContrast();
-
-      return autoContrastEffect;
+      return new AutoContrast();
     }
   }
 }

@@ -12,8 +12,7 @@ namespace WP7.Cydemex.UI.Presenters
 
         protected override BaseEffect GetCydemexEffect()
         {
-            var effect = new Diabolical();
-            return effect;
+            return new Diabolical();
         }
     }
 

@@ -65,14 +65,12 @@ namespace WP7.Cydemex.UI.Presenters
         /// </summary>
         protected override BaseEffect GetCydemexEffect()
         {
-            BaseEffect glow = new Glow()
+            return new Glow()
             {
                 Smoothness = this.Smoothness,
                 Brightness = this.Brightness,
                 Contrast = this.Contrast
             };
-
-            return glow;
         }
 
         /// <summary>

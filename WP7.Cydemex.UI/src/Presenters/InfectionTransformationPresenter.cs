@@ -12,8 +12,7 @@ namespace WP7.Cydemex.UI.Presenters
 
         protected override BaseEffect GetCydemexEffect()
         {
-            var effect = new Infection();
-            return effect;
+            return new Infection();
         }
     }
 

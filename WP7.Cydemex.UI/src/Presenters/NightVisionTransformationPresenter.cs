@@ -52,12 +52,10 @@ namespace WP7.Cydemex.UI.Presenters
 
         protected override BaseEffect GetCydemexEffect()
         {
-            BaseEffect nightVision = new NightVision()
+            return new NightVision()
             {
                 Inverted = this.Inverted
             };
-
-            return nightVision;
         }
 
         /// <summary>

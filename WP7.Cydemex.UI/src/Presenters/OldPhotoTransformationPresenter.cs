@@ -28,8 +28,7 @@ namespace WP7.Cydemex.UI.Presenters
 
         protected override BaseEffect GetCydemexEffect()
         {
-            var retval = new Imaging.Effects.OldPhoto();
-            return retval;
+            return new Imaging.Effects.OldPhoto();
         }
 
         #endregion

@@ -33,8 +33,7 @@ namespace WP7.Cydemex.UI.Presenters
 		/// </summary>
 		protected override BaseEffect GetCydemexEffect()
 		{
-			Sepia cydemexEffect = new Sepia();
-			return cydemexEffect;
+			return new Sepia();
 		}
 	}
 }
