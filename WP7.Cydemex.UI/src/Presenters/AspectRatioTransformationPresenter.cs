@@ -100,7 +100,7 @@ namespace WP7.Cydemex.UI.Presenters
 
             // The preview is snapshotted from the rendered Image element, so the crop rect is
             // computed in on-screen preview pixels, the same space as PreviewImageSize.
-            WriteableBitmap bmp = new WriteableBitmap((UIElement)View.PreviewImage, null);
+            WriteableBitmap bmp = new WriteableBitmap(View.PreviewImage, null);
             var newImageRect = bmp.CalculateAspectRatioRect(AspectRatio);
             GCHelper.Collect(bmp);
 

@@ -45,7 +45,7 @@ namespace WP7.Cydemex.UI.Presenters
 
         protected override BaseEffect GetCydemexEffect()
         {
-            return new SmartBlur { Radius = (int)MathHelper.Round(Radius), Threshold = Threshold };
+            return new SmartBlur { Radius = MathHelper.Round(Radius), Threshold = Threshold };
         }
 
         public override void Reset()
