@@ -509,7 +509,7 @@ namespace WP7.Cydemex.UI.Presenters
                         // until its longer side reaches the default maximum. Example: 1000x500
                         // with a limit of 2000 gives ratio 2, so the maxima are 2000x1000.
                         double ratio = (double)Math.Max(DefaultMaxWidth, DefaultMaxHeight) / Math.Max(OriginalWidth, OriginalHeight);
-                        this.MaxWidth = (int)(OriginalWidth * ratio); ;
+                        this.MaxWidth = (int)(OriginalWidth * ratio);
                         this.MaxHeight = (int)(OriginalHeight * ratio); 
 
                         this.WidthTextBox.Text = NewWidth.ToString();
