@@ -148,19 +148,19 @@ namespace WP7.Cydemex.UI.Presenters
 			{
 				IsRunning = true;
 
-				var tempBitmap = CydemexApplication.Instance.Bitmap.Clone();
+				var watermarkedBitmap = CydemexApplication.Instance.Bitmap.Clone();
 
 				// The clone is taken before the old bitmaps are collected, because the clone is
 				// made from the application bitmap being collected.
 				GCHelper.Collect(View.CurrentAfterPhoto);
 				GCHelper.Collect(CydemexApplication.Instance.Bitmap);
 
-				this.Watermark.Render(tempBitmap);
+				this.Watermark.Render(watermarkedBitmap);
 
 				// The view and the application end up sharing one bitmap, so a later collect of
 				// either releases both.
-				View.CurrentAfterPhoto = tempBitmap;
-				CydemexApplication.Instance.Bitmap = tempBitmap;
+				View.CurrentAfterPhoto = watermarkedBitmap;
+				CydemexApplication.Instance.Bitmap = watermarkedBitmap;
 				CydemexApplication.Instance.BitmapModified = true;
 				OnSuccess();
 

@@ -336,13 +336,13 @@ namespace WP7.Cydemex.UI.Presenters
         {
             // When the bar has menu items, it must also have at least two buttons. The first menu
             // item and the second button are enabled only for configurable effects.
-            var ab = (ApplicationBar)CydemexApplication.Instance.MainPage.ApplicationBar;
+            var applicationBar = (ApplicationBar)CydemexApplication.Instance.MainPage.ApplicationBar;
 
-            if (ab != null && ab.MenuItems.Count > 0)
+            if (applicationBar != null && applicationBar.MenuItems.Count > 0)
             {
                 var configurable = GetCydemexEffect().Configurable;
-                (ab.MenuItems[0] as ApplicationBarMenuItem).IsEnabled = configurable;
-                (ab.Buttons[1] as ApplicationBarIconButton).IsEnabled = configurable;
+                (applicationBar.MenuItems[0] as ApplicationBarMenuItem).IsEnabled = configurable;
+                (applicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = configurable;
             }
         }
     }

@@ -120,13 +120,13 @@ namespace WP7.Cydemex.UI.Presenters
       if (!PixelOps.IsPixelInside(StaticBitmap.PixelWidth, StaticBitmap.PixelHeight, (int) touchPoint.X, (int) touchPoint.Y))
         return;
 
-      Pixel p = PixelOps.GetPixel(StaticBitmap.Pixels,
+      Pixel pixel = PixelOps.GetPixel(StaticBitmap.Pixels,
                                   StaticBitmap.PixelWidth,
                                   StaticBitmap.PixelHeight,
                                   (int) touchPoint.X,
                                   (int) touchPoint.Y);
 
-      SelectedColor = Color.FromArgb(p.A, p.R, p.G, p.B);
+      SelectedColor = Color.FromArgb(pixel.A, pixel.R, pixel.G, pixel.B);
     }
 
     /// <summary>

@@ -84,23 +84,23 @@ namespace WP7.Cydemex.UI.Presenters
             GeometryGroup geomFrosting = new GeometryGroup();
             geomFrosting.FillRule = FillRule.Nonzero;
 
-            RectangleGeometry geomFrostingPart1 = new RectangleGeometry();
-            geomFrostingPart1.Rect = new Rect(outerLeft, outerTop, _previewImageSize.Width, _cropAdorner.Y);
-            geomFrosting.Children.Add(geomFrostingPart1);
+            RectangleGeometry geomFrostingTop = new RectangleGeometry();
+            geomFrostingTop.Rect = new Rect(outerLeft, outerTop, _previewImageSize.Width, _cropAdorner.Y);
+            geomFrosting.Children.Add(geomFrostingTop);
 
-            RectangleGeometry geomFrostingPart2 = new RectangleGeometry();
-            geomFrostingPart2.Rect = new Rect(outerLeft, outerTop + _cropAdorner.Y, _cropAdorner.X, _cropAdorner.Height);
-            geomFrosting.Children.Add(geomFrostingPart2);
+            RectangleGeometry geomFrostingLeft = new RectangleGeometry();
+            geomFrostingLeft.Rect = new Rect(outerLeft, outerTop + _cropAdorner.Y, _cropAdorner.X, _cropAdorner.Height);
+            geomFrosting.Children.Add(geomFrostingLeft);
 
-            RectangleGeometry geomFrostingPart3 = new RectangleGeometry();
-            geomFrostingPart3.Rect = new Rect(outerLeft + _cropAdorner.X + _cropAdorner.Width, outerTop + _cropAdorner.Y,
+            RectangleGeometry geomFrostingRight = new RectangleGeometry();
+            geomFrostingRight.Rect = new Rect(outerLeft + _cropAdorner.X + _cropAdorner.Width, outerTop + _cropAdorner.Y,
                 Math.Max(_previewImageSize.Width - _cropAdorner.Width - _cropAdorner.X, 0), _cropAdorner.Height);
-            geomFrosting.Children.Add(geomFrostingPart3);
+            geomFrosting.Children.Add(geomFrostingRight);
 
-            RectangleGeometry geomFrostingPart4 = new RectangleGeometry();
-            geomFrostingPart4.Rect = new Rect(outerLeft, outerTop + _cropAdorner.Y + _cropAdorner.Height,
+            RectangleGeometry geomFrostingBottom = new RectangleGeometry();
+            geomFrostingBottom.Rect = new Rect(outerLeft, outerTop + _cropAdorner.Y + _cropAdorner.Height,
                 _previewImageSize.Width, Math.Max(_previewImageSize.Height - _cropAdorner.Height - _cropAdorner.Y, 0));
-            geomFrosting.Children.Add(geomFrostingPart4);
+            geomFrosting.Children.Add(geomFrostingBottom);
 
             _frostRect.Clip = geomFrosting;
         }

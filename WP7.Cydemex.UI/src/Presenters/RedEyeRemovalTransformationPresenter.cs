@@ -160,11 +160,11 @@ namespace WP7.Cydemex.UI.Presenters
                     // Ratio maps display pixels to bitmap pixels: a 480-wide display of a
                     // 1920-wide bitmap gives 0.25, so a size of 50 becomes 200 bitmap pixels.
                     double ratio = PreviewImage.ActualWidth / CydemexApplication.Instance.Bitmap.PixelWidth;
-                    int iSize = (int)(this.Size / ratio);
+                    int bitmapSize = (int)(this.Size / ratio);
                     var clickPosition = e.GetPosition(PreviewImage);
                     // Tolerance in percent becomes a channel difference on the 0..255 scale: 10
                     // gives 25.5.
-                    RemoveRedEye((int)(clickPosition.X / ratio), (int)(clickPosition.Y / ratio), iSize, Tolerance / 100 * 255);
+                    RemoveRedEye((int)(clickPosition.X / ratio), (int)(clickPosition.Y / ratio), bitmapSize, Tolerance / 100 * 255);
                 }
             }
             catch (Exception) { }
@@ -202,16 +202,16 @@ namespace WP7.Cydemex.UI.Presenters
                         continue;
 
                     int pixelIndex = actualY * w + actualX;
-                    int dumbCol = pixels[pixelIndex];
+                    int color = pixels[pixelIndex];
 
-                    byte a = (byte)(dumbCol >> 24);
-                    byte r = (byte)(dumbCol >> 16);
-                    byte g = (byte)(dumbCol >> 8);
-                    byte b = (byte)(dumbCol);
+                    byte a = (byte)(color >> 24);
+                    byte r = (byte)(color >> 16);
+                    byte g = (byte)(color >> 8);
+                    byte b = (byte)(color);
 
                     // A pixel counts as red only if red exceeds both green and blue by more than
                     // tolerance and saturation is above 0.4, so pale or gray skin is left alone.
-                    double tol = r - Math.Max(g, b);
+                    double redExcess = r - Math.Max(g, b);
 
                     double minValue = Math.Min(r, Math.Min(g, b));
                     double maxValue = Math.Max(r, Math.Max(g, b));
@@ -227,7 +227,7 @@ namespace WP7.Cydemex.UI.Presenters
                         saturation = difference / maxValue;
                     }
 
-                    if (tol > tolerance && saturation > 0.4)
+                    if (redExcess > tolerance && saturation > 0.4)
                     {                                         
                         // Red is first replaced by the mean of green and blue, then the pixel is
                         // made gray using weights of about 0.30, 0.59 and 0.11 scaled by 1024.

@@ -152,11 +152,11 @@ namespace WP7.Cydemex.UI.Presenters
             this.SetSource(CydemexApplication.Instance.Bitmap);
 
             // Each text box gets its own InputScope instance instead of sharing one.
-            InputScope numberInputScope = new InputScope();
-            numberInputScope.Names.Add(new InputScopeName() { NameValue = InputScopeNameValue.Number });
+            InputScope widthInputScope = new InputScope();
+            widthInputScope.Names.Add(new InputScopeName() { NameValue = InputScopeNameValue.Number });
 
-            InputScope numberInputScope2 = new InputScope();
-            numberInputScope2.Names.Add(new InputScopeName() { NameValue = InputScopeNameValue.Number });
+            InputScope heightInputScope = new InputScope();
+            heightInputScope.Names.Add(new InputScopeName() { NameValue = InputScopeNameValue.Number });
 
             this.ResizeGrid = new Grid();
             this.ResizeGrid.Margin = new Thickness(20, 0, 20, 10);
@@ -173,7 +173,7 @@ namespace WP7.Cydemex.UI.Presenters
             Grid.SetRow(widthTextBlock, 0);
             this.ResizeGrid.Children.Add(widthTextBlock);
 
-            this.WidthTextBox = new TextBox() { Text = this.NewWidth.ToString(), HorizontalContentAlignment = HorizontalAlignment.Right, VerticalContentAlignment = VerticalAlignment.Center, InputScope = numberInputScope };
+            this.WidthTextBox = new TextBox() { Text = this.NewWidth.ToString(), HorizontalContentAlignment = HorizontalAlignment.Right, VerticalContentAlignment = VerticalAlignment.Center, InputScope = widthInputScope };
             this.WidthTextBox.TextChanged += new TextChangedEventHandler(WidthTextBox_TextChanged);
 
             Grid.SetColumn(this.WidthTextBox, 1);
@@ -191,7 +191,7 @@ namespace WP7.Cydemex.UI.Presenters
             Grid.SetRow(heightTextBlock, 1);
             this.ResizeGrid.Children.Add(heightTextBlock);
 
-            this.HeightTextBox = new TextBox() { Text = this.NewHeight.ToString(), HorizontalContentAlignment = HorizontalAlignment.Right, VerticalContentAlignment = VerticalAlignment.Center, InputScope = numberInputScope2 };
+            this.HeightTextBox = new TextBox() { Text = this.NewHeight.ToString(), HorizontalContentAlignment = HorizontalAlignment.Right, VerticalContentAlignment = VerticalAlignment.Center, InputScope = heightInputScope };
             this.HeightTextBox.TextChanged += new TextChangedEventHandler(HeightTextBox_TextChanged);
 
             Grid.SetColumn(this.HeightTextBox, 1);

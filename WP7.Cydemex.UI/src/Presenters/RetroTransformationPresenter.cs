@@ -43,16 +43,16 @@ namespace WP7.Cydemex.UI.Presenters
             // while each setting is added.
             ConfigurationPanel.ConfigurationUpdated += new System.EventHandler<ConfigurationUpdatedEventArgs>(ConfigurationPanel_ConfigurationUpdated);
 
-            Dictionary<Retro.RetroMode, string> modesList = new Dictionary<Retro.RetroMode, string>();
-            modesList.Add(Retro.RetroMode.Lovely, Strings.RetroLovelyMode);
-            modesList.Add(Retro.RetroMode.Burned, Strings.RetroBurnedMode);
-            modesList.Add(Retro.RetroMode.Dodged, Strings.RetroDodgedMode);
-            modesList.Add(Retro.RetroMode.ExtremeDamage, Strings.RetroExtremeDamageMode);
-            modesList.Add(Retro.RetroMode.BrokenCamera, Strings.RetroBrokenCameraMode);
+            Dictionary<Retro.RetroMode, string> modeNames = new Dictionary<Retro.RetroMode, string>();
+            modeNames.Add(Retro.RetroMode.Lovely, Strings.RetroLovelyMode);
+            modeNames.Add(Retro.RetroMode.Burned, Strings.RetroBurnedMode);
+            modeNames.Add(Retro.RetroMode.Dodged, Strings.RetroDodgedMode);
+            modeNames.Add(Retro.RetroMode.ExtremeDamage, Strings.RetroExtremeDamageMode);
+            modeNames.Add(Retro.RetroMode.BrokenCamera, Strings.RetroBrokenCameraMode);
 
             // Enum settings are indexed in the order they are added, so this one must stay first
             // to match ModeIndex 0.
-            ConfigurationPanel.AddEnumConfiguration(string.Empty, Retro.ModeConfiguration, modesList, "RetroModeConfigurationKey");
+            ConfigurationPanel.AddEnumConfiguration(string.Empty, Retro.ModeConfiguration, modeNames, "RetroModeConfigurationKey");
 
             View.ConfigurationPanel.Children.Add(ConfigurationPanel);
         }

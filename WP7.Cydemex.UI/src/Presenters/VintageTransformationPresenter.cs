@@ -48,7 +48,7 @@ namespace WP7.Cydemex.UI.Presenters
 			ConfigurationPanel.ConfigurationUpdated += ConfigurationPanel_ConfigurationUpdated;
 
 			// Only modes listed here appear as choices, each shown with its localised label.
-			var dictionary = new Dictionary<Vintage.VintageMode, string>
+			var modeNames = new Dictionary<Vintage.VintageMode, string>
 				{
                     {Vintage.VintageMode.Seventies, Strings.VintageSeventiesMode},
                     {Vintage.VintageMode.Eighties, Strings.VintageEightiesMode},
@@ -56,7 +56,7 @@ namespace WP7.Cydemex.UI.Presenters
 				};
 			
 			// The empty label leaves the mode selector without a caption.
-			ConfigurationPanel.AddEnumConfiguration( string.Empty, Vintage.ModeConfiguration, dictionary, "VintageModeConfigurationKey" );
+			ConfigurationPanel.AddEnumConfiguration( string.Empty, Vintage.ModeConfiguration, modeNames, "VintageModeConfigurationKey" );
 
 			View.ConfigurationPanel.Children.Add( ConfigurationPanel );
 		}
