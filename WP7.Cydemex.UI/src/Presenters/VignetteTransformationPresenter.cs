@@ -95,7 +95,7 @@ namespace WP7.Cydemex.UI.Presenters
 
     private void UpdateParameterText()
     {
-      ParameterText.Text = string.Format(Radius.ToString("N"));
+      ParameterText.Text = Radius.ToString("N");
     }
 
     /// <summary>
