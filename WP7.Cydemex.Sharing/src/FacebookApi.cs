@@ -56,7 +56,7 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Cancels a queued or running FacebookWorkItem and returns it. Note, a running
+        /// Cancels a queued or running FacebookWorkItem. Note, a running
         /// item is aborted, and completes with the error that gives
         /// </summary>
         /// <param name="item">Item to cancel</param>
@@ -228,11 +228,7 @@ namespace WP7.Cydemex.Sharing
             }
 
             // The flag is cleared even without a Completed callback, so later items still run.
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
 
         /// <summary>
@@ -263,11 +259,7 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Clearing the flag before the call lets the next queued item start.
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
 
         /// <summary>
@@ -301,6 +293,18 @@ namespace WP7.Cydemex.Sharing
                 {
                     item.Error = new FacebookException(result.Error.Type, result.Error.Message);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Clears the flag under the lock of _queue and starts the next queued item, if any
+        /// </summary>
+        private static void ProcessNextRequest()
+        {
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
             }
         }
 
@@ -509,11 +513,7 @@ namespace WP7.Cydemex.Sharing
                     item.Completed(item);
                 }
 
-                lock (_queue)
-                {
-                    _isProcessingRequest = false;
-                    ProcessRequestIfPossible();
-                }
+                ProcessNextRequest();
             }
         }
 
@@ -580,11 +580,7 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Clearing the flag lets the next queued item start.
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
     }
 }

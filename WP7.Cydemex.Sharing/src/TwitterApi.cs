@@ -53,7 +53,7 @@ namespace WP7.Cydemex.Sharing
         }
 
         /// <summary>
-        /// Cancels a queued or running TwitterWorkItem and returns it. Note, a running
+        /// Cancels a queued or running TwitterWorkItem. Note, a running
         /// item is aborted, and completes with the error that gives
         /// </summary>
         /// <param name="item">Item to cancel</param>
@@ -194,11 +194,7 @@ namespace WP7.Cydemex.Sharing
 
             // The flag is cleared even when nobody listens for Completed, otherwise the queue
             // would stall for good.
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
 
         /// <summary>
@@ -225,11 +221,7 @@ namespace WP7.Cydemex.Sharing
                 item.Completed(item);
             }
 
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
 
         /// <summary>
@@ -262,6 +254,18 @@ namespace WP7.Cydemex.Sharing
                 {
                     item.Error = new TwitterException(result.Error.Code, result.Error.Message);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Clears the flag under the lock of _queue and starts the next queued item, if any
+        /// </summary>
+        private static void ProcessNextRequest()
+        {
+            lock (_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
             }
         }
 
@@ -416,11 +420,7 @@ namespace WP7.Cydemex.Sharing
                     item.Completed(item);
                 }
 
-                lock (_queue)
-                {
-                    _isProcessingRequest = false;
-                    ProcessRequestIfPossible();
-                }
+                ProcessNextRequest();
             }
         }
 
@@ -482,11 +482,7 @@ namespace WP7.Cydemex.Sharing
             }
 
             // Whatever happened above, the flag is cleared and the next queued upload starts.
-            lock (_queue)
-            {
-                _isProcessingRequest = false;
-                ProcessRequestIfPossible();
-            }
+            ProcessNextRequest();
         }
     }
 }
