@@ -227,6 +227,20 @@ namespace WP7.Cydemex.Tests
         }
 
         [Fact]
+        public void ADragOfTheCropFrameHidesTheHelp()
+        {
+            var phone = Phone.Start(MakePhoto(640, 480), _pictures);
+            phone.Tap(Strings.AppBarOpenButton);
+            phone.Tap("Crop");
+            Assert.NotNull(phone.Find("HelpText"));
+
+            Assert.True(phone.Gesture("drag", new[] { new Point(100, 100), new Point(120, 110) }, "Adorner"));
+
+            Assert.Null(phone.Find("HelpText"));
+            phone.Quit();
+        }
+
+        [Fact]
         public void RandomEffectLandsOnEachOfItsPicks()
         {
             var phone = Phone.Start(null, _pictures);

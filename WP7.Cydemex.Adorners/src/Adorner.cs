@@ -183,7 +183,6 @@ namespace WP7.Cydemex.Adorners
             _dragStart = BoundsPosition(e);
             _dragStartRect = new Rect(_x, _y, Width, Height);
             CaptureMouse();
-            e.Handled = true;
         }
 
         private void Adorner_MouseMove(object sender, MouseEventArgs e)
